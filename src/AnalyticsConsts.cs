@@ -1,0 +1,7 @@
+/*
+ * Declares an empty class that holds no constants or methods.
+ */
+using UnityEngine;
+
+public class AnalyticsConsts {
+}

@@ -1,0 +1,47 @@
+/*
+ * Starts the next match-three level from a menu. On level 2 the click is ignored until tutorial 8
+ * has been shown. Levels 2 to 4 log an analytics event, for example "tutorial_lvl3_started" on
+ * level 3. The handler then clears TimeStop, records the target scene and moves to it. Start
+ * labels the button Continue whenever SavedLevel is not -1.
+ */
+using UnityEngine;
+using TMPro;
+
+
+public class ButtonPlayNextLevel : BaseUIController
+{
+    [SerializeField]
+    TextMeshProUGUI _text = null;
+    public void ButtonPlayNextLevelOnClick()
+    {
+        if (GameManager.Instance.Player.CurrentLevelNumber == 2 && !GameManager.Instance.Player.IsTutorialShowed(TutorialConsts.TUTORIAL_8))
+        {
+            return;
+        }
+
+        if (GameManager.Instance.Player.CurrentLevelNumber > 1 && GameManager.Instance.Player.CurrentLevelNumber < 5)
+        {
+            GameManager.Instance.Player.AddAnalyticsEvent("tutorial_lvl" + GameManager.Instance.Player.CurrentLevelNumber + "_started");
+        }
+
+        GameManager.Instance.Player.TimeStop = false;
+
+        GameFlow.SceneToTransit = UIConsts.SCENE_ID.MATCH3;
+        GameManager.Instance.GameFlow.TransitToScene(UIConsts.SCENE_ID.MATCH3);
+    }
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        if(GameManager.Instance.Player.SavedLevel!= -1)
+        {
+            _text.text = Localer.GetText("UI.Continue");
+        }
+        else
+        {
+            _text.text = Localer.GetText("PlayNextLevel");
+        }
+        
+        
+    }
+}

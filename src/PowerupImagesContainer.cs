@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PowerupImagesContainer : MonoBehaviour
+{
+    public Sprite[] PowerupImages;
+}

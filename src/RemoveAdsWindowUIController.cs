@@ -1,0 +1,7 @@
+using UnityEngine;
+using LineX.EventController;
+using TMPro;
+
+public class RemoveAdsWindowUIController : BaseUIController
+{
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+
+public class ReshuffleAnimation : MonoBehaviour
+{
+
+
+	void Awake()
+    { }
+
+    private void OnDestroy()
+    {
+    }
+
+}
