@@ -1,5 +1,5 @@
 using System;
-using GameData;
+using static GameData;
 using UnityEngine;
 
 public class MatchCheats

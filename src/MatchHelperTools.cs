@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using TMPro;
-using GameData;
+using static GameData;
 
 
 public class MatchHelperTools : MonoBehaviour

@@ -5,7 +5,7 @@ using TMPro;
 using LineX.EventController;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using GameData;
+using static GameData;
 
 
 public class PowerUpRefillUIController : BaseUIController

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using UIConsts;
+using static UIConsts;
 
 /// <summary>
 /// класс, управляющий окном с исследованием пещеры.

@@ -1,0 +1,4 @@
+// Stand-in for the UnityEngine.Analytics namespace (plain headless engine replacement): the game only
+// names it in a `using` line; nothing of it is used. (A namespace with no type at all does not
+// reach the assemblies that reference this one, so it holds one internal marker.)
+namespace UnityEngine.Analytics { internal static class NamespaceMarker { } }
