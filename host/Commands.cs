@@ -124,6 +124,8 @@ namespace Host
         void Print(GameObject go, int depth)
         {
             if (!go.activeInHierarchy) return;
+            var group = go.GetComponent<CanvasGroup>();
+            if (group != null && group.alpha <= 0.001f) return; // faded out: not on the screen
             var p = UIQuery.ScreenPosition(go);
             _out.WriteLine(new string(' ', depth * 2) + go.name + " (" + Math.Round(p.x) + "," + Math.Round(p.y) + ")" + Shows(go));
             foreach (Transform child in go.transform) Print(child.gameObject, depth + 1);

@@ -29,7 +29,7 @@ public class Bomb : PowerUpsBase {
         foreach (Cell cell in cells) {
             _cells.Add(cell);
 
-            if (cell.TileType > TileType.TT_Cell && !cell.IsBlocker() && !cell.IsIce() && !cell.IsChain()) {
+            if (cell.TileType > TileType.TT_Normal_2 && !cell.IsBlocker() && !cell.IsIce() && !cell.IsChain()) {
                 ZAction action = new GetTileAction(_board, cell);
                 _board.AddParalelAction(action);
             }
@@ -78,7 +78,7 @@ public class Bomb : PowerUpsBase {
     public override bool CanRunBonus() {       
         Cell cell = _board.GetCell(_pos.x, _pos.y);
         if (cell != null) {
-            if (cell.IsChip() && cell.TileType > TileType.TT_None || cell.CellType == CellType.CT_Crate || cell.CellType == CellType.CT_Rune || (cell.TileType > TileType.TT_Cell && cell.TileType < TileType.TT_Stone) || cell.TileType == TileType.TT_LevelTile) {
+            if (cell.IsChip() && cell.TileType > TileType.TT_None || cell.CellType == CellType.CT_Crate || cell.CellType == CellType.CT_Rune || (cell.TileType > TileType.TT_Normal_2 && cell.TileType < TileType.TT_Crate) || cell.TileType == TileType.TT_LevelTile) {
                 return true;
             } 
         }
@@ -109,7 +109,7 @@ public class Bomb : PowerUpsBase {
 
     public static bool CanGetCell(MatchBoard board, Cell tc) {
         if (tc) {
-            if (tc.Enabled && tc.IsChip() && !tc.Locked && !tc.ChipAttributes.ContainsAttr(CellAttribute.CA_DontMove) || (tc.CellType == CellType.CT_Rune || tc.CellType == CellType.CT_Crate || (tc.TileType > TileType.TT_Cell && tc.TileType < TileType.TT_Stone) || tc.TileType == TileType.TT_LevelTile)) {
+            if (tc.Enabled && tc.IsChip() && !tc.Locked && !tc.ChipAttributes.ContainsAttr(CellAttribute.CA_DontMove) || (tc.CellType == CellType.CT_Rune || tc.CellType == CellType.CT_Crate || (tc.TileType > TileType.TT_Normal_2 && tc.TileType < TileType.TT_Crate) || tc.TileType == TileType.TT_LevelTile)) {
                 if (MatchHelperTools.IsPointInRect(tc.BoardPos, board.ActiveRect)) {
                     return true;
                 }

@@ -9,5 +9,5 @@ using UnityEngine;
 public class CastleLevelData : ScriptableObject
 {
     public List<CastleRuleData> Rules = new List<CastleRuleData>();
-    public List<BoardPos> Slots = new List<BoardPos>();
+    public List<minigames.BoardPos> Slots = new List<minigames.BoardPos>();
 }

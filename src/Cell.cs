@@ -180,7 +180,7 @@ public class Cell : MonoBehaviour
 			}
 			if (tile.HasProperty(MatchConsts.CELL_TYPE))
 			{
-				bool wasNormalTile = (TileType > TileType.TT_Normal_2 && TileType < TileType.TT_Normal_5) || TileType == TileType.TT_LevelTile;
+				bool wasNormalTile = (TileType > TileType.TT_Normal_2 && TileType < TileType.TT_Crate) || TileType == TileType.TT_LevelTile;
 				TileType previousTileType = TileType;
 				string cellType = tile.GetPropertyAsString(MatchConsts.CELL_TYPE);
 				bool isCrate = false;
@@ -309,7 +309,7 @@ public class Cell : MonoBehaviour
 		else if (layerName == MatchConsts.CELL_BLOCKERS)
 		{
 			ContainedChip = true;
-			bool wasNormalTile = (TileType > TileType.TT_Normal_2 && TileType < TileType.TT_Normal_5) || TileType == TileType.TT_LevelTile;
+			bool wasNormalTile = (TileType > TileType.TT_Normal_2 && TileType < TileType.TT_Crate) || TileType == TileType.TT_LevelTile;
 			TileType previousTileType = TileType;
 			string blockerType = tile.GetPropertyAsString("cell_type");
 			bool isBlocker = false;
@@ -750,7 +750,7 @@ public class Cell : MonoBehaviour
 
 	public bool WillHaveChip()
 	{
-		if (Enabled && !Locked && !IsChain() && !IsIce() && ((TileType >= TileType.TT_None && TileType <= TileType.TT_Normal_4) || TileType == TileType.TT_LevelTile))
+		if (Enabled && !Locked && !IsChain() && !IsIce() && ((TileType >= TileType.TT_None && TileType <= TileType.TT_Sand) || TileType == TileType.TT_LevelTile))
 		{
 			return true;
 		}

@@ -67,6 +67,13 @@ public class ConnectFacebookWindowUIController : BaseUIController
 			eventData.Data["parameter"] = Localer.GetText("FB_NoConnection");
 			Singleton<GameManager>.Instance.EventManager.CallOnOpenFormNeededEvent(eventData);
 		}
+		else
+		{
+			// The sign-in answers here: never signed in.
+			EventData loginData = new EventData("OnFacebookLoginClosed");
+			loginData.Data["Result"] = "Fail";
+			Singleton<GameManager>.Instance.EventManager.CallOnFacebookLoginClosed(loginData);
+		}
 	}
 
 	public void PlayGuestOnClick()

@@ -243,6 +243,11 @@ public  class DialogsViewer : MonoBehaviour
         return _isShowing;
     }
 
+    public bool HasDialogue(string dialogName)
+    {
+        return Dialogs.GetDialogue(dialogName) != null;
+    }
+
     /// <summary>
     /// Entry point for callers: while a dialogue runs, the name is queued behind it; otherwise the
     /// dialogue starts now.

@@ -14,10 +14,12 @@ public class FinishLevelAnim : MonoBehaviour
 
     void Awake()
     {
+        EventManager.OnShowGoalAchievedPopup += OnShowGoalAchievedPopup;
     }
 
     void OnDestroy()
     {
+        EventManager.OnShowGoalAchievedPopup -= OnShowGoalAchievedPopup;
     }
 
     private void OnShowGoalAchievedPopup(EventData e)
@@ -35,6 +37,10 @@ public class FinishLevelAnim : MonoBehaviour
         if (e.Data.ContainsKey("ShowButtonWothoutAnim"))
         {
             ShowButtonWithoutAnimation();
+        }
+        else
+        {
+            StartCoroutine(StartFinishLevelAnimationCoroutine());
         }
 
     }

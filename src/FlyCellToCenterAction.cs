@@ -162,7 +162,7 @@ public class FlyCellToCenterAction : ZAction
 				eventData.Data["destroyWithObject"] = true;
 				Singleton<GameManager>.Instance.EventManager.CallOnTutorialNeededEvent(eventData);
 			}
-			DailyQuestManager.OnDailyQuestEvent(DailyQuestType.Create_X_Match4);
+			DailyQuestManager.OnDailyQuestEvent(DailyQuestType.Create_X_Match4, 1);
 		}
 		else if (size >= 5)
 		{
@@ -182,7 +182,7 @@ public class FlyCellToCenterAction : ZAction
 				eventData2.Data["destroyWithObject"] = true;
 				Singleton<GameManager>.Instance.EventManager.CallOnTutorialNeededEvent(eventData2);
 			}
-			DailyQuestManager.OnDailyQuestEvent(DailyQuestType.Create_X_Match5);
+			DailyQuestManager.OnDailyQuestEvent(DailyQuestType.Create_X_Match5, 1);
 		}
 		if (size == 4)
 		{

@@ -368,6 +368,7 @@ public class GameData {
         LoadItemsData();
         LoadBadgesData();
         LoadHelpPagesData();
+        LoadFakePointsData();
     }
 
     private void LoadItemsData() {
@@ -480,6 +481,42 @@ public class GameData {
             newBackData.PointB = int.Parse(zoneInfo.Attributes["pointB"].Value);
             newBackData.BackId = zoneInfo.Attributes["backid"].Value;
             XMLmapData.BacksData.Add(newBackData);
+        }
+
+        // LEVEL POINTS: one a level, in order, with the map its level plays
+
+        TextAsset itemsXmlText = Resources.Load<TextAsset>("Data/Map/mapitemsdata");
+
+        XmlDocument itemsXml = new XmlDocument();
+        itemsXml.LoadXml(itemsXmlText.text);
+
+        XmlNodeList allItemsInfo = itemsXml.GetElementsByTagName("item");
+        foreach (XmlNode itemInfo in allItemsInfo) {
+            MapItemData newItemData = new MapItemData();
+            newItemData.Id = itemInfo.Attributes["id"].Value;
+            newItemData.PrevId = itemInfo.Attributes["previd"].Value;
+            newItemData.Level = itemInfo.Attributes["level"].Value;
+            XMLmapData.AddItemData(newItemData);
+        }
+    }
+
+    // The leaderboard's fake players: for each level in order, their points as percentages of
+    // the level's top score.
+    private void LoadFakePointsData() {
+        XMLfakePointsData = new List<FakePointsData>();
+        TextAsset fakePointsText = Resources.Load<TextAsset>("Data/Leaderboard/fakepointsdata");
+
+        XmlDocument schemeXml = new XmlDocument();
+        schemeXml.LoadXml(fakePointsText.text);
+
+        XmlNodeList allLevels = schemeXml.GetElementsByTagName("level");
+        foreach (XmlNode level in allLevels) {
+            FakePointsData newPoints = new FakePointsData();
+            newPoints.Percentages = new List<float>();
+            foreach (string percentage in level.Attributes["percentages"].Value.Split(',')) {
+                newPoints.Percentages.Add(float.Parse(percentage, CultureInfo.InvariantCulture));
+            }
+            XMLfakePointsData.Add(newPoints);
         }
     }
 

@@ -60,7 +60,7 @@ public class GetLineAction : ZAction
 
 	private bool GetNextCell(Cell cell, int index)
 	{
-		if ((cell != null && !cell.IsBorder() && (cell.IsChip() || cell.WillHaveChip())) || (cell.IsBlocker() || ((cell.TileType > TileType.TT_Wall && cell.TileType < TileType.TT_Switch) || cell.TileType == TileType.TT_LevelTile)))
+		if ((cell != null && !cell.IsBorder() && (cell.IsChip() || cell.WillHaveChip())) || (cell.IsBlocker() || ((cell.TileType > TileType.TT_Normal_2 && cell.TileType < TileType.TT_Crate) || cell.TileType == TileType.TT_LevelTile)))
 		{
 			if (cell.CellType != CellType.CT_Rune)
 			{
@@ -94,7 +94,7 @@ public class GetLineAction : ZAction
 			_board.OnMatch(RefreshType.RT_None, BoardPos.Zero, cells);
 		}));
 		_board.AddScorePoints(cell, MatchConsts.POINTS_FOR_BOMBAMPHORA_PER_PIECE);
-		if (cell.TileType > TileType.TT_Wall && !cell.IsChain() && !cell.IsIce())
+		if (cell.TileType > TileType.TT_Normal_2 && !cell.IsChain() && !cell.IsIce())
 		{
 			_board.AddParalelAction(new GetTileAction(_board, cell));
 		}

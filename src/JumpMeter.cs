@@ -121,7 +121,7 @@ public class JumpMeter : MonoBehaviour
         {
             int type = (int)e.Data["type"];
             float count = (int)e.Data["count"];
-            if (type != (int)GameData.ResourceType.JumpMeter) count /= Consts.THREE;
+            if (type != (int)ResourceType.Shield) count /= Consts.THREE;
 
             if (!x1Full)
             {
@@ -184,7 +184,7 @@ public class JumpMeter : MonoBehaviour
             return;
         }
 
-        if ((int)e.Data["type"] != (int)GameData.ResourceType.JumpMeter + 1)
+        if ((int)e.Data["type"] != (int)ResourceType.Shield + 1)
         {
             return;
         }

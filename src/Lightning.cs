@@ -218,7 +218,7 @@ public class Lightning : PowerUpsBase
     public override bool CanRunBonus()
     {
         Cell cell = _board.GetCell(_pos.x, _pos.y);
-        if (cell != null && cell.IsChip() && cell.TileType > TileType.TT_Invalid && !cell.IsGem())
+        if (cell != null && cell.IsChip() && cell.TileType > TileType.TT_None && !cell.IsGem())
         {
             return true;
         }

@@ -22,7 +22,7 @@ public class LoadingScene : MonoBehaviour
 
 	public IEnumerator LoadAsynk()
 	{
-		string sceneToLoad = GameFlow.SceneToTransit.ToString();
+		string sceneToLoad = UIConsts.SCENE_NAMES[(int)GameFlow.SceneToTransit];
 		Progress.value = 0f;
 		ProgressText.text = "0%";
 		async = SceneManager.LoadSceneAsync(sceneToLoad);

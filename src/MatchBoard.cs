@@ -412,7 +412,7 @@ public class MatchBoard : ZActionWorker
 
     public void UpdateBoardStatistic(bool checkLevelTileOnly = false)
     {
-        if(MatchBoardData.LevelType == LevelType.Classic)
+        if(MatchBoardData.LevelType == LevelType.Normal)
         {
             BadgeStatistic stat = MatchBoardData.ActiveAreaData.BadgeStatistic;
             stat.CheckBadge();
@@ -450,7 +450,7 @@ public class MatchBoard : ZActionWorker
                 Singleton<GameManager>.Instance.EventManager.CallOnShowLevelTilesClearedNotify(e);
             }
 
-            if(checkLevelTileOnly && all <= 3 && MatchBoardData.LevelType == LevelType.Classic && !MatchBoardData.AddedLastLevelTilesHint)
+            if(checkLevelTileOnly && all <= 3 && MatchBoardData.LevelType == LevelType.Normal && !MatchBoardData.AddedLastLevelTilesHint)
             {
                 MatchBoardData.AddedLastLevelTilesHint = true;
 
@@ -503,7 +503,7 @@ public class MatchBoard : ZActionWorker
             }
         }
 
-        if(MatchBoardData.LevelType != LevelType.Classic)
+        if(MatchBoardData.LevelType != LevelType.Normal)
         {
             offset.x += _halfAreSize.x / 100;
         }
@@ -1067,7 +1067,7 @@ public class MatchBoard : ZActionWorker
 
     private void ReshuffleChips()
     {
-        if (MatchBoardData.LevelType == LevelType.Classic)
+        if (MatchBoardData.LevelType == LevelType.Normal)
         {
             for (int col = (int)ActiveRect.x; col < ActiveRect.z; ++col)
             {
@@ -1206,7 +1206,7 @@ public class MatchBoard : ZActionWorker
                 _cascadeCounter = 0;
             }
 
-            if (MatchBoardData.MoveCount <= 0 && BoardState == GameBoardState.GBS_Playing)
+            if (MatchBoardData.MoveCount <= 0 && BoardState == GameBoardState.GBS_Normal)
             {
                 MouseState.MouseDown(Vector2.zero, 1);
                 EventData data = new EventData("OnFreePowerUpClickedEvent");
@@ -1314,7 +1314,7 @@ public class MatchBoard : ZActionWorker
 
         if (PauseType != BoardPauseType.BPT_Strategys)
         {
-            if (_mustRefresh && RefreshType != RefreshType.RT_None && BoardState == GameBoardState.GBS_Playing)
+            if (_mustRefresh && RefreshType != RefreshType.RT_None && BoardState == GameBoardState.GBS_Normal)
             {
                 Refresh();
             }
@@ -1489,7 +1489,7 @@ public class MatchBoard : ZActionWorker
         SetBoardValue(type, 0, 0, BoardPos.Zero);
     }
 
-    public void SetBoardValue(BoardValueType type, int id, float value, BoardPos boardPos)
+    public void SetBoardValue(BoardValueType type, int id, float value = 0, BoardPos boardPos = default(BoardPos))
     {
         foreach (IBoardStrategy strategy in _strategiesList)
         {
@@ -1555,7 +1555,7 @@ public class MatchBoard : ZActionWorker
 
                 if (cell != null)
                 {
-                    if (cell.Visible && cell.CellType != CellType.CT_None)
+                    if (cell.Visible && cell.CellType != CellType.CT_Empty)
                     {
                         if (!(cell.BaseTileObject != null && !cell.BaseTileObject.activeSelf))
                         {

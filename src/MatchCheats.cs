@@ -197,11 +197,11 @@ public class MatchCheats
 			}
 			if (Input.GetKeyDown(KeyCode.Equals))
 			{
-				PlayerSavedActiveLevelData savedActiveLevelData = GameManager.Instance.Player.SavedActiveLevelData;
+				SavedLevelData savedActiveLevelData = GameManager.Instance.Player.SavedActiveLevelData;
 				savedActiveLevelData.BoardData.CollectedResources[ResourceType.Gold] += 1000f;
-				PlayerSavedActiveLevelData savedActiveLevelData2 = GameManager.Instance.Player.SavedActiveLevelData;
+				SavedLevelData savedActiveLevelData2 = GameManager.Instance.Player.SavedActiveLevelData;
 				savedActiveLevelData2.BoardData.CollectedResources[ResourceType.Wood] += 1000f;
-				PlayerSavedActiveLevelData savedActiveLevelData3 = GameManager.Instance.Player.SavedActiveLevelData;
+				SavedLevelData savedActiveLevelData3 = GameManager.Instance.Player.SavedActiveLevelData;
 				savedActiveLevelData3.BoardData.CollectedResources[ResourceType.Stone] += 1000f;
 			}
 			if (Input.GetKeyDown(KeyCode.H))

@@ -329,6 +329,7 @@ public class MatchManager : MonoBehaviour
         _gameBoard.AddBoardStrategy(new StatisticStrategy());
         _gameBoard.AddBoardStrategy(new BackgroundStrategy(BoardBackgroundObject, false));
         _gameBoard.AddBoardStrategy(new ObstaclesStrategy(BoardGameObject));
+        _gameBoard.AddBoardStrategy(new PortalStrategy());
         _gameBoard.AddBoardStrategy(new SignalsStrategy());
         _gameBoard.AddBoardStrategy(new TreasureChestStrategy());
 	    _gameBoard.AddBoardStrategy(new ResourcesStrategy());

@@ -41,7 +41,7 @@ public class MatchMapDataLoader
 
         IsGoldChest = false;
 
-        TextAsset levelData = Resources.Load<TextAsset>("Levels/" + levelName);
+        TextAsset levelData = Resources.Load<TextAsset>("Data/Levels/" + levelName);
         new Map(levelData.name, levelData.text, true, OnMapLoaded);
     }
 

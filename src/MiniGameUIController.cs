@@ -91,6 +91,7 @@ public class MiniGameUIController : BaseUIController
         {
             _minigame = null;
             Destroy(_minigameObj);
+            _minigameObj = null;
         }
 
         MinigameType = GetMiniGame(name);

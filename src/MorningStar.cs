@@ -144,7 +144,7 @@ public class MorningStar : PowerUpsBase
 
 	public void SmashCell(Cell cell)
 	{
-		if (cell.TileType > TileType.TT_NONE && !cell.IsIce() && !cell.IsChain())
+		if (cell.TileType > TileType.TT_None && !cell.IsIce() && !cell.IsChain())
 		{
 			ZAction tileAction = new GetTileAction(_board, cell);
 			_board.AddParalelAction(tileAction);
@@ -180,7 +180,7 @@ public class MorningStar : PowerUpsBase
 		}
 		else
 		{
-			_board.AddParalelAction(new GetCellAction(_board, cells));
+			_board.AddParalelAction(new GetCellAction(_board, cells, true));
 		}
 
 		_board.SetBoardValue(BoardValueType.BVT_CheckCrate, 0, 0, cell.BoardPos);

@@ -74,7 +74,7 @@ public class PortalStrategy : IBoardStrategy
           if (portal.SlotsCount > 0)
           {
             var slots = MatchAnimFabrik.InstantiateObjectWithName((data.Flipped ? "PortalSlotsFlipped" : "PortalSlots"), portal.CenterCell.gameObject);
-            slots.LeanTweenAlphaRecursive(0, 0.01f);
+            MatchHelperTools.LeanTweenAlphaRecursive(slots, 0, 0.01f);
             portal.Slots = slots;
           }
 
@@ -99,7 +99,7 @@ public class PortalStrategy : IBoardStrategy
               }
             }
           }
-          validAreaCells.Shuffle();
+          SharpTools.Shuffle(validAreaCells);
           for (var i = 1; i <= portal.SlotsCount; ++i)
           {
             var cell = validAreaCells[0];
@@ -138,7 +138,7 @@ public class PortalStrategy : IBoardStrategy
             var linked = GetLinkedPortal(backup);
             CreateUnlockedPortalEffect(backup);
             CreateUnlockedPortalEffect(linked);
-            _board.SetBoardValue(BoardValueType.BVT_UnlockPortalLockedArea, linked.Id, backup.LinkedAreaIndex);
+            _board.SetBoardValue(BoardValueType.BVT_UnlockPortalLockedArea, linked.Id, backup.LinkedAreaIndex, BoardPos.Zero);
           }
         }
       }
@@ -166,7 +166,7 @@ public class PortalStrategy : IBoardStrategy
 
   private void UnlockPortal(int portalId, bool quiet)
   {
-    _board.SetBoardValue(BoardValueType.BVT_UnlockObstacle, portalId, 0);
+    _board.SetBoardValue(BoardValueType.BVT_UnlockObstacle, portalId, 0, BoardPos.Zero);
 
     var portal = GetPortalDataFromObstacle(portalId);
     var linked = GetLinkedPortal(portal);
@@ -174,9 +174,9 @@ public class PortalStrategy : IBoardStrategy
     if (!quiet)
     {
       if (portal.Slots != null)
-        portal.Slots.LeanTweenAlphaRecursive(1, 1.0f);
+        MatchHelperTools.LeanTweenAlphaRecursive(portal.Slots, 1, 1.0f);
       if (linked.Slots != null)
-        linked.Slots.LeanTweenAlphaRecursive(1, 1.0f);
+        MatchHelperTools.LeanTweenAlphaRecursive(linked.Slots, 1, 1.0f);
 
       MusicManager.playSound("portal_activate");
 
@@ -185,7 +185,7 @@ public class PortalStrategy : IBoardStrategy
 
       TryShowPortalArrow(portal);
 
-      _board.SetBoardValue(BoardValueType.BVT_UnlockPortalLockedArea, linked.Id, portal.LinkedAreaIndex);
+      _board.SetBoardValue(BoardValueType.BVT_UnlockPortalLockedArea, linked.Id, portal.LinkedAreaIndex, BoardPos.Zero);
     }
     else 
     {
@@ -401,7 +401,7 @@ public class PortalStrategy : IBoardStrategy
           if(portal.CollectedGems == portal.SlotsCount)
           {
             MusicManager.playSound("portal_use");
-            board.SetBoardValue(BoardValueType.BVT_FlyUsingPortal, board.CellOnMouse.Obstacleid);
+            board.SetBoardValue(BoardValueType.BVT_FlyUsingPortal, board.CellOnMouse.Obstacleid, 0f, BoardPos.Zero);
           }
         }
       }
@@ -411,14 +411,14 @@ public class PortalStrategy : IBoardStrategy
       var savedData = GameManager.Instance.Player.SavedActiveLevelData.BoardData;
       foreach (var portal in _portals)
       {
-        savedData.PortalsData.Add(portal.Id, portal.CollectedGems);
+        savedData.PortalsData[portal.Id] = portal.CollectedGems;
       }
     }
     else if(type == BoardValueType.BVT_ShowPortalSlots)
     {
       var portal = GetPortalDataFromObstacle(id);
       if (portal != null && portal.Slots != null)
-        portal.Slots.LeanTweenAlphaRecursive(1, 0.5f);
+        MatchHelperTools.LeanTweenAlphaRecursive(portal.Slots, 1, 0.5f);
     }
   }
 

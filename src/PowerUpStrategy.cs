@@ -64,7 +64,7 @@ public class PowerUpStrategy : IBoardStrategy
     //attachments powerup to mouse
     if (data.AttachIconToCursor)
     {
-      PowerUpsBase.AttachPowerUpCursor(data.Type);
+      PowerUpsBase.AttachPowerUpCursor(data.Type, false);
       _board.ActivePowerUp = data.Type;
       _board.IsPowerupDragging = true;
       _board.MouseState = new BoardMousePowerUpState(_board);

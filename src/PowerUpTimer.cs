@@ -30,7 +30,7 @@ public class PowerUpTimer : MonoBehaviour
     {
 		GameObject newPrefab = Instantiate(_poweruptimerprefab, new Vector3(120, 400, 0), Quaternion.identity);
 		newPrefab.transform.SetParent(this.transform, false);
-		GameObject image =  newPrefab.GetChildGameObject("Image");
+		GameObject image =  HelperFunctions.GetChildGameObject(newPrefab, "Image");
         image.GetComponent<Image>().sprite = powerUpImages[_type];
         PowerUpTimerPrefabScipt script = newPrefab.GetComponent<PowerUpTimerPrefabScipt>();
         script.transform.localPosition = GetNewPos();

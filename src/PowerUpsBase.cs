@@ -63,7 +63,7 @@ public class PowerUpsBase : ZAction
 			powerUp._type = type;
 			// The fields are assigned first, so CanRunBonus overrides already see the board,
 			// position and type.
-			if (!powerUp.CanRunBonus() || board.PauseType != MatchManager.PauseType.NONE)
+			if (!powerUp.CanRunBonus() || board.PauseType != BoardPauseType.BPT_None)
 			{
 				return null;
 			}

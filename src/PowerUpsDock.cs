@@ -121,6 +121,7 @@ public class PowerUpsDock : MonoBehaviour
         EventManager.OnSendBonusGoal += OnSendBonusGoal;
 
         EventManager.OnNeedTutor42Event += OnNeedTutor42;
+        EventManager.OnFreePowerUpClickedEvent += OnFreePowerUpClickedEvent;
     }
 
     private void OnDestroy()
@@ -135,6 +136,7 @@ public class PowerUpsDock : MonoBehaviour
         EventManager.OnSendBonusGoal -= OnSendBonusGoal;
 
         EventManager.OnNeedTutor42Event -= OnNeedTutor42;
+        EventManager.OnFreePowerUpClickedEvent -= OnFreePowerUpClickedEvent;
     }
 
     void Start()
@@ -742,6 +744,26 @@ public class PowerUpsDock : MonoBehaviour
         _worker.AddParalelAction(spawnAction);
 
         Destroy(g, 1.5f);
+    }
+
+    /// <summary>
+    /// The blue-potion meter's button: the first unlocked power-up that is not charged gets the
+    /// charge, through OnAddPowerUpFromMeterEvent. The board's FinishLevel notice asks for nothing.
+    /// </summary>
+    private void OnFreePowerUpClickedEvent(EventData e)
+    {
+        if (e.Data.ContainsKey("FinishLevel"))
+            return;
+        foreach (GameData.PowerUpType type in MatchHelperTools.GetUnfilledPowerups())
+        {
+            if (Singleton<GameManager>.Instance.Player.PowerUpsState[type] > 0)
+            {
+                EventData addEvent = new EventData("OnAddPowerUpFromMeterEvent");
+                addEvent.Data["type"] = type;
+                Singleton<GameManager>.Instance.EventManager.CallOnAddPowerUpFromMeterEvent(addEvent);
+                return;
+            }
+        }
     }
 
     private void OnSendBonusGoal(EventData e)

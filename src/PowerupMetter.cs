@@ -119,7 +119,7 @@ public class PowerupMetter : MonoBehaviour
 
     private void OnShowAddResourceEffect(EventData e)
     {
-        if ((int)e.Data["type"] != (int)GameData.ResourceType.PowerupMeter + 1)
+        if ((int)e.Data["type"] != (int)ResourceType.Powerup + 1)
         {
             return;
         }
@@ -138,7 +138,7 @@ public class PowerupMetter : MonoBehaviour
 
     private void OnResourceCollected(EventData e)
     {
-        if (e.Data.ContainsKey("type") && ((int)e.Data["type"] == (int)GameData.ResourceType.PowerupMeter))
+        if (e.Data.ContainsKey("type") && ((int)e.Data["type"] == (int)ResourceType.Powerup))
         {
             int count = (int)e.Data["amount"];
             if (_currentCount < MAX_FILLER_VALUE)

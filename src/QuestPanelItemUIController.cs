@@ -309,7 +309,7 @@ public class QuestPanelItemUIController : MonoBehaviour
     {
         switch (rewardItem)
         {
-            case GameData.ItemType.Gems:
+            case GameData.ItemType.Gem:
                 return uiCanvas.Find(@"GemsPanel/GemIcon");
             case GameData.ItemType.Gold:
                 return uiCanvas.Find(@"TopMenuPanel/ResourcesDock/FoodCount");
@@ -377,7 +377,7 @@ public class QuestPanelItemUIController : MonoBehaviour
             GameManager.Instance.EventManager.CallOnResourceCollectedEvent(ob);
             DailyQuestManager.OnCollectResource(ResourceType.Gold, _quest.RewardAmount);
         }
-        else if (_quest.RewardItem == GameData.ItemType.Gems)
+        else if (_quest.RewardItem == GameData.ItemType.Gem)
         {
             GameManager.Instance.Settings.User.AddGems(int.Parse(_rewardValue.text));
         }

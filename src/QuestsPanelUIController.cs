@@ -194,7 +194,7 @@ public class QuestsPanelUIController : BaseUIController
 
         if (_newQuestGenerated)
         {
-            if (quest.QuestType != QuestsSO.QuestType.Main)
+            if (quest.QuestType != QuestsSO.QuestType.Regular)
             {
                 if (!questPanelItem.IsComplete())
                 {

@@ -215,7 +215,7 @@ public class ResourcesDock : MonoBehaviour
 		if (Singleton<GameManager>.Instance.GameFlow.GetCurrentScene() == UIConsts.SCENE_ID.MATCH3)
 		{
 			// Get saved resources.
-			SaveMatchLevelData savedLevelData = Singleton<GameManager>.Instance.Player.SavedActiveLevelData;
+			SavedLevelData savedLevelData = Singleton<GameManager>.Instance.Player.SavedActiveLevelData;
 		}
 
         food = (int)user.Resources[ResourceType.Gold];

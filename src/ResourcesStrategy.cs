@@ -24,7 +24,7 @@ public class ResourcesStrategy : IBoardStrategy
         {
             GameData.PowerUpType pt = (GameData.PowerUpType)Enum.GetValues(typeof(GameData.PowerUpType)).GetValue(i);
 
-            if (GameManager.Instance.Player.PowerUpsState[pt] >= 1 && pt != GameData.PowerUpType.Null)
+            if (GameManager.Instance.Player.PowerUpsState[pt] >= 1 && pt != GameData.PowerUpType.None)
             {
                 availablePowerUps.Add(pt);
             }
@@ -153,7 +153,7 @@ public class ResourcesStrategy : IBoardStrategy
         for (int i = Consts.ONE; i < Enum.GetValues(typeof(GameData.PowerUpType)).Length; i++)
         {
             GameData.PowerUpType pt = (GameData.PowerUpType)Enum.GetValues(typeof(GameData.PowerUpType)).GetValue(i);
-            if (GameManager.Instance.Player.PowerUpsState[pt] >= 1 && pt != GameData.PowerUpType.Null)
+            if (GameManager.Instance.Player.PowerUpsState[pt] >= 1 && pt != GameData.PowerUpType.None)
             {
                 float meterValue = 0f;
                 float speed = 0.125f;

@@ -47,7 +47,7 @@ public class SaveLoadStrategy : IBoardStrategy
                 Debug.Log("OnFinishLevelButtonPressed if (GameManager.Instance.Player.IsLevelFinished) BVT_SaveLevel");
                 EventData ed = new EventData("OnFinishLevelButtonPressed");
                 GameManager.Instance.EventManager.CallOnFinishLevelButtonPressed(ed);
-                GameManager.Instance.Player.OnWinLevel(GameManager.Instance.Player.CurrentLevelNumber.ToString(), 0, false);
+                GameManager.Instance.Player.OnWinLevel(GameManager.Instance.Player.CurrentLevelNumber.ToString(), 0, false, 0);
             }
             else
             {
@@ -146,7 +146,7 @@ public class SaveLoadStrategy : IBoardStrategy
                     Cell cell = board.GetCell(x, y);
                     if (cell != null)
                     {
-                        int id = cell.GetUniqueId();
+                        id = cell.GetUniqueId();
                         if (!levelData.Cells.ContainsKey(id))
                             levelData.Cells.Add(id, new CellSaveData());
                         cell.Load(_board, levelData.Cells[id]);
@@ -163,6 +163,7 @@ public class SaveLoadStrategy : IBoardStrategy
             board.MatchBoardData.GoldTreasureChestKeysAvailable = boardSave.GoldTreasureChestKeysAvailable;
             board.MatchBoardData.SilverTreasureChestKeysAvailable = boardSave.SilverTreasureChestKeysAvailable;
             board.MatchBoardData.BadgeStatistic = boardSave.BadgeStatistic;
+            _allTilesCollected = boardSave.BadgeStatistic.TotalLevelTiles > 0 && boardSave.BadgeStatistic.ClearedLevelTiles >= boardSave.BadgeStatistic.TotalLevelTiles;
             board.MatchBoardData.Match3 = boardSave.Match3;
             board.MatchBoardData.Match4 = boardSave.Match4;
             board.MatchBoardData.Match5 = boardSave.Match5;

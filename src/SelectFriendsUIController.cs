@@ -52,7 +52,7 @@ public class SelectFriendsUIController : BaseUIController
         }
 
         _selectFriendsWindow.m_MaxSelectionCount = e.Data.ContainsKey("MaxSelect") ? _selectFriendsWindow.m_MaxSelectionCount = (int)e.Data["MaxSelect"] : 5;
-        _selectFriendsWindow.m_ArtifactType = e.Data.ContainsKey("ArtifactType") ? (GameData.ItemType)e.Data["ArtifactType"] : GameData.ItemType.Healing;
+        _selectFriendsWindow.m_ArtifactType = e.Data.ContainsKey("ArtifactType") ? (GameData.ItemType)e.Data["ArtifactType"] : GameData.ItemType.None;
 
         _selectFriendsWindow.PreselectedUser = e.Data.ContainsKey("PreselectedUser") ? _selectFriendsWindow.PreselectedUser = (string)e.Data["PreselectedUser"] : "";
         _selectFriendsWindow.NoFriendsMessage = e.Data.ContainsKey("NoFriendsMessage") ? (string)e.Data["NoFriendsMessage"] : "";

@@ -39,7 +39,7 @@ public class StatisticStrategy : IBoardStrategy
 
   private void HidePowerupCursor()
   {
-    if (_board.ActivePowerUp != PowerUpType.PUT_None)
+    if (_board.ActivePowerUp != GameData.PowerUpType.None)
     {
       foreach (ZAction action in _board.PowerUpWorker.GetAAction())
       {

@@ -262,7 +262,7 @@ public class SuperMapWindowUIController : BaseUIController
             Singleton<GameManager>.Instance.EventManager.CallOnTutorialCloseNeededEvent(data2);
         }
 
-        DailyQuestManager.OnDailyQuestEvent(DailyQuestType.Jump_X_Times);
+        DailyQuestManager.OnDailyQuestEvent(DailyQuestType.Jump_X_Times, 1);
     }
     
     void TryToShowTutor36()

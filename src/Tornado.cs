@@ -49,7 +49,7 @@ public class Tornado : PowerUpsBase
 
         List<Cell> cellsToGo = new List<Cell>();
 
-        foreach (Cell cell in _cells)
+        foreach (Cell cell in cells)
         {
             if (cell.IsGlowingChip())
             {
@@ -229,7 +229,7 @@ public class Tornado : PowerUpsBase
                         if (_selectTiles[s] == false)
                         {
                             _selectTiles[s] = true;
-                            if (tc.TileType > CellTileType.CTT_FillWorld)
+                            if (tc.TileType > TileType.TT_Normal_2)
                             {
                                 _board.AddParalelAction(new GetTileAction(_board, tc));
                             }

@@ -24,7 +24,7 @@ public class TreasureChestPopUpUIController : BasePopUpController
     int _keysCount;
     string _itemName;
     /// <summary>
-    /// Assigned only for Temporary chests in the show handler; for other chest types it keeps
+    /// Assigned only for key chests in the show handler; for other chest types it keeps
     /// whatever value it had before.
     /// </summary>
     GameData.ItemType _itemType;
@@ -68,7 +68,7 @@ public class TreasureChestPopUpUIController : BasePopUpController
     {
         // Hiding comes first, so the popup closes whichever branch follows.
         Hide();
-        if (chestType == TreasureChestType.Temporary) {
+        if (chestType == TreasureChestType.TCT_ItemKey) {
             if (_keysCount > 0) //расходуем ключи
             {
                 // The key-used event carries the chest id and the item type cast to int.
@@ -88,7 +88,7 @@ public class TreasureChestPopUpUIController : BasePopUpController
             }
         }
         else { //Если сокровищница сокровищница
-            // Chests that are not Temporary open the minigame form, tagged with the chest id and
+            // Chests that are not key chests open the minigame form, tagged with the chest id and
             // the "treasure_chest" type.
             EventData e = new EventData("OnOpenFormNeededEvent");
             e.Data["chestId"] = _chestId;
@@ -110,7 +110,7 @@ public class TreasureChestPopUpUIController : BasePopUpController
             
         TextMeshProUGUI label = HelperFunctions.GetChildGameObject(_buttonOk, "Label").GetComponent<TextMeshProUGUI>();
         Color c = label.color;
-        if (chestType == TreasureChestType.Temporary)
+        if (chestType == TreasureChestType.TCT_ItemKey)
         {
             _buttonOk.GetComponent<UIButton>().Label = Localer.GetText("UseKey");
             // Example: a player holding three gold chest keys gets _keysCount 3, an enabled button
@@ -191,7 +191,7 @@ public class TreasureChestPopUpUIController : BasePopUpController
 
 
         Sprite s;
-        if (chestType == TreasureChestType.Temporary)
+        if (chestType == TreasureChestType.TCT_ItemKey)
         {
             s = MatchAnimFabrik.InstantiateInventoryItemSprite("treasure_chest_key");
             ImageController.sprite = s;
@@ -227,7 +227,7 @@ public class TreasureChestPopUpUIController : BasePopUpController
         _chestId = (int)e.Data["chestId"];
         board = (MatchBoard)e.Data["board"];
         chestType = GameManager.Instance.Player.MatchBoardData.TreasureChestsData[_chestId].Type;
-        if (chestType == TreasureChestType.Temporary)
+        if (chestType == TreasureChestType.TCT_ItemKey)
         {
             _itemType = GameData.ItemType.gold_treasure_chest_key;
             _itemName = GameData.GetStringFromInventoryItem(_itemType);

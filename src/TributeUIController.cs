@@ -159,14 +159,10 @@ public class TributeUIController : MonoBehaviour
                 if (itemType != GameData.ItemType.None)
                 {
                     Singleton<GameManager>.Instance.Player.RemoveItem(itemType, item.Amount);
-                    if (itemType == GameData.ItemType.Gold || itemType == GameData.ItemType.Wood || itemType == GameData.ItemType.Stone || itemType == GameData.ItemType.StoneJewels)
+                    if (itemType == GameData.ItemType.Gold || itemType == GameData.ItemType.Wood || itemType == GameData.ItemType.Stone)
                     {
                         EventData eventData = new EventData("OnResourceCollectedEvent");
                         if (itemType == GameData.ItemType.Gold)
-                        {
-                            eventData.Data["type"] = ResourceType.Gold;
-                        }
-                        else if (itemType == GameData.ItemType.StoneJewels)
                         {
                             eventData.Data["type"] = ResourceType.Gold;
                         }
@@ -267,6 +263,7 @@ public class TributeUIController : MonoBehaviour
     {
         TributeElement tribute = new TributeElement();
         tribute.RequiredItems = new List<TributeItem>();
+        Singleton<GameManager>.Instance.Player.currentTribute = tribute;
         int val = 0;
         var item = newTributeItem("ChronicleRune", 6, 12);
         val += item.Amount;
@@ -284,7 +281,6 @@ public class TributeUIController : MonoBehaviour
             val = 18;
         }
         tribute.Reward = val;
-        Singleton<GameManager>.Instance.Player.currentTribute = tribute;
     }
     private TributeItem newTributeItem(string name, int min, int max)
     {

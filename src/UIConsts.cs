@@ -1,7 +1,8 @@
 /*
  * Holds UI settings and lookup tables: tween timings and eases for showing, hiding and scrolling
  * windows, and the fly-obstacle values used when a key flies to a chest. It also defines ID enums
- * for forms, pop-ups and scenes. Each enum has parallel arrays indexed by its value: form names
+ * for forms, pop-ups and scenes, and names event ids and event data keys (EVENTS, DATA). Each
+ * enum has parallel arrays indexed by its value: form names
  * and controller types, pop-up names and controller types, and scene names. The enums start at
  * NONE = -1, so the first real entry is 0 and maps to index 0 of each array. The fields are static
  * and not readonly, so a change made at runtime applies to every reader.
@@ -45,6 +46,30 @@ public class UIConsts
     public static bool ENABLED_INTERACTABLE = true;
     // ui规模
     public static float CANVAS_SCALE = 1.35f;
+
+    /// <summary>
+    /// Event ids for EventData, the same names the EventManager events carry.
+    /// </summary>
+    public class EVENTS
+    {
+        public static string ON_HIDE_WINDOW_EVENT = "OnHideWindowEvent";
+        public static string ON_OPEN_FORM_NEEDED_EVENT = "OnOpenFormNeededEvent";
+        public static string ON_MAP_MOVE_EVENT = "OnMapMoveEvent";
+        public static string ON_TUTORIAL_NEEDED_EVENT = "OnTutorialNeededEvent";
+        public static string ON_TUTORIAL_CLOSE_NEEDED_EVENT = "OnTutorialCloseNeededEvent";
+        public static string ON_SHOW_FLASHSALE = "OnShowFlashSale";
+    }
+
+    /// <summary>
+    /// Keys of EventData.Data that the receivers read.
+    /// </summary>
+    public class DATA
+    {
+        public static string FORM = "form";
+        public static string ID = "id";
+        public static string OFFSET = "offset";
+        public static string PARENT = "parent";
+    }
 
     // 界面枚举
     public enum FORM_ID

@@ -1362,7 +1362,7 @@ public class UserData
 	{
 		int count = 0;
 
-		if (type == GameData.ItemType.None)
+		if (type == GameData.ItemType.None && itemGroup == GameData.ItemGroup.None)
 		{
 			count = (int)Resources[ResourceType.Gold];
 		}

@@ -62,7 +62,7 @@ namespace minigames
 
         void Start()
         {
-            _mainController = transform.parent.parent.parent.Find("BridgeBuilderMinigame(Clone)").GetComponent<BridgeBuilderMinigame>();
+            _mainController = transform.parent.parent.parent.Find("BridgeBuilderminigame(Clone)").GetComponent<BridgeBuilderMinigame>();
         }
 
         private void GenerateNewChip()

@@ -967,6 +967,7 @@ namespace minigames
         }
     }
 
+    [System.Serializable]
     public struct BoardPos
     {
         public int x;

@@ -113,7 +113,9 @@ namespace minigames {
             {
                 LevelData = LockpiningLevels[0];
             }
+            if (_slots != null) RemoveField();
             ReloadFromData();
+            CreateNewPossibleMatch();
 
         }
 

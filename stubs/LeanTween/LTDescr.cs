@@ -87,6 +87,7 @@ public class LTDescr
     // Vector3 take the Vector3 form, as with the plug-in; the value reaches either form the same.
     public LTDescr setOnUpdate(Action<Vector2> onUpdate, object onUpdateParam = null) { _onUpdate = v => onUpdate(new Vector2(v.x, v.y)); return this; }
     public LTDescr setOnUpdate(Action<Vector3> onUpdate) { _onUpdate = v => onUpdate(new Vector3(v.x, v.y, v.z)); return this; }
+    public LTDescr setOnUpdate(Action<Vector3> onUpdate, object onUpdateParam) => setOnUpdate(onUpdate);
     public LTDescr setOnUpdate(Action<Color> onUpdate) { _onUpdate = v => onUpdate(new Color(v.x, v.y, v.z, v.w)); return this; }
     public LTDescr setOnUpdateColor(Action<Color> onUpdate) => setOnUpdate(onUpdate);
     /// <summary>The typed form (setOnUpdate&lt;float&gt;(...)): float, Vector2, Vector3 or Color.</summary>

@@ -81,6 +81,8 @@ public static class LeanTween
     // ---- scale and rotation (world Euler angles, the shortest way round)
     public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
         => Push(new LTDescr(LTDescr.Kind.Scale, Owner(gameObject), to, time));
+    public static LTDescr scale(RectTransform rectTransform, Vector3 to, float time)
+        => Push(new LTDescr(LTDescr.Kind.Scale, Owner(rectTransform?.gameObject), to, time));
     public static LTDescr rotate(GameObject gameObject, Vector3 to, float time)
         => Push(new LTDescr(LTDescr.Kind.Rotate, Owner(gameObject), to, time));
     public static LTDescr rotateZ(GameObject gameObject, float to, float time)
@@ -89,6 +91,8 @@ public static class LeanTween
     // ---- colour: the coloured components (sprites, UI graphics, texts) of the object and its children
     public static LTDescr alpha(GameObject gameObject, float to, float time)
         => Push(new LTDescr(LTDescr.Kind.Alpha, Owner(gameObject), V(to), time));
+    public static LTDescr alpha(RectTransform rectTransform, float to, float time)
+        => Push(new LTDescr(LTDescr.Kind.Alpha, Owner(rectTransform?.gameObject), V(to), time));
     public static LTDescr color(GameObject gameObject, Color to, float time)
         => Push(new LTDescr(LTDescr.Kind.Color, Owner(gameObject), to, time));
     /// <summary>The alpha of the texts (UI Text, TextMesh Pro) on the RectTransform's object and children.</summary>

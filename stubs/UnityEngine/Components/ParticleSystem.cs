@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
     public enum ParticleSystemShapeType { Sphere = 0, Hemisphere = 2, Cone = 4, Box = 5, Mesh = 6, ConeVolume = 8, Circle = 10, SingleSidedEdge = 12, MeshRenderer = 13, SkinnedMeshRenderer = 14, BoxShell = 15, BoxEdge = 16, Donut = 17, Rectangle = 18, Sprite = 19, SpriteRenderer = 20 }
-    public enum ParticleSystemMeshShapeType { Vertex = 0, Edge = 1, Triangle = 2 }
+    public enum ParticleSystemMeshShapeType { Vertex = 0, Edge = 1, Triangle = 2, Sprite = 3 }
     public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
 
     /// <summary>A constant or a range (curves are kept as their constant bounds).</summary>

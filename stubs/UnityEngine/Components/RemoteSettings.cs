@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.RemoteSettings (plain headless engine replacement): no server is asked.
-// Every getter answers "no value" (the caller's default) unless the host has loaded values from a
-// JSON file with RemoteSettings.LoadFrom. Updated is raised only by ForceUpdate.
+// Every getter answers "no value" (the caller's default) unless values were loaded from a JSON file:
+// the shipped Resources/RemoteSettings.json, or one given to RemoteSettings.LoadFrom. Updated is raised only by ForceUpdate.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -22,7 +22,14 @@ namespace UnityEngine
 
         // The game's handlers belong to objects that Reset destroys; the loaded values stay (they are
         // host configuration, like a file on disk).
-        static RemoteSettings() => EngineLoop.AddResetter(() => { Updated = null; BeforeFetchFromServer = null; Completed = null; });
+        // The last settings the game fetched ship with it as Resources/RemoteSettings.json; they are
+        // read when the class is first used.
+        static RemoteSettings()
+        {
+            EngineLoop.AddResetter(() => { Updated = null; BeforeFetchFromServer = null; Completed = null; });
+            var shipped = Path.Combine(Resources.Root, "RemoteSettings.json");
+            if (File.Exists(shipped)) LoadFrom(shipped);
+        }
 
         /// <summary>Host-facing: reads a JSON object of key → value (numbers, booleans, strings; an object
         /// or array value is kept as its JSON text) and adds them to the values the getters answer.

@@ -43,6 +43,8 @@ namespace UnityEngine
             if (!Alive(obj)) return;
             EngineLoop.ScheduleDestroy(obj, t);
         }
+        [Obsolete] public static void DestroyObject(Object obj) => Destroy(obj, 0f);
+        [Obsolete] public static void DestroyObject(Object obj, float t) => Destroy(obj, t);
         public static void DestroyImmediate(Object obj) => DestroyImmediate(obj, false);
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {

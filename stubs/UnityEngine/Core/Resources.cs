@@ -121,7 +121,8 @@ namespace UnityEngine
     /// <summary>A view: a prefab's plainest form, as JSON. An object is
     /// {"name", "active", "tag", "layer", "pos":[x,y,z], "scale":[..], "rot":[euler..],
     ///  "rect": {"pos":[x,y], "size":[w,h], "anchorMin":[..], "anchorMax":[..], "pivot":[..]},
-    ///  "components": [{"type": "Image", "fields": {"member": value, ...}}], "children": [ ... ]}.
+    ///  "components": [{"type": "Image", "fields": {"member": value, ...}}, "Button", ...], "children": [ ... ]}
+    /// (a component without fields may be given by its type's name alone).
     /// A member's value is JSON of its type; "@a/b" names an object of the view by its path from the
     /// view's root ("@" is the root) and gives that object or its component of the member's type;
     /// "res:Path" loads a resource of the member's type.</summary>
@@ -137,9 +138,12 @@ namespace UnityEngine
             {
                 root = Build(view, null, defaultName, pending);
                 foreach (var (c, fields) in pending) Apply(c, fields, root);
+                // A member the view sets, to null too, is left as the view says.
+                var given = new Dictionary<Component, HashSet<string>>();
+                foreach (var (c, fields) in pending) given[c] = new HashSet<string>(fields.Properties().Select(p => p.Name));
                 foreach (var go in root.SelfAndDescendants().ToList())
                     foreach (var c in go.ComponentList.ToList())
-                        if (!(c is Transform)) SerializedFill.Fill(c);
+                        if (!(c is Transform)) SerializedFill.Fill(c, given.TryGetValue(c, out var set) ? set : null);
             }
             finally { EngineLoop.BuildingAsset = asset; EngineLoop.SuppressFill = suppress; }
             return root;
@@ -173,8 +177,9 @@ namespace UnityEngine
             if (v["scale"] != null) go.transform.localScale = V(v["scale"], Vector3.one);
             if (v["rot"] != null) go.transform.localEulerAngles = V(v["rot"], Vector3.zero);
             if (v["components"] is JArray comps)
-                foreach (JObject c in comps)
+                foreach (var entry in comps)
                 {
+                    var c = entry as JObject ?? new JObject { ["type"] = entry };
                     var type = FindType((string)c["type"]);
                     if (type == null) { Debug.LogError("View " + name + ": no component type " + c["type"]); continue; }
                     var comp = go.GetComponent(type) != null && (type == typeof(Transform) || type == typeof(RectTransform)) ? go.transform : go.AddComponent(type);

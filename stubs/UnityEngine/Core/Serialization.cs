@@ -82,22 +82,22 @@ namespace UnityEngine
     {
         [ThreadStatic] static List<Type> _chain;
 
-        internal static void Fill(Component c)
+        internal static void Fill(Component c, HashSet<string> skip = null)
         {
             if (UnitySerialization.IsStubType(c.GetType())) return;
             _chain = _chain ?? new List<Type>();
             if (_chain.Count > 3 || _chain.Contains(c.GetType())) return;
             _chain.Add(c.GetType());
-            try { FillObject(c, c.gameObject, 0); }
+            try { FillObject(c, c.gameObject, 0, skip); }
             finally { _chain.RemoveAt(_chain.Count - 1); }
         }
 
-        internal static void FillObject(object target, GameObject host, int depth)
+        internal static void FillObject(object target, GameObject host, int depth, HashSet<string> skip = null)
         {
             if (depth > 6) return;
             foreach (var f in UnitySerialization.Fields(target.GetType()))
             {
-                if (UnitySerialization.IsStubType(f.DeclaringType)) continue;
+                if (UnitySerialization.IsStubType(f.DeclaringType) || skip != null && skip.Contains(f.Name)) continue;
                 if (f.FieldType.IsValueType) continue;
                 var v = f.GetValue(target);
                 if (v is Object uo ? Object.Alive(uo) : v != null)

@@ -1,0 +1,10 @@
+/*
+ * Names of achievement kinds. An obstacle whose map gives no unlock action asks for an item.
+ */
+public class AchievementConsts
+{
+    public enum BadgeType
+    {
+        Item,
+    };
+}

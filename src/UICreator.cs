@@ -1,0 +1,140 @@
+/*
+ * Sits on a scene's UICanvas and creates the scene's forms under it: each a GameObject named
+ * UIConsts.FORM_NAMES[id] carrying UIConsts.CLASS_NAMES[id], built from the view
+ * Resources/Prefabs/UI/<form name> when there is one. SceneData lists which forms each scene holds
+ * from the start; any other form is made the first time it is asked for, as a Dynamic form. The
+ * back key (Escape) opens the exit window.
+ */
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UICreator : MonoBehaviour
+{
+    private static Dictionary<string, SceneData> _scenes;
+    private readonly Dictionary<UIConsts.FORM_ID, BaseUIController> _forms = new Dictionary<UIConsts.FORM_ID, BaseUIController>();
+
+    public Canvas CurrentCanvas { get; private set; }
+    public RectTransform UIRect { get; private set; }
+    public bool Ready { get; private set; }
+
+    private static SceneData Scene(UIConsts.SCENE_ID id, params UIConsts.FORM_ID[] forms)
+    {
+        SceneData data = new SceneData(UIConsts.SCENE_NAMES[(int)id]);
+        data.DesignResolutionWidth = (int)UIConsts.DESIGN_RESOLUTION.x;
+        data.DesignResolutionHeight = (int)UIConsts.DESIGN_RESOLUTION.y;
+        foreach (UIConsts.FORM_ID form in forms)
+        {
+            FormData formData = new FormData(UIConsts.FORM_NAMES[(int)form], 0);
+            formData.Id = form;
+            data.Forms.Add(formData);
+        }
+        return data;
+    }
+
+    private static Dictionary<string, SceneData> Scenes()
+    {
+        if (_scenes == null)
+        {
+            _scenes = new Dictionary<string, SceneData>();
+            foreach (SceneData data in new[]
+            {
+                Scene(UIConsts.SCENE_ID.MAINMENU, UIConsts.FORM_ID.MAIN_MENU, UIConsts.FORM_ID.TUTOR),
+                Scene(UIConsts.SCENE_ID.CREDITS_SCENE, UIConsts.FORM_ID.CREDITS),
+            })
+                _scenes[data.Name] = data;
+        }
+        return _scenes;
+    }
+
+    private void Awake()
+    {
+        CurrentCanvas = GetComponent<Canvas>();
+        UIRect = transform as RectTransform;
+    }
+
+    private void Start()
+    {
+        SceneData data;
+        if (Scenes().TryGetValue(gameObject.scene.name, out data))
+            foreach (UIConsts.FORM_ID form in data.GetFormsArray())
+                CreateForm(form, false);
+        Ready = true;
+    }
+
+    /// <summary>
+    /// The back key (Escape) asks to leave the game when no window is shown.
+    /// </summary>
+    private void Update()
+    {
+        if (Ready && Input.GetKeyDown(KeyCode.Escape) && !IsSomeWindow())
+        {
+            EventData e = new EventData("OnOpenFormNeededEvent");
+            e.Data["form"] = UIConsts.FORM_ID.EXIT_GAME_WINDOW;
+            Singleton<GameManager>.Instance.EventManager.CallOnOpenFormNeededEvent(e);
+        }
+    }
+
+    public BaseUIController GetForm(UIConsts.FORM_ID id)
+    {
+        BaseUIController form;
+        return _forms.TryGetValue(id, out form) && form != null ? form : null;
+    }
+
+    public BaseUIController GetOrCreateForm(UIConsts.FORM_ID id)
+    {
+        return GetForm(id) ?? CreateForm(id, true);
+    }
+
+    private BaseUIController CreateForm(UIConsts.FORM_ID id, bool dynamic)
+    {
+        string formName = UIConsts.FORM_NAMES[(int)id];
+        GameObject view = Resources.Load<GameObject>("Prefabs/UI/" + formName);
+        GameObject go;
+        if (view != null)
+        {
+            go = Instantiate(view, transform, false);
+        }
+        else
+        {
+            go = new GameObject(formName, typeof(RectTransform), typeof(CanvasGroup));
+            go.transform.SetParent(transform, false);
+        }
+        go.name = formName;
+        RectTransform rect = (RectTransform)go.transform;
+        rect.anchorMin = Vector2.zero;
+        rect.anchorMax = Vector2.one;
+        rect.sizeDelta = Vector2.zero;
+        rect.anchoredPosition = Vector2.zero;
+
+        BaseUIController form = (BaseUIController)(go.GetComponent(UIConsts.CLASS_NAMES[(int)id]) ?? go.AddComponent(UIConsts.CLASS_NAMES[(int)id]));
+        form.Dynamic = dynamic;
+        _forms[id] = form;
+        return form;
+    }
+
+    /// <summary>
+    /// True while a form other than the scene's menus and the tutor is shown.
+    /// </summary>
+    public bool IsSomeWindow()
+    {
+        foreach (KeyValuePair<UIConsts.FORM_ID, BaseUIController> pair in _forms)
+        {
+            if (pair.Key == UIConsts.FORM_ID.MAIN_MENU || pair.Key == UIConsts.FORM_ID.MATCH3_MAIN_MENU || pair.Key == UIConsts.FORM_ID.TUTOR)
+                continue;
+            if (pair.Value != null && pair.Value.gameObject.activeInHierarchy && pair.Value.Active)
+                return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Where a point of the board (world space, main camera) lies in the canvas, measured from its centre.
+    /// </summary>
+    public Vector3 ConvertBoardPositionToScreenSpace(Vector3 worldPosition)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(worldPosition);
+        Vector2 local;
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(UIRect, screen, CurrentCanvas.worldCamera, out local);
+        return local;
+    }
+}
