@@ -155,19 +155,23 @@ public class BoardItemsStrategy : IBoardStrategy
     }
 
     /// <summary>
-    /// Puts the item under a ground tile, or else a crate, of the given area (any area for -1 or
-    /// when the area has none); anyArea lets it fall back to another area. Null when no cell is left.
+    /// Puts the item under a ground tile, or else a crate, of the given area (any area for -1). An
+    /// item the level needs may go to another area when its own has no cell left, and is warned
+    /// about when the board has none. Null when no cell is left.
     /// </summary>
-    private Cell HideItem(GameData.ItemType item, int areaIndex, bool anyArea)
+    private Cell HideItem(GameData.ItemType item, int areaIndex, bool needed)
     {
         Cell host = TakeHost(_groundHosts, areaIndex) ?? TakeHost(_crateHosts, areaIndex);
-        if (host == null && anyArea && areaIndex != -1)
+        if (host == null && needed && areaIndex != -1)
         {
             host = TakeHost(_groundHosts, -1) ?? TakeHost(_crateHosts, -1);
         }
         if (host == null)
         {
-            Debug.LogWarning("BoardItemsStrategy: no ground tile or crate left for " + item);
+            if (needed)
+            {
+                Debug.LogWarning("BoardItemsStrategy: no ground tile or crate left for " + item);
+            }
             return null;
         }
         host.HiddenItem = item;
