@@ -70,7 +70,7 @@ namespace Host
                             string text = rest.Substring(parts[1].Length).TrimStart();
                             var field = go == null ? null : go.GetComponent<TMP_InputField>();
                             var uiField = go == null ? null : go.GetComponent<InputField>();
-                            if (field != null) field.HostType(text);
+                            if (field != null) { field.text = ""; field.HostType(text); } // the field's old text is replaced, as after select-all
                             else if (uiField != null) { uiField.ActivateInputField(); uiField.text = text; uiField.DeactivateInputField(); }
                             else _out.WriteLine("type: no active input field " + parts[1]);
                             EngineLoop.Frame();

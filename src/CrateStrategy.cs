@@ -1,10 +1,10 @@
 /*
- * Breaks the board's blockers (crates, ground and top-ground) that a match touches. A blocker
- * breaks when a removed cell is next to it (up, down, left or right) or is the blocker itself:
- * after a match (OnMatch) and where a power-up or special piece asks (BVT_CheckCrate, sent with the
- * removed cell's position). Each blocker gets one GetTileAction, which turns it into a normal
- * cell, and scores POINTS_FOR_BLOCKER. A blocker waits for its action's BVT_TileGet before it can
- * be asked for again, so two matches in one step break it once.
+ * Breaks the board's blockers (crates, ground and top-ground) beside a match. A blocker breaks
+ * when a removed cell is next to it (up, down, left or right): after a match (OnMatch) and where a
+ * power-up or special piece asks (BVT_CheckCrate, sent with the removed cell's position). Each
+ * blocker gets one GetTileAction, which turns it into a normal cell, and scores POINTS_FOR_BLOCKER.
+ * A blocker waits for its action's BVT_TileGet before it can be asked for again, so two matches in
+ * one step break it once.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -39,10 +39,8 @@ public class CrateStrategy : IBoardStrategy
     {
         foreach (Cell cell in aDellCell)
         {
-            if (cell == null)
-                continue;
-            TryBreak(board, cell);
-            BreakAround(board, cell.BoardPos);
+            if (cell != null)
+                BreakAround(board, cell.BoardPos);
         }
     }
 

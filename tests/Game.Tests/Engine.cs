@@ -55,6 +55,12 @@ namespace Game.Tests
             Run("wait 6");
         }
 
+        /// <summary>The component of that type on the first active object of that name.</summary>
+        protected static T Find<T>(string name) where T : Component => Commands.FindActive(name).GetComponent<T>();
+
+        /// <summary>Reads the save file again, as a new process would.</summary>
+        protected static void PlayerPrefsReload() => typeof(PlayerPrefs).GetMethod("Reload", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+
         /// <summary>The program as a second run finds it: same save folder, fresh process state.</summary>
         protected void Restart()
         {

@@ -154,6 +154,14 @@ namespace UnityEngine
         {
             if (n == null) return null;
             Transform cur = this;
+            if (n.StartsWith("/"))
+            {
+                // An absolute path starts at the root of this transform's hierarchy, which it names.
+                var parts = n.Substring(1).Split(new[] { '/' }, 2);
+                cur = root;
+                if (cur.gameObject.name != parts[0]) return null;
+                n = parts.Length > 1 ? parts[1] : "";
+            }
             foreach (var part in n.Split('/'))
             {
                 if (part.Length == 0) continue;
