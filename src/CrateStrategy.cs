@@ -7,7 +7,6 @@
  * one step break it once.
  */
 using System.Collections.Generic;
-using UnityEngine;
 
 public class CrateStrategy : IBoardStrategy
 {
@@ -16,7 +15,6 @@ public class CrateStrategy : IBoardStrategy
         new BoardPos(0, -1), new BoardPos(0, 1), new BoardPos(-1, 0), new BoardPos(1, 0)
     };
 
-    private MatchBoard _board;
     private HashSet<Cell> _breaking;
 
     public CrateStrategy()
@@ -26,7 +24,6 @@ public class CrateStrategy : IBoardStrategy
 
     public void OnInit(MatchBoard board)
     {
-        _board = board;
         _breaking.Clear();
     }
 

@@ -11,7 +11,6 @@
  */
 using System.Collections.Generic;
 using UnityEngine;
-using X_UniTMX;
 
 public class TreasureChestStrategy : IBoardStrategy
 {
