@@ -10,13 +10,19 @@ using UnityEngine.UI;
 
 namespace Host
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         static readonly Dictionary<UIConsts.SCENE_ID, Action> Builders = new Dictionary<UIConsts.SCENE_ID, Action>
         {
             [UIConsts.SCENE_ID.STARTSCENE] = StartGameScene,
             [UIConsts.SCENE_ID.MAINMENU] = () => UIScene(),
             [UIConsts.SCENE_ID.CREDITS_SCENE] = () => UIScene(),
+            [UIConsts.SCENE_ID.MATCH3] = GameBoardScene,
+            [UIConsts.SCENE_ID.MATCH3_CHALLANGE] = GameBoardScene,
+            [UIConsts.SCENE_ID.DEBUG_LEVELLIST] = LevelsListScene,
+            [UIConsts.SCENE_ID.VILLAGE] = VillageScene,
+            [UIConsts.SCENE_ID.INTRO_SCENE] = IntroScene,
+            [UIConsts.SCENE_ID.OUTRO_SCENE] = OutroScene,
         };
 
         public static void Register()
@@ -41,14 +47,14 @@ namespace Host
         }
 
         // A scene whose content is its UI: cameras, the UICanvas with its UICreator, the EventSystem.
-        static GameObject UIScene()
+        internal static GameObject UIScene()
         {
             MainCamera();
             EventSystem();
             return UICanvas();
         }
 
-        static GameObject MainCamera()
+        internal static GameObject MainCamera()
         {
             var go = new GameObject("Main Camera", typeof(Camera));
             go.tag = "MainCamera";
@@ -56,7 +62,7 @@ namespace Host
             return go;
         }
 
-        static GameObject UICanvas()
+        internal static GameObject UICanvas()
         {
             var cameraObject = new GameObject("UICamera", typeof(Camera));
             var uiCamera = cameraObject.GetComponent<Camera>();
@@ -74,9 +80,9 @@ namespace Host
             return go;
         }
 
-        static GameObject EventSystem() => new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
+        internal static GameObject EventSystem() => new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
 
-        static GameObject Prefab(string path, Transform parent)
+        internal static GameObject Prefab(string path, Transform parent)
         {
             var go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(path), parent, false);
             go.name = path.Substring(path.LastIndexOf('/') + 1);

@@ -41,8 +41,6 @@ public class MatchManager : MonoBehaviour
 
 		_mapInitialized = false;
 
-        _reloaded = Singleton<GameManager>.Instance.Player.IsLevelSaved;
-
         _isTouch = false;
         _wasTouch = false;
         _touchId = 0;
@@ -68,6 +66,7 @@ public class MatchManager : MonoBehaviour
             MusicManager.InitMusicManager();
         }
 
+        _reloaded = Singleton<GameManager>.Instance.Player.IsLevelSaved;
     }
 
     void OnDestroy()

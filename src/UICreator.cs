@@ -1,8 +1,8 @@
 /*
  * Sits on a scene's UICanvas and creates the scene's forms under it: each a GameObject named
  * UIConsts.FORM_NAMES[id] carrying UIConsts.CLASS_NAMES[id], built from the view
- * Resources/Prefabs/UI/<form name> when there is one. SceneData lists which forms each scene holds
- * from the start; any other form is made the first time it is asked for, as a Dynamic form. The
+ * Resources/Prefabs/UI/<form name> when there is one. SceneData (from Resources/Data/Scenes) lists
+ * which forms each scene holds from the start; any other form is made the first time it is asked for, as a Dynamic form. The
  * back key (Escape) opens the exit window.
  */
 using System.Collections.Generic;
@@ -17,33 +17,41 @@ public class UICreator : MonoBehaviour
     public RectTransform UIRect { get; private set; }
     public bool Ready { get; private set; }
 
-    private static SceneData Scene(UIConsts.SCENE_ID id, params UIConsts.FORM_ID[] forms)
-    {
-        SceneData data = new SceneData(UIConsts.SCENE_NAMES[(int)id]);
-        data.DesignResolutionWidth = (int)UIConsts.DESIGN_RESOLUTION.x;
-        data.DesignResolutionHeight = (int)UIConsts.DESIGN_RESOLUTION.y;
-        foreach (UIConsts.FORM_ID form in forms)
-        {
-            FormData formData = new FormData(UIConsts.FORM_NAMES[(int)form], 0);
-            formData.Id = form;
-            data.Forms.Add(formData);
-        }
-        return data;
-    }
-
-    private static Dictionary<string, SceneData> Scenes()
+    /// <summary>
+    /// A scene's forms are listed in Resources/Data/Scenes/<scene name>, a form name a line.
+    /// </summary>
+    private static SceneData LoadSceneData(string sceneName)
     {
         if (_scenes == null)
-        {
             _scenes = new Dictionary<string, SceneData>();
-            foreach (SceneData data in new[]
+        SceneData data;
+        if (_scenes.TryGetValue(sceneName, out data))
+            return data;
+
+        data = new SceneData(sceneName);
+        data.DesignResolutionWidth = (int)UIConsts.DESIGN_RESOLUTION.x;
+        data.DesignResolutionHeight = (int)UIConsts.DESIGN_RESOLUTION.y;
+        TextAsset list = Resources.Load<TextAsset>("Data/Scenes/" + sceneName);
+        if (list != null)
+        {
+            foreach (string line in list.text.Split('\n'))
             {
-                Scene(UIConsts.SCENE_ID.MAINMENU, UIConsts.FORM_ID.MAIN_MENU, UIConsts.FORM_ID.TUTOR),
-                Scene(UIConsts.SCENE_ID.CREDITS_SCENE, UIConsts.FORM_ID.CREDITS),
-            })
-                _scenes[data.Name] = data;
+                string name = line.Trim();
+                int id = System.Array.IndexOf(UIConsts.FORM_NAMES, name);
+                if (name.Length == 0 || name.StartsWith("#"))
+                    continue;
+                if (id < 0)
+                {
+                    Debug.LogError("Data/Scenes/" + sceneName + ": no form " + name);
+                    continue;
+                }
+                FormData form = new FormData(name, 0);
+                form.Id = (UIConsts.FORM_ID)id;
+                data.Forms.Add(form);
+            }
         }
-        return _scenes;
+        _scenes[sceneName] = data;
+        return data;
     }
 
     private void Awake()
@@ -54,10 +62,8 @@ public class UICreator : MonoBehaviour
 
     private void Start()
     {
-        SceneData data;
-        if (Scenes().TryGetValue(gameObject.scene.name, out data))
-            foreach (UIConsts.FORM_ID form in data.GetFormsArray())
-                CreateForm(form, false);
+        foreach (UIConsts.FORM_ID form in LoadSceneData(gameObject.scene.name).GetFormsArray())
+            CreateForm(form, false);
         Ready = true;
     }
 
