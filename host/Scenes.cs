@@ -18,7 +18,7 @@ namespace Host
             [UIConsts.SCENE_ID.MAINMENU] = () => UIScene(),
             [UIConsts.SCENE_ID.CREDITS_SCENE] = () => UIScene(),
             [UIConsts.SCENE_ID.MATCH3] = GameBoardScene,
-            [UIConsts.SCENE_ID.MATCH3_CHALLANGE] = GameBoardScene,
+            [UIConsts.SCENE_ID.MATCH3_CHALLANGE] = GameBoardChallengeScene,
             [UIConsts.SCENE_ID.DEBUG_LEVELLIST] = LevelsListScene,
             [UIConsts.SCENE_ID.VILLAGE] = VillageScene,
             [UIConsts.SCENE_ID.INTRO_SCENE] = IntroScene,

@@ -1,8 +1,8 @@
 /*
  * Starts the next match-three level from a menu. On level 2 the click is ignored until tutorial 8
  * has been shown. Levels 2 to 4 log an analytics event, for example "tutorial_lvl3_started" on
- * level 3. The handler then clears TimeStop, records the target scene and moves to it. Start
- * labels the button Continue whenever SavedLevel is not -1.
+ * level 3. The handler then clears TimeStop and opens the play window for the player's next level,
+ * which goes on to the level. Start labels the button Continue whenever SavedLevel is not -1.
  */
 using UnityEngine;
 using TMPro;
@@ -26,8 +26,11 @@ public class ButtonPlayNextLevel : BaseUIController
 
         GameManager.Instance.Player.TimeStop = false;
 
-        GameFlow.SceneToTransit = UIConsts.SCENE_ID.MATCH3;
-        GameManager.Instance.GameFlow.TransitToScene(UIConsts.SCENE_ID.MATCH3);
+        EventData e = new EventData("OnOpenFormNeededEvent");
+        e.Data["form"] = UIConsts.FORM_ID.PLAY_WINDOW;
+        e.Data["level"] = GameManager.Instance.Player.CurrentLevelNumber;
+        e.Data["type"] = "normal";
+        GameManager.Instance.EventManager.CallOnOpenFormNeededEvent(e);
     }
 
     // Start is called before the first frame update

@@ -117,6 +117,10 @@ public class MiniGameUIController : BaseUIController
         {
             MakeThreebuttons();
         }
+        else
+        {
+            MakeFourbuttons();
+        }
 
         skipPrice = Singleton<GameManager>.Instance.Player.CurrentLevelNumber * SKIP_PRICE;
 
@@ -368,6 +372,15 @@ public class MiniGameUIController : BaseUIController
         resBut.localPosition = new Vector3(0, -400, 0);
         skipBut.gameObject.SetActive(false);
         closeBut.localPosition = new Vector3(300, -400, 0);
+    }
+
+    // The form is used again for the next minigame: the layout the chest's puzzle changed goes back.
+    void MakeFourbuttons()
+    {
+        buttons.buttonInstructions.localPosition = new Vector3(-450, -400, 0);
+        buttons.buttonReset.localPosition = new Vector3(-150, -400, 0);
+        buttons.buttonSkip.gameObject.SetActive(true);
+        buttons.buttonClose.localPosition = new Vector3(450, -400, 0);
     }
 
     public override void ReInit()

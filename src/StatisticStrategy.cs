@@ -118,9 +118,22 @@ public class StatisticStrategy : IBoardStrategy
     }
   }
 
+  /// <summary>
+  /// A normal level's finish window is already up. A cave's or a challenge's end window has no form
+  /// id: it waits, hidden, in its level's scene.
+  /// </summary>
   private void TryOpenLevelStatistic()
   {
     _board.DoNotUpdate = true;
+
+    BaseUIController window = null;
+    GameObject canvas = GameObject.Find("UICanvas");
+    if (canvas != null && _board.MatchBoardData.LevelType == LevelType.Cave)
+      window = canvas.GetComponentInChildren<CaveStatisticWindowUIController>(true);
+    else if (canvas != null && _board.MatchBoardData.LevelType == LevelType.Challenge)
+      window = canvas.GetComponentInChildren<ChallengeStatisticWindowController>(true);
+    if (window != null && window.OpenForm(new EventData("OnOpenFormNeededEvent")))
+      window.Show();
   }
 
   private void CommitLevelResources()

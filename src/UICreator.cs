@@ -2,7 +2,8 @@
  * Sits on a scene's UICanvas and creates the scene's forms under it: each a GameObject named
  * UIConsts.FORM_NAMES[id] carrying UIConsts.CLASS_NAMES[id], built from the view
  * Resources/Prefabs/UI/<form name> when there is one. SceneData (from Resources/Data/Scenes) lists
- * which forms each scene holds from the start; any other form is made the first time it is asked for, as a Dynamic form. The
+ * which forms each scene holds from the start, and which of the board's pop-ups (UIConsts.POP_UP_NAMES); any other
+ * form is made the first time it is asked for, as a Dynamic form. The
  * back key (Escape) opens the exit window.
  */
 using System.Collections.Generic;
@@ -10,6 +11,7 @@ using UnityEngine;
 
 public class UICreator : MonoBehaviour
 {
+    private const int POP_UP_TYPE = 1;
     private static Dictionary<string, SceneData> _scenes;
     private readonly Dictionary<UIConsts.FORM_ID, BaseUIController> _forms = new Dictionary<UIConsts.FORM_ID, BaseUIController>();
 
@@ -40,6 +42,11 @@ public class UICreator : MonoBehaviour
                 int id = System.Array.IndexOf(UIConsts.FORM_NAMES, name);
                 if (name.Length == 0 || name.StartsWith("#"))
                     continue;
+                if (id < 0 && System.Array.IndexOf(UIConsts.POP_UP_NAMES, name) >= 0)
+                {
+                    data.Forms.Add(new FormData(name, POP_UP_TYPE));
+                    continue;
+                }
                 if (id < 0)
                 {
                     Debug.LogError("Data/Scenes/" + sceneName + ": no form " + name);
@@ -62,8 +69,13 @@ public class UICreator : MonoBehaviour
 
     private void Start()
     {
-        foreach (UIConsts.FORM_ID form in LoadSceneData(gameObject.scene.name).GetFormsArray())
-            CreateForm(form, false);
+        foreach (FormData form in LoadSceneData(gameObject.scene.name).Forms)
+        {
+            if (form.Type == POP_UP_TYPE)
+                CreatePopUp(form.Name);
+            else
+                CreateForm(form.Id, false);
+        }
         Ready = true;
     }
 
@@ -116,6 +128,21 @@ public class UICreator : MonoBehaviour
         form.Dynamic = dynamic;
         _forms[id] = form;
         return form;
+    }
+
+    /// <summary>
+    /// A pop-up (UIConsts.POP_UP_NAMES) named in the scene's list: made with the scene, from its view,
+    /// placed by its own Show, and hidden by its own Start until its show event.
+    /// </summary>
+    private void CreatePopUp(string popUpName)
+    {
+        int index = System.Array.IndexOf(UIConsts.POP_UP_NAMES, popUpName);
+        GameObject view = Resources.Load<GameObject>("Prefabs/UI/" + popUpName);
+        GameObject go = view != null ? Instantiate(view, transform, false) : new GameObject(popUpName, typeof(RectTransform));
+        go.transform.SetParent(transform, false);
+        go.name = popUpName;
+        if (go.GetComponent(UIConsts.CLASS_POP_UP_NAMES[index]) == null)
+            go.AddComponent(UIConsts.CLASS_POP_UP_NAMES[index]);
     }
 
     /// <summary>

@@ -302,7 +302,7 @@ public class VillageScript : MonoBehaviour
         }
 
         GameObject prefab = Singleton<GameManager>.Instance.PrefabsCache.GetPrefab("DailyRewards7Window");
-        drWindow = Instantiate(prefab, transform.root.Find("/UICanvas"), false);
+        drWindow = Instantiate(prefab, Singleton<GameManager>.Instance.GameFlow.GetUICreator().transform, false);
         Player.DailyRewardWindowShowed = true;
         Player.TimeStop = true;
         drWindow.GetComponent<BaseUIController>().Show();

@@ -5,7 +5,7 @@
  *
  * A Map reads the map's size and properties, its tilesets and its tile layers (in file order).
  * Built into the scene (the constructor with a parent), it also makes the match-3 board's cells:
- * one object with a Cell a board place, named "Cell_x_y" under the map's object, at
+ * one copy of the Cell view (CELL_VIEW) a board place, named "Cell_x_y" under the map's object, at
  * (x, -(y + 1)) tile sizes (100 pixels a unit), set up with Cell.Initialize. Then, layer after
  * layer, each tile gets a sprite object named after its layer under its cell, and is handed to
  * Cell.OnAddTileToCell. The data-only constructor reads without making objects. Either way the
@@ -20,6 +20,8 @@ namespace X_UniTMX
 {
     public class Map
     {
+        private const string CELL_VIEW = "Prefabs/Match3/Board/Cell";
+
         private PropertySet _properties;
         private readonly List<TileSet> _tileSets = new List<TileSet>();
         private Cell[,] _cells;
@@ -116,14 +118,15 @@ namespace X_UniTMX
             float cellWidth = _tileWidth / 100f;
             float cellHeight = _tileHeight / 100f;
             _cells = new Cell[Width, Height];
+            GameObject cellView = Resources.Load<GameObject>(CELL_VIEW);
             for (int y = 0; y < Height; y++)
             {
                 for (int x = 0; x < Width; x++)
                 {
-                    GameObject cellObject = new GameObject("Cell_" + x + "_" + y);
-                    cellObject.transform.SetParent(MapObject.transform, false);
+                    GameObject cellObject = UnityEngine.Object.Instantiate(cellView, MapObject.transform, false);
+                    cellObject.name = "Cell_" + x + "_" + y;
                     cellObject.transform.localPosition = new Vector3(x * cellWidth, -(y + 1) * cellHeight, 0f);
-                    Cell cell = cellObject.AddComponent<Cell>();
+                    Cell cell = cellObject.GetComponent<Cell>();
                     cell.Initialize(new BoardPos(x, y));
                     _cells[x, y] = cell;
                 }

@@ -112,6 +112,7 @@ namespace minigames
             {
                 levelData = levels[0];
             }
+            if (backSlots != null) Destroyslots();
             CreateBoardBack();
             CreateTiles();
         }

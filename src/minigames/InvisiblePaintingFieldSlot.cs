@@ -91,6 +91,7 @@ namespace minigames
             
             Checkmark.SetActive(Checked);
             Checkmark.transform.localScale = Vector3.one;
+            Back.color = Color.white;
 
             X = xx;
             Y = yy;

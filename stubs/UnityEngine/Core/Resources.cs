@@ -125,7 +125,9 @@ namespace UnityEngine
     /// (a component without fields may be given by its type's name alone).
     /// A member's value is JSON of its type; "@a/b" names an object of the view by its path from the
     /// view's root ("@" is the root) and gives that object or its component of the member's type;
-    /// "res:Path" loads a resource of the member's type.</summary>
+    /// "res:Path" loads a resource of the member's type. An event member (Button's onClick, an
+    /// EventTrigger entry's callback) takes its persistent calls as [{"target": "@path", "type":
+    /// "Component", "method": "Name"}].</summary>
     public static class ViewLoader
     {
         public static GameObject Load(JObject view, string defaultName)
@@ -251,6 +253,28 @@ namespace UnityEngine
                     if (type == typeof(GameObject)) return t.gameObject;
                     return t.gameObject.GetComponent(type);
                 }
+            }
+            // An event's persistent calls: [{"target": "@path", "type": "Component", "method": "Name"}, ...]
+            // ("type" omitted: the object itself).
+            if (token is JArray calls && typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(type))
+            {
+                var ev = (UnityEngine.Events.UnityEventBase)Activator.CreateInstance(type);
+                foreach (JObject c in calls)
+                {
+                    var t = (string)c["type"];
+                    var target = (Object)Convert(c["target"], t == null ? typeof(GameObject) : FindType(t), root);
+                    ev.AddPersistentCall(target, (string)c["method"]);
+                }
+                return ev;
+            }
+            // A plain serializable class holding such an event (EventTrigger's entries) is built member by member.
+            if (token is JObject obj && !typeof(Object).IsAssignableFrom(type) && type.IsClass
+                && type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+                    .Any(f => typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(f.FieldType)))
+            {
+                var inst = Activator.CreateInstance(type, true);
+                Apply(inst, obj, root);
+                return inst;
             }
             if (token is JArray arr && (type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
             {

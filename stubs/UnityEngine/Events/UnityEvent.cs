@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.Events (plain headless engine replacement): UnityAction delegates and
-// UnityEvent with runtime listeners (AddListener/RemoveListener/Invoke).
+// UnityEvent with runtime listeners (AddListener/RemoveListener/Invoke) and persistent calls (the
+// listeners a prefab wires in the inspector: a target object and a method name, called first, with
+// the event's argument when the method takes one).
 using System;
 using System.Collections.Generic;
 
@@ -17,19 +19,54 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [NonSerialized] internal List<Delegate> _listeners = new List<Delegate>();
+        [SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         internal List<Delegate> Listeners => _listeners ?? (_listeners = new List<Delegate>());
         public void RemoveAllListeners() => Listeners.Clear();
-        public int GetPersistentEventCount() => 0;
+        public int GetPersistentEventCount() => m_PersistentCalls == null ? 0 : m_PersistentCalls.Count;
+        public Object GetPersistentTarget(int index) => m_PersistentCalls[index].m_Target;
+        public string GetPersistentMethodName(int index) => m_PersistentCalls[index].m_MethodName;
+        internal void AddPersistentCall(Object target, string methodName) => m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName });
         public int ListenerCount => Listeners.Count;
         protected void Add(Delegate d) { if (d != null) Listeners.Add(d); }
         protected void Remove(Delegate d) { Listeners.Remove(d); }
         protected void Fire(params object[] args)
         {
+            if (m_PersistentCalls != null)
+                foreach (var call in m_PersistentCalls.ToArray())
+                {
+                    try { call.Invoke(args); }
+                    catch (System.Reflection.TargetInvocationException e) { EngineLoop.Report(e.InnerException); }
+                    catch (Exception e) { EngineLoop.Report(e); }
+                }
             foreach (var d in Listeners.ToArray())
             {
                 try { d.DynamicInvoke(args); }
                 catch (Exception e) { EngineLoop.Report(e); }
             }
+        }
+    }
+
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object m_Target;
+        public string m_MethodName;
+
+        // The target's method of that name (public or not) taking no argument or the event's one.
+        internal void Invoke(object[] args)
+        {
+            if (!Object.Alive(m_Target) || string.IsNullOrEmpty(m_MethodName)) return;
+            const System.Reflection.BindingFlags F = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            for (var t = m_Target.GetType(); t != null; t = t.BaseType)
+                foreach (var m in t.GetMethods(F | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    if (m.Name != m_MethodName) continue;
+                    var ps = m.GetParameters();
+                    if (ps.Length == 0) { m.Invoke(m_Target, null); return; }
+                    if (ps.Length == args.Length && args.Length > 0) { m.Invoke(m_Target, args); return; }
+                    if (ps.Length == 1 && ps[0].HasDefaultValue) { m.Invoke(m_Target, new[] { ps[0].DefaultValue }); return; }
+                }
+            Debug.LogError("Persistent call: " + m_Target.GetType().Name + " has no method " + m_MethodName);
         }
     }
 
