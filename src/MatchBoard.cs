@@ -243,6 +243,7 @@ public class MatchBoard : ZActionWorker
 
         MatchBoardData.MoveCount = mlimit + moveBonus;
         MatchBoardData.MovesLimit = mlimit;
+        MatchBoardData.FewestMoves = MapData.GetPropertyAsInt("fewestmoves");
 
         EventData eventData = new EventData("OnChangeMovesEvent");
         eventData.Data.Add("force", string.Empty);

@@ -70,13 +70,14 @@ public class ObstaclePopUpUIController : BasePopUpController
         ClickOutside = true;
         MouseOutside = false;
         ReInit();
-        // The pop-up starts hidden and becomes visible only through Show.
-        gameObject.SetActive(false);
         _obstacleName = HelperFunctions.GetChildGameObject(gameObject, "ObstacleName");
         // Child names are looked up exactly as written and must match the prefab.
         _labelItem = HelperFunctions.GetChildGameObject(gameObject, "labrlItem");
         _requiresText = HelperFunctions.GetChildGameObject(gameObject, "Text");
         woodLabel = HelperFunctions.GetChildGameObject(gameObject, "woodLabel");
+        // The pop-up starts hidden and becomes visible only through Show; the lookups above skip
+        // inactive objects, so they come first.
+        gameObject.SetActive(false);
     }
 
     void Update()

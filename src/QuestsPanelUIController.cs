@@ -61,6 +61,7 @@ public class QuestsPanelUIController : BaseUIController
                 _questPanelItems[i].MoveUp();
             }
         }
+        _questPanelItems.RemoveAll(item => item.Quest.Name == questName);
         _dontCreateQuest = false;
         CheckComplete(true);
     }

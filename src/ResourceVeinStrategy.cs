@@ -96,6 +96,9 @@ public class ResourceVeinStrategy : IBoardStrategy
                             }
                             vein.Id = _veins.Count;
                             _veins.Add(vein);
+                            board.MatchBoardData.BadgeStatistic.ResourceVeinsTotal++;
+                            if (board.MatchBoardData.AreaData.ContainsKey(vein.AreaIndex))
+                                board.MatchBoardData.AreaData[vein.AreaIndex].BadgeStatistic.ResourceVeinsTotal++;
 
                             veins.Add(vein.Id, vein);
                         }

@@ -113,9 +113,8 @@ public class TreasureChestPopUpUIController : BasePopUpController
         if (chestType == TreasureChestType.TCT_ItemKey)
         {
             _buttonOk.GetComponent<UIButton>().Label = Localer.GetText("UseKey");
-            // Example: a player holding three gold chest keys gets _keysCount 3, an enabled button
-            // and full label alpha; with none, the button is disabled and the label drops to 0.65
-            // alpha.
+            // Example: a player holding three gold chest keys gets _keysCount 3 and full label
+            // alpha; with none, the label drops to 0.65 alpha and the button leads to the shop.
             if (GameManager.Instance.Player.ObstacleItems.Contains(_itemType) && GameManager.Instance.Player.ObstacleItems.Count(i => i == _itemType) > 0)
             {// если есть ключи, 
                 _keysCount = GameManager.Instance.Player.ObstacleItems.Count(i => i == _itemType);
@@ -125,7 +124,7 @@ public class TreasureChestPopUpUIController : BasePopUpController
             else
             {//если нет ключей
                 _keysCount = 0;
-                _buttonOk.GetComponent<Button>().interactable = false;
+                _buttonOk.GetComponent<Button>().interactable = true;
                 c.a = 0.65f;
             }
 

@@ -371,23 +371,28 @@ public class VillageScript : MonoBehaviour
 
     /// <summary>
     /// The end-of-game message: once every tribute's upgrade is given (LastQuestUIController
-    /// records "FinalMessage"), and once more after the outro.
+    /// records "FinalMessage"), and once more after the outro. The message picks its text from
+    /// these records when it starts, so "AfterOutroMessage" is recorded only after that.
     /// </summary>
     private void ShowFinalMessage()
     {
-        if (Player.IsTutorialShowed("Outro"))
-        {
-            if (Player.IsTutorialShowed("AfterOutroMessage"))
-            {
-                return;
-            }
-            Player.SetTutorialShowed("AfterOutroMessage");
-        }
-        else if (Player.TributesCount < Consts.MAX_UPGRADES || Player.IsTutorialShowed("FinalMessage"))
+        bool afterOutro = Player.IsTutorialShowed("Outro");
+        if (afterOutro ? Player.IsTutorialShowed("AfterOutroMessage")
+            : Player.TributesCount < Consts.MAX_UPGRADES || Player.IsTutorialShowed("FinalMessage"))
         {
             return;
         }
         Singleton<GameManager>.Instance.EventManager.CallOnShowFinalMessage(new EventData("OnShowFinalMessage"));
+        if (afterOutro)
+        {
+            StartCoroutine(SetTutorialShowedLater("AfterOutroMessage"));
+        }
+    }
+
+    private IEnumerator SetTutorialShowedLater(string id)
+    {
+        yield return null;
+        Player.SetTutorialShowed(id);
     }
 
     /// <summary>

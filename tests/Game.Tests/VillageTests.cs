@@ -1,0 +1,282 @@
+// The village (issue 7): its jobs run from the start (a player made in the new-user window), and the
+// rules they rest on: prices, tribute and quest counts, the daily streak's dates, the walkers' routes.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Host;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class VillageTests : EngineTest
+    {
+        // ---- helpers
+
+        /// <summary>A new player named in the new-user window; setup changes the profile before the village wakes.</summary>
+        void NewPlayerInVillage(Action<UserData> setup = null, float wait = 12)
+        {
+            Boot();
+            Run("type InputField Anna", "click NewUserButtonOkForce");
+            setup?.Invoke(Game.Player);
+            Run("wait " + wait);
+        }
+
+        /// <summary>A player past the intro, the first story dialogue, the Stove lesson and the slot machine's introduction.</summary>
+        static void Seasoned(UserData p)
+        {
+            foreach (var id in new[] { "Intro", TutorialConsts.TUTORIAL_8, TutorialConsts.TUTORIAL_SLOTMACHINE_UNLOCK }) p.SetTutorialShowed(id);
+            p.SetDialogShowed("IntroDialogue");
+        }
+
+        static Action<UserData> AtLevel(int level, Action<UserData> more = null) => p =>
+        {
+            Seasoned(p);
+            p.CurrentLevelNumber = level;
+            for (int i = 2; i <= level; i++) p.SetDialogShowed("StoryDialogue-" + i);
+            more?.Invoke(p);
+        };
+
+        /// <summary>Back to the main menu and into the village again, as a player does.</summary>
+        void Revisit(float wait = 12) => Run("click ButtonMenu", "wait 3", "click ButtonPlay", "wait " + wait);
+
+        bool WaitFor(Func<bool> done, float seconds = 20)
+        {
+            for (float t = 0; t < seconds && !done(); t += 0.1f) Run("wait 0.1");
+            return done();
+        }
+
+        bool Shows(string name, string what) => Run("show " + name).Contains(what);
+
+        static UpgradeItemUIController PanelItem(GameData.UpgradeName type) =>
+            UnityEngine.Object.FindObjectsOfType<UpgradeItemUIController>().FirstOrDefault(i => i.Type == type);
+
+        void ClickUpgrade(GameData.UpgradeName type)
+        {
+            Assert.True(UIClick.Click(PanelItem(type).gameObject));
+            Run("wait 1");
+        }
+
+        static void OpenForm(UIConsts.FORM_ID form)
+        {
+            var e = new EventData("OnOpenFormNeededEvent");
+            e.Data["form"] = form;
+            Game.EventManager.CallOnOpenFormNeededEvent(e);
+        }
+
+        static void AddRunes(UserData p, int count)
+        {
+            for (int i = 0; i < count; i++) p.ChronicleRunes.Add(GameData.ItemType.CronicleRune1);
+        }
+
+        void NoErrors() => Assert.DoesNotContain("Exception", Log.ToString());
+
+        // ---- the jobs
+
+        [Fact]
+        public void VillageLoadsForTheNewUserAndAfterALevelWithWalkersAndAStoryDialogueThatAdvancesAndSkips()
+        {
+            NewPlayerInVillage(p => p.AutoDialogs = false, 1);
+            Assert.True(WaitFor(() => Run("scene").Contains("scene: VillageScene")));
+            Assert.True(WaitFor(() => Shows("MessageText", "IntroDialogue_1")));
+            var walker = GameObject.Find("Village/Villagers/pers_d").transform;
+            var from = walker.position;
+            Run("wait 3");
+            Assert.True(Shows("MessageText", "IntroDialogue_1"));
+            Assert.NotEqual(from, walker.position);
+            Run("click NextButton");
+            Assert.True(WaitFor(() => Shows("MessageText", "IntroDialogue_2"), 3));
+            Run("wait 1", "click SkipButton", "wait 2");
+            Assert.False(Find<DialogsViewer>("DialogsViewer").IsShowing());
+            Assert.True(Game.Player.IntroSkipped);
+
+            Run("click ButtonClose", "wait 1", "click ButtonPlayNextLevel/ButtonPlayNextLevel", "wait 1", "click PlayWindowPlayButton", "wait 8");
+            Assert.Contains("scene: GameBoardScene", Run("scene"));
+            OpenForm(UIConsts.FORM_ID.FINISHLEVEL_WINDOW); // the board's win
+            Run("wait 3", "click FinishLevel", "wait 1", "click FinishLevel", "wait 8");
+            Assert.Contains("scene: VillageScene", Run("scene"));
+            Assert.Equal(2, Game.Player.CurrentLevelNumber);
+            NoErrors();
+        }
+
+        [Fact]
+        public void UnlockedUpgradesShowAndBuyingTakesThePriceBuildsGrantsTheBonusAndConfirmsWhileTooFewIsRefused()
+        {
+            NewPlayerInVillage(p => { Seasoned(p); p.CurrentLevelNumber = 2; p.Resources[ResourceType.Gold] = 100; p.Resources[ResourceType.Wood] = 100; p.Resources[ResourceType.Stone] = 10; }, 20);
+            var p2 = Game.Player;
+            Assert.Equal(new[] { "Stove", "ChoppingBlock", "Easel", "Pond" }, p2.UpgradesProgress.Keys.ToArray());
+            Assert.All(p2.UpgradesProgress.Values, v => Assert.Equal(0, v));
+            Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<UpgradeItemUIController>().Length);
+            Run("click ButtonClose", "wait 1");
+
+            ClickUpgrade(GameData.UpgradeName.Stove);
+            Assert.True(Shows("UpgradePopUp(Clone)", "text=\"10\""));
+            Run("click ButtonBuy", "wait 3");
+            Assert.Equal(new[] { 90f, 90f, 0f }, new[] { p2.Resources[ResourceType.Gold], p2.Resources[ResourceType.Wood], p2.Resources[ResourceType.Stone] });
+            Assert.Equal(99, Game.Settings.GetUpgradeProgress("Stove"));
+            Assert.Equal(0, p2.PowerUpsState[GameData.PowerUpType.Bomb]);
+            Assert.True(Shows("NewUpgradeConfirm(Clone)", "UpgradesBonuses.Bomb"));
+            Assert.True(Shows("Village/Upgrades/Stove", "Upgraded"));
+            Run("press 960 540", "release 960 540", "wait 1");
+            Assert.False(Shows("NewUpgradeConfirm(Clone)", "Bomb"));
+
+            ClickUpgrade(GameData.UpgradeName.ChoppingBlock);
+            Assert.True(Shows("UpgradePopUp(Clone)", "text=\"35\""));
+            Assert.Contains("no active object", Run("show ButtonBuy"));
+            Assert.Equal(0, Game.Settings.GetUpgradeProgress("ChoppingBlock"));
+            NoErrors();
+        }
+
+        [Fact]
+        public void SendingTheTributeTakesItsItemsCountsItAndBringsTheNextOne()
+        {
+            NewPlayerInVillage(AtLevel(3, p => { AddRunes(p, 2); p.AddItem(GameData.ItemType.bread, 2); }));
+            Run("click ButtonClose", "wait 1", "click TributeButton", "wait 1");
+            Assert.True(Shows("TributePopUp", "ChronicleRune (2/2)"));
+            Run("click SendButton", "wait 1");
+            var p = Game.Player;
+            Assert.Equal(1, p.TributesCount);
+            Assert.Equal(3, p.TributeAchivedlevel);
+            Assert.Equal(0, p.GetItemsCount("ChronicleRune"));
+            Assert.Equal(1, p.GetItemsCount("bread"));
+            Assert.True(Shows("TributeWagon", "Cargo"));
+            Assert.Contains("no active object", Run("wait 4", "show TributeButton"));
+            Assert.False(Shows("TributeWagon", "Cargo"));
+
+            p.CurrentLevelNumber = 4;
+            Revisit();
+            Run("click TributeButton", "wait 1");
+            Assert.True(Shows("TributePopUp", "text=\"fish\""));
+            Assert.Contains("no active object", Run("show SendButton"));
+            NoErrors();
+        }
+
+        [Fact]
+        public void AQuestCountsWhatPlayBringsAndWhenCompletePaysItsRewardPlaysItsDialogueAndTheNextOneComes()
+        {
+            NewPlayerInVillage(AtLevel(6, p => p.TributeAchivedlevel = 6), 20);
+            var p = Game.Player;
+            Assert.Equal(new[] { "QUESTS.TitleText_1" }, p.CurrentQuests);
+            Assert.True(p.IsDialogShowed("quest_1"));
+            Assert.True(Shows("QuestsPanel", "QUESTS.TitleText_1"));
+            Assert.False(Shows("QuestsPanel", "sprite=checkmark"));
+
+            p.AddItem(GameData.ItemType.bread, 1); // brought from a level
+            p.CurrentLevelNumber = 7;
+            Run("click ButtonClose", "wait 1");
+            Revisit(1);
+            Assert.True(WaitFor(() => Shows("QuestsPanel", "sprite=checkmark")));
+            Assert.True(WaitFor(() => Shows("MessageText", "after_quest_1_1")));
+            Assert.True(WaitFor(() => p.CompletedQuests.Contains("QUESTS.TitleText_1")));
+            Assert.Equal(200, p.Resources[ResourceType.Gold]);
+            Assert.Equal(0, p.GetItemsCount("bread"));
+            Assert.Empty(p.CurrentQuests);
+
+            p.CurrentLevelNumber = 10;
+            Revisit(20);
+            Assert.Equal(new[] { "QUESTS.TitleText_2" }, p.CurrentQuests);
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheSevenDayRewardsOpenOnANewDayAndASlotPaysThatDaysReward()
+        {
+            NewPlayerInVillage(Seasoned);
+            var p = Game.Player;
+            var day1 = p.DailyRewardsTable[0];
+            int gems = p.Gem;
+            Run("click Slot_0/ButtonSlot", "wait 2");
+            Assert.Equal(1, p.DailyRewardsTable[0].Collected);
+            int paid = (day1.RewardType1 == GameData.DailyRewardType.DRT_Gem ? day1.Amount1 : 0) + (day1.RewardType2 == GameData.DailyRewardType.DRT_Gem ? day1.Amount2 : 0)
+                + (day1.RewardType3 == GameData.DailyRewardType.DRT_Gem ? day1.Amount3 : 0);
+            Assert.Equal(gems + paid, p.Gem);
+            Run("click ButtonClose", "wait 1");
+
+            Revisit();
+            Assert.Contains("no active object", Run("show Slot_0"));
+
+            p.lastLoginDateTicks -= TimeSpan.FromHours(25).Ticks;
+            Revisit();
+            Assert.Equal(0, p.DailyRewardsTable[1].Collected);
+            Assert.True(Shows("Slot_1", "ButtonSlot"));
+            Assert.False(Shows("Slot_0", "ButtonSlot"));
+            NoErrors();
+        }
+
+        [Fact]
+        public void ADailyQuestCountsItsEventsAndPaysWhenTheRewardsWindowOpens()
+        {
+            NewPlayerInVillage(AtLevel(7, p =>
+            {
+                p.CurrentQuests.Add("QUESTS.TitleText_1");
+                p.SetDialogShowed("quest_1");
+                p.AddItem(GameData.ItemType.bread, 1);
+                p.CurrentDailyQuest = new DailyQuest { QuestType = DailyQuestType.Complete_X_Quests, RequiredAmount = 1, ValidToTicks = DateTime.Now.AddHours(24).Ticks,
+                                                       Reward = new DailyReward { RewardType1 = GameData.DailyRewardType.DRT_Gem, Amount1 = 7 } };
+            }), 25);
+            var quest = Game.Player.CurrentDailyQuest;
+            Assert.Equal(1, quest.CurrentAmount);
+            Assert.True(quest.IsCompleted);
+            Assert.Equal(17, Game.Player.Gem);
+            Assert.True(Shows("Task", "1/1"));
+            NoErrors();
+        }
+
+        [Fact(Skip = "needs the level's scene to hold the map cameras, the minimap's SuperMap and the two map forms (see report)")]
+        public void TheSuperMapJumpsTheCameraAndTheEyeballMapRevealsFreeFirst()
+        {
+        }
+
+        [Fact]
+        public void ThePlayWindowShowsTheNextLevelSaysWhenNoLivesAreLeftAndCostsALifeToPlay()
+        {
+            NewPlayerInVillage(AtLevel(2, p => p.Lives = 0), 20);
+            var o = Run("click ButtonClose", "wait 1", "click ButtonPlayNextLevel/ButtonPlayNextLevel", "wait 1", "show");
+            System.IO.File.WriteAllText("/tmp/vt/dbg.txt", o + Log);
+            Assert.True(Shows("LevelText", "level 2"));
+            Assert.True(Shows("PlayWindowPlayButton", "[button disabled]"));
+            var button = Commands.FindActive("PlayWindowPlayButton");
+            var at = UIQuery.ScreenPosition(button);
+            Run(FormattableString.Invariant($"move {at.x} {at.y}"), "wait 1");
+            System.IO.File.WriteAllText("/tmp/vt/dbg.txt", Run("show play_window") + Log);
+            Assert.True(Shows("play_window", "NoLivesPopup"));
+            Run("click StatisticWindowCloseButton", "wait 1");
+
+            Game.Player.Lives = 5;
+            Run("click ButtonPlayNextLevel/ButtonPlayNextLevel", "wait 1", "click PlayWindowPlayButton", "wait 1");
+            Run("click ButtonNo", "wait 8"); // no power-up for a video
+            Assert.Contains("scene: GameBoardScene", Run("scene"));
+            Assert.Equal(4, Game.Player.Lives);
+            Assert.Equal(2, Game.Player.CurrentLevelNumber);
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheIntroPlaysOnceAndSkipsAndTheOutroPlaysWhenEveryUpgradeIsBuilt()
+        {
+            NewPlayerInVillage(null, 1);
+            Assert.True(WaitFor(() => Shows("IntroCanvas", "Slide_0")));
+            Run("click Skip", "wait 2");
+            Assert.True(Game.Player.IsTutorialShowed("Intro"));
+            Assert.True(Game.Player.IntroSkipped);
+            Assert.Contains("no active object", Run("show IntroCanvas"));
+
+            foreach (GameData.UpgradeName u in Enum.GetValues(typeof(GameData.UpgradeName)))
+                if (u != GameData.UpgradeName.None) Game.Settings.SetUpgradeProgress(u.ToString(), u == GameData.UpgradeName.IronFence ? 0 : 99);
+            foreach (ResourceType r in new[] { ResourceType.Gold, ResourceType.Wood, ResourceType.Stone }) Game.Player.Resources[r] = 9000;
+            Run("wait 20", "click ButtonClose");
+            Revisit();
+            System.IO.File.WriteAllText("/tmp/vt/dbg2.txt", Run("show UICanvas") + Log);
+            Assert.Contains("no active object", Run("show IntroCanvas"));
+            ClickUpgrade(GameData.UpgradeName.IronFence);
+            Run("click ButtonBuy", "wait 6");
+            Assert.True(Shows("OutroCanvas", "Outro"));
+            Run("wait 3", "click ButtonSkip");
+            Assert.True(WaitFor(() => Game.Player.IsTutorialShowed("Outro")));
+            Run("wait 1");
+            Assert.Contains("no active object", Run("show OutroCanvas"));
+            Assert.True(Shows("LastQuest(Clone)", "AfterOutroMessage"));
+            NoErrors();
+        }
+    }
+}
