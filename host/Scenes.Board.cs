@@ -8,7 +8,8 @@ namespace Host
     {
         // A level: the UI (with the cave meter and the cave's end window, which have no form id), the
         // board's objects (its camera, prefab cache, MatchManager with its map loader and board, the cave
-        // floor) from their view, and the debug overlay with the level's name and the way to the level list.
+        // floor) from their view, the debug overlay with the level's name and the way to the level list,
+        // and, while cheats are on (MatchCheats.IsCheatEnabled), the cheat panel.
         static void GameBoardScene()
         {
             var canvas = Level();
@@ -32,6 +33,7 @@ namespace Host
             new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
             var gui = Prefab("Prefabs/Match3/MatchBoardGUI", null).GetComponent<MatchBoardGUI>();
             gui.transform.Find("LevelsListButton").GetComponent<Button>().onClick.AddListener(gui.ShowLevelSelectScreen);
+            if (MatchCheats.IsCheatEnabled) Prefab("Prefabs/Match3/CheatPanel", canvas.transform);
             return canvas;
         }
 

@@ -2,9 +2,9 @@
  * Sits on a scene's UICanvas and creates the scene's forms under it: each a GameObject named
  * UIConsts.FORM_NAMES[id] carrying UIConsts.CLASS_NAMES[id], built from the view
  * Resources/Prefabs/UI/<form name> when there is one. SceneData (from Resources/Data/Scenes) lists
- * which forms each scene holds from the start, and which of the board's pop-ups (UIConsts.POP_UP_NAMES); any other
- * form is made the first time it is asked for, as a Dynamic form. The
- * back key (Escape) opens the exit window.
+ * which forms each scene holds from the start, and the board's pop-ups (UIConsts.POP_UP_NAMES) it
+ * holds; any other form is made the first time it is asked for, as a Dynamic form. The back key
+ * (Escape) opens the exit window.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -119,10 +119,14 @@ public class UICreator : MonoBehaviour
         }
         go.name = formName;
         RectTransform rect = (RectTransform)go.transform;
-        rect.anchorMin = Vector2.zero;
-        rect.anchorMax = Vector2.one;
-        rect.sizeDelta = Vector2.zero;
-        rect.anchoredPosition = Vector2.zero;
+        // A form spans the canvas unless its view gives its root a size of its own.
+        if (view == null || rect.anchorMin == new Vector2(0.5f, 0.5f) && rect.anchorMax == new Vector2(0.5f, 0.5f) && rect.sizeDelta == new Vector2(100f, 100f))
+        {
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.one;
+            rect.sizeDelta = Vector2.zero;
+            rect.anchoredPosition = Vector2.zero;
+        }
 
         BaseUIController form = (BaseUIController)(go.GetComponent(UIConsts.CLASS_NAMES[(int)id]) ?? go.AddComponent(UIConsts.CLASS_NAMES[(int)id]));
         form.Dynamic = dynamic;

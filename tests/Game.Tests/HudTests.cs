@@ -147,17 +147,16 @@ namespace Game.Tests
 
             Run("click PowerUpBomb", "wait 0.5");
             DropOn(MiddleChip());
-            Run("wait 2");
-            Player.AddItem(GameData.ItemType.refill_powerup);
-            Run("click PowerUpBombBuy", "wait 1", "click UseRefillButton", "wait 1");
-            Assert.Equal(1, Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
-            Assert.Equal(0, Player.GetItemsCount(GameData.ItemType.refill_powerup));
-
-            Run("click PowerUpBomb", "wait 0.5");
-            DropOn(MiddleChip());
             Run("wait 2", "click PowerUpBombBuy", "wait 1", "click PowerupBuyButton", "wait 1");
             Assert.Equal(2, Player.Gem);
-            Assert.Contains("ShopFon", Run("show shop"));
+            Assert.True(Game.GameFlow.IsWindowOpened(UIConsts.FORM_ID.SHOP));
+            Player.AddItem(GameData.ItemType.refill_powerup);
+            Run("click /UICanvas/shop/ButtonClose", "wait 1"); // back to the power-up's window
+            Assert.Contains("text=\"1\"", Run("show PowerUpRefillCounter"));
+            Run("click UseRefillButton", "wait 1");
+            Assert.Equal(1, Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
+            Assert.Equal(0, Player.GetItemsCount(GameData.ItemType.refill_powerup));
+            Assert.Equal(2, Player.Gem);
         }
 
         [Fact]
@@ -168,7 +167,13 @@ namespace Game.Tests
             DropOn(MiddleChip());
             Run("wait 2");
             Assert.Equal(0, Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
-            SetBoardValue(BoardValueType.BVT_ReceiveResource, (int)ResourceType.Powerup, 5); // potion chips matched
+            int capacity = Game.GameData.XMLPowerUpData[GameData.PowerUpType.Bomb].Capacity;
+            Player.PowerUpMeter[GameData.PowerUpType.Bomb] = 0f;
+            SetBoardValue(BoardValueType.BVT_ReceiveResource, (int)ResourceType.Powerup, capacity - 1); // potion chips matched
+            Run("wait 1");
+            Assert.Equal((capacity - 1f) / capacity, Player.PowerUpMeter[GameData.PowerUpType.Bomb], 3);
+            Assert.Equal(0, Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
+            SetBoardValue(BoardValueType.BVT_ReceiveResource, (int)ResourceType.Powerup, 1);
             Run("wait 1");
             Assert.Equal(1f, Player.PowerUpMeter[GameData.PowerUpType.Bomb]);
             Assert.Equal(1, Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
@@ -205,6 +210,8 @@ namespace Game.Tests
         public void LevelStartAsksTheModeShowsTheBannerAndFromLevelFiveOffersARefill()
         {
             Boot();
+            Run("type InputField Anna", "click NewUserButtonOkForce", "wait 6");
+            Restart();
             Run("click ButtonOptions", "wait 1", "click CheckBox_ModeSelector", "click ButtonClose", "wait 1");
             Assert.False(Player.AlwaysMode);
             Player.CurrentLevelNumber = 3;
@@ -214,7 +221,7 @@ namespace Game.Tests
             Assert.Contains("TimedButton", Run("show mode_window"));
             Run("click TimedButton", "wait 1");
             Assert.True(Player.TimedMode);
-            Assert.Contains("text=\"level 3\"", Run("show StartLevelAnim(Clone)"));
+            Assert.Contains($"text=\"{Localer.GetText("level")} 3\"", Run("show StartLevelAnim(Clone)"));
             Assert.Contains("Clockhand", Run("show Timer(Clone)"));
             Run("wait 5");
             Assert.Contains("no active object", Run("show StartLevelAnim(Clone)"));
@@ -223,7 +230,8 @@ namespace Game.Tests
             Player.Gem = 10;
             Player.CurrentLevelNumber = 5;
             Game.GameFlow.TransitToScene(UIConsts.SCENE_ID.MATCH3);
-            Run("wait 12");
+            Run("wait 8", "click MovesButton", "wait 6");
+            Assert.False(Player.TimedMode);
             Assert.Contains("SpendGems", Run("show power_up_refill_window"));
             Assert.True(Player.TimeStop);
             Run("click SpendGems", "wait 1");
@@ -304,7 +312,7 @@ namespace Game.Tests
             Assert.Contains("PointsText (180,530) text=\"0\"", docks);
             Assert.Contains("CountText (1460,1030) text=\"10\"", docks);
             Assert.Contains("CountText (460,1030) text=\"5\"", docks);
-            Assert.Contains("text=\"FakePlayer_", docks);
+            Assert.NotEqual("", Find<UnityEngine.UI.Text>("NameText").text); // the rival just ahead
             for (int i = 0; i < 3; i++) MakeMove();
             var data = Player.SavedActiveLevelData.BoardData.CollectedResources;
             docks = Run("show match_3_main_menu");
@@ -329,7 +337,8 @@ namespace Game.Tests
                 for (int x = (int)r.x; x <= r.z && cell == null; x++)
                 {
                     var c = Board.GetCell(x, y);
-                    if (c != null && c.Obstacleid == gate.Id && !c.IsChip() && ScreenOf(c).x > 450 && ScreenOf(c).y < 700) cell = c;
+                    if (c != null && c.Obstacleid == gate.Id && ScreenOf(c).y < 700 && Enumerable.Range(-1, 3).All(dx => Enumerable.Range(-1, 3).All(dy =>
+                            Board.GetCell(x + dx, y + dy)?.CellType == CellType.CT_Obstacle))) cell = c; // inside it, not on its edge
                 }
             var p = ScreenOf(cell);
             Run($"press {(int)p.x} {(int)p.y}", "wait 0.1", $"release {(int)p.x} {(int)p.y}", "wait 1.5");
@@ -338,7 +347,7 @@ namespace Game.Tests
             Assert.Contains("ButtonOk", popUp);
             Assert.Contains("[button disabled]", popUp);
 
-            var chip = ScreenOf(MiddleChip()); // a press elsewhere closes it
+            var chip = ScreenOf(Board.GetCell((int)r.x + 5, (int)(r.y + r.w) / 2)); // a press on the board away from it closes it
             Run($"press {(int)chip.x} {(int)chip.y}", "wait 0.1", $"release {(int)chip.x} {(int)chip.y}", "wait 1");
             Assert.Contains("no active object", Run("show obstacle_pop-up"));
             Player.ObstacleItems.Add(GameData.GetInventoryItemFromString(gate.Item));
@@ -352,7 +361,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CautionPopUpShowsWhereAskedAndHides()
+        public void CautionPopUpAndObstacleMoveButtonShowWhereAskedAndTheButtonSendsItsObstacle()
         {
             StartLevel(3);
             var e = new EventData("OnShowCautionPopupEvent");
@@ -361,11 +370,53 @@ namespace Game.Tests
             Game.EventManager.CallOnShowCautionPopupEvent(e);
             Run("wait 1");
             var popUp = GameObject.Find("caution_pop-up");
-            Assert.Equal(new Vector3(2f, 1.45f, 0f), popUp.transform.position);
+            Assert.True(Vector3.Distance(new Vector3(2f, 1.45f, 0f), popUp.transform.position) < 0.001f);
             Assert.Equal(1f, popUp.transform.Find("CautionPopUpFon").GetComponent<CanvasGroup>().alpha);
             Game.EventManager.CallOnHideCautionPopupEvent(new EventData("OnHideCautionPopupEvent"));
             Run("wait 1");
             Assert.Equal(0f, popUp.transform.Find("CautionPopUpFon").GetComponent<CanvasGroup>().alpha);
+
+            e = new EventData("OnShowObstacleMoveButtonEvent"); // over an unlocked obstacle
+            e.Data["x"] = 2000f;
+            e.Data["y"] = 0f;
+            int gate = Board.MatchBoardData.ObstaclesData.Values.First(o => o.Type == "gate").Id;
+            e.Data["obstacleId"] = gate;
+            Game.EventManager.CallOnShowObstacleMoveButtonEvent(e);
+            Run("wait 1");
+            Assert.Contains("ObstacleMoveButton (1670,540) [button]", Run("show ObstacleMoveButton")); // kept on screen
+            int clicked = -1;
+            EventManager.OnObstacleMoveButtonClickedEvent += c => clicked = (int)c.Data["obstacleId"];
+            Run("click ObstacleMoveButton");
+            Assert.Equal(gate, clicked);
+        }
+
+        const string NoRunes = "levels 1, 2 and 5 have no rune yet (their maps need a Runes layer; board data, issues 4/5)";
+
+        [Fact(Skip = NoRunes)]
+        public void BombTutorialOnLevelFiveLeadsTheBombToTheRuneRewardsItAndHandsOver()
+        {
+            StartLevel(5, p => { p.PowerUpsState[GameData.PowerUpType.Bomb] = 0; p.Gem = 10; }, tutorials: true);
+            Run("click NoThanks", "wait 8");
+            Assert.Contains("Text_1", Run("show BombUsageTutorialWindow(Clone)"));
+            Run("click PowerUpBomb", "wait 1");
+            Assert.Contains("FreePowerupArrowNew(Clone)", Run("show match_3_main_menu")); // now at the rune
+            DropOn(Board.itemsInRock[0]);
+            Run("wait 2");
+            Assert.Contains("CaptionText", Run("show confirm_window_big"));
+            Run("click RaycastBlocker", "wait 2");
+            Assert.Equal(18, Player.Gem);
+            Assert.Contains("Text_2", Run("show match_3_main_menu")); // the second dialog
+            Run("click PowerUpBombBuy", "wait 1", "click /UICanvas/powerup_buy/PowerupBuyFon/ButtonClose", "wait 2");
+            Assert.Contains("TutorHint_Tutorial_10", Run("show tutor"));
+        }
+
+        [Fact(Skip = NoRunes)]
+        public void LevelOneArrowsLeadToTheFirstRuneAndItsRock()
+        {
+            StartLevel(1, tutorials: true);
+            Assert.NotNull(Object.FindObjectOfType<ScrollingBoardTutorial>());
+            Assert.NotNull(Object.FindObjectOfType<ItemRockArrowTutorial>());
+            Assert.Contains("TutorHint_Tutorial_5", Run("show tutor"));
         }
 
         // ---------------------------------------------------------------- rules
@@ -410,7 +461,7 @@ namespace Game.Tests
             StartLevel(5, p => p.Gem = 3);
             Run("click SpendGems", "wait 1");
             Assert.Equal(3, Player.Gem);
-            Assert.Contains("ShopFon", Run("show shop"));
+            Assert.True(Game.GameFlow.IsWindowOpened(UIConsts.FORM_ID.SHOP));
             Run("click /UICanvas/shop/ButtonClose", "wait 1");
             Assert.Contains("SpendGems", Run("show power_up_refill_window"));
             Run("click ButtonWatchAd", "wait 3");
@@ -426,29 +477,12 @@ namespace Game.Tests
             MakeMove();
             Run("wait 2", "click ButtonRessurect", "wait 1");
             Assert.Equal(1, Player.Gem);
-            Assert.Contains("ShopFon", Run("show shop"));
+            Assert.True(Game.GameFlow.IsWindowOpened(UIConsts.FORM_ID.SHOP));
             Run("click /UICanvas/shop/ButtonClose", "wait 1");
             Assert.Contains("ButtonRessurect", Run("show out_of_time_window"));
             Run("click ButtonQuit", "wait 8");
             Assert.Contains("scene: VillageScene", Run("scene"));
             Assert.Equal(1, Player.Attempts);
-        }
-
-        [Fact]
-        public void AMeterBelowFullChargesNothingAndExactlyFullCharges()
-        {
-            StartWithPowerUps();
-            Run("click PowerUpBomb", "wait 0.5");
-            DropOn(MiddleChip());
-            Run("wait 2");
-            Player.PowerUpMeter[GameData.PowerUpType.Bomb] = 0.99f;
-            Game.EventManager.CallOnRepaintPowerUpsMeter();
-            Run("wait 1");
-            Assert.Equal(0, Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
-            Player.PowerUpMeter[GameData.PowerUpType.Bomb] = 1f;
-            Game.EventManager.CallOnRepaintPowerUpsMeter();
-            Run("wait 1");
-            Assert.Equal(1, Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 // The minigames (issue 9): each is opened from the start as a player opens it, from the pop-up of
 // a level's obstacle or puzzle chest (levels 8-10), played with typed clicks and drags, and won; then
 // the window's skip, reset, instructions and close buttons, and the rules the games rest on.
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Host;

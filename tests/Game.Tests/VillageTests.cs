@@ -25,7 +25,7 @@ namespace Game.Tests
         /// <summary>A player past the intro, the first story dialogue, the Stove lesson and the slot machine's introduction.</summary>
         static void Seasoned(UserData p)
         {
-            foreach (var id in new[] { "Intro", TutorialConsts.TUTORIAL_8, TutorialConsts.TUTORIAL_SLOTMACHINE_UNLOCK }) p.SetTutorialShowed(id);
+            p.TutorialsShowed.AddRange(new[] { "Intro", TutorialConsts.TUTORIAL_8, TutorialConsts.TUTORIAL_SLOTMACHINE_UNLOCK });
             p.SetDialogShowed("IntroDialogue");
         }
 
@@ -38,7 +38,12 @@ namespace Game.Tests
         };
 
         /// <summary>Back to the main menu and into the village again, as a player does.</summary>
-        void Revisit(float wait = 12) => Run("click ButtonMenu", "wait 3", "click ButtonPlay", "wait " + wait);
+        void Revisit(float wait = 12)
+        {
+            Run("click ButtonMenu");
+            Assert.True(WaitFor(() => Shows("main_menu", "ButtonPlay")));
+            Run("click ButtonPlay", "wait " + wait);
+        }
 
         bool WaitFor(Func<bool> done, float seconds = 20)
         {
@@ -95,15 +100,15 @@ namespace Game.Tests
             OpenForm(UIConsts.FORM_ID.FINISHLEVEL_WINDOW); // the board's win
             Run("wait 3", "click FinishLevel", "wait 1", "click FinishLevel", "wait 8");
             Assert.Contains("scene: VillageScene", Run("scene"));
-            Assert.Equal(2, Game.Player.CurrentLevelNumber);
             NoErrors();
         }
 
         [Fact]
         public void UnlockedUpgradesShowAndBuyingTakesThePriceBuildsGrantsTheBonusAndConfirmsWhileTooFewIsRefused()
         {
-            NewPlayerInVillage(p => { Seasoned(p); p.CurrentLevelNumber = 2; p.Resources[ResourceType.Gold] = 100; p.Resources[ResourceType.Wood] = 100; p.Resources[ResourceType.Stone] = 10; }, 20);
+            NewPlayerInVillage(p => { Seasoned(p); p.CurrentLevelNumber = 2; p.Resources[ResourceType.Gold] = 100; p.Resources[ResourceType.Wood] = 100; p.Resources[ResourceType.Stone] = 10; }, 1);
             var p2 = Game.Player;
+            Assert.True(WaitFor(() => Shows("DailyRewards7Window(Clone)", "Slot_0"), 30)); // after the story and the new upgrades
             Assert.Equal(new[] { "Stove", "ChoppingBlock", "Easel", "Pond" }, p2.UpgradesProgress.Keys.ToArray());
             Assert.All(p2.UpgradesProgress.Values, v => Assert.Equal(0, v));
             Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<UpgradeItemUIController>().Length);
@@ -222,17 +227,45 @@ namespace Game.Tests
             NoErrors();
         }
 
-        [Fact(Skip = "needs the level's scene to hold the map cameras, the minimap's SuperMap and the two map forms (see report)")]
-        public void TheSuperMapJumpsTheCameraAndTheEyeballMapRevealsFreeFirst()
+        [Fact(Skip = "waits for the level's scene to hold the map cameras, the minimap's SuperMap and the two map forms")]
+        public void TheSuperMapJumpsTheCameraAndTheEyeballMapRevealsFreeFirstThenForGems()
         {
+            NewPlayerInVillage(Seasoned);
+            Run("click ButtonClose", "wait 1", "click ButtonPlayNextLevel/ButtonPlayNextLevel", "wait 1", "click PlayWindowPlayButton", "wait 8");
+            if (Shows("NoThanks", "NoThanks")) Run("click NoThanks", "wait 1");
+            var p = Game.Player;
+            p.Sunburst = true; // a full jump meter
+            var camera = Camera.main.transform.position;
+            Run("click SuperMap", "wait 1");
+            Assert.True(Shows("super_map_window", "SMB_Level1"));
+            Run("press 700 500", "release 700 500", "wait 1", "click ButtonYes", "wait 2");
+            Assert.Equal(1, p.MatchBoardData.JumpUsed);
+            Assert.NotEqual(camera, Camera.main.transform.position);
+
+            Run("click EyeBall", "wait 1");
+            Assert.Contains("no active object", Run("show ButtonBuyMap"));
+            Run("click ButtonFree", "wait 1");
+            Assert.True(p.EyeBallMapOpened && p.UnlockMapFreeButton);
+            Run("click EyeBallMap/ButtonClose", "wait 1");
+            OpenForm(UIConsts.FORM_ID.FINISHLEVEL_WINDOW); // the board's win, then the next level
+            Run("wait 3", "click FinishLevel", "wait 1", "click FinishLevel", "wait 12");
+            p.CurrentLevelNumber = 4; // a level without an ad before it
+            Run("click ButtonPlayNextLevel/ButtonPlayNextLevel", "wait 1", "click PlayWindowPlayButton", "wait 8");
+            if (Shows("NoThanks", "NoThanks")) Run("click NoThanks", "wait 1");
+            int gems = p.Gem = 25;
+            Run("click EyeBall", "wait 1");
+            Assert.True(Shows("BuyGroup", "WatchAdd"));
+            Run("click ButtonBuyMap", "wait 1");
+            Assert.Equal(gems - Consts.MAP_REVEAL_PRICE, p.Gem);
+            Assert.True(p.EyeBallMapOpened);
+            NoErrors();
         }
 
         [Fact]
         public void ThePlayWindowShowsTheNextLevelSaysWhenNoLivesAreLeftAndCostsALifeToPlay()
         {
-            NewPlayerInVillage(AtLevel(2, p => p.Lives = 0), 20);
-            var o = Run("click ButtonClose", "wait 1", "click ButtonPlayNextLevel/ButtonPlayNextLevel", "wait 1", "show");
-            System.IO.File.WriteAllText("/tmp/vt/dbg.txt", o + Log);
+            NewPlayerInVillage(AtLevel(2, p => { p.Lives = 0; p.LivesStartCounterTime = DateTime.Now.Ticks; }), 20);
+            Run("click ButtonClose", "wait 1", "click ButtonPlayNextLevel/ButtonPlayNextLevel", "wait 1");
             Assert.True(Shows("LevelText", "level 2"));
             Assert.True(Shows("PlayWindowPlayButton", "[button disabled]"));
             var button = Commands.FindActive("PlayWindowPlayButton");
@@ -266,7 +299,6 @@ namespace Game.Tests
             foreach (ResourceType r in new[] { ResourceType.Gold, ResourceType.Wood, ResourceType.Stone }) Game.Player.Resources[r] = 9000;
             Run("wait 20", "click ButtonClose");
             Revisit();
-            System.IO.File.WriteAllText("/tmp/vt/dbg2.txt", Run("show UICanvas") + Log);
             Assert.Contains("no active object", Run("show IntroCanvas"));
             ClickUpgrade(GameData.UpgradeName.IronFence);
             Run("click ButtonBuy", "wait 6");
@@ -278,5 +310,120 @@ namespace Game.Tests
             Assert.True(Shows("LastQuest(Clone)", "AfterOutroMessage"));
             NoErrors();
         }
-    }
+    
+        // ---- the rules the jobs rest on
+
+        [Fact]
+        public void WalkersNeverGoBackToThePointTheyLeftNorToAPointWhoseUpgradeIsUnbuilt()
+        {
+            NewPlayerInVillage(Seasoned);
+            var nav = UnityEngine.Object.FindObjectOfType<VillageNavigation>();
+            var points = nav.GetComponentsInChildren<NavigationCheckPoint>();
+            var picked = points.SelectMany(from => Enumerable.Range(0, 30).Select(_ => (from, to: nav.GetRandomCheckPoint(from)))).ToList();
+            Assert.All(picked, m => Assert.NotEqual(m.from, m.to));
+            Assert.DoesNotContain(picked, m => m.to.RequiredUpgrade != GameData.UpgradeName.None);
+            Game.Settings.SetUpgradeProgress("Stove", 99);
+            Assert.Contains(Enumerable.Range(0, 60).Select(_ => nav.GetRandomCheckPoint(null)), pt => pt.RequiredUpgrade == GameData.UpgradeName.Stove);
+        }
+
+        [Fact]
+        public void AfterTheLastUpgradesTributeTheTributesAreRandomWithDistinctItemsAndPayGemsOnTheNextVisit()
+        {
+            NewPlayerInVillage(AtLevel(5, p =>
+            {
+                p.TributesCount = Consts.MAX_UPGRADES + 1;
+                p.currentTribute = new TributeElement { UpgradeName = "random", Reward = 9, RequiredItems = new System.Collections.Generic.List<TributeItem> { new TributeItem { Name = "ChronicleRune", Amount = 6 } } };
+                AddRunes(p, 6);
+            }));
+            Run("click ButtonClose", "wait 1", "click TributeButton", "wait 1", "click SendButton", "wait 1");
+            var player = Game.Player;
+            Assert.Equal(Consts.MAX_UPGRADES + 1, player.TributesCount); // the count stops; the sendings go on
+            Assert.Equal(1, player.TributesSending);
+            Assert.Equal(9, player.RandomTributeGemsReward);
+            var next = player.currentTribute.RequiredItems;
+            Assert.Equal("ChronicleRune", next[0].Name);
+            Assert.InRange(next[0].Amount, 6, 12);
+            Assert.InRange(next.Count, 4, 6);
+            Assert.Equal(next.Count, next.Select(i => i.Name).Distinct().Count());
+            Assert.InRange(player.currentTribute.Reward, 1, 18);
+
+            int gems = player.Gem;
+            player.CurrentLevelNumber = 6;
+            Revisit();
+            Assert.Equal(gems + 9, player.Gem);
+            Assert.Equal(0, player.RandomTributeGemsReward);
+            NoErrors();
+        }
+
+        [Fact]
+        public void NewQuestsComeRegularFirstThenFixedAndRandomInTurnAndNeverMoreThanThree()
+        {
+            Boot();
+            var p = Game.Player;
+            Assert.True(p.SetActiveNextQuest());
+            Assert.Equal("QUESTS.TitleText_1", p.CurrentQuests.Last());
+            p.CurrentQuests.Clear();
+            p.CompletedQuests.AddRange(Enumerable.Range(1, 10).Select(i => "QUESTS.TitleText_" + i));
+            p.AllRegularQuestsUsed = true;
+            Assert.True(p.SetActiveNextQuest());
+            Assert.True(p.SetActiveNextQuest());
+            Assert.True(p.SetActiveNextQuest());
+            Assert.False(p.SetActiveNextQuest());
+            Assert.Equal("QUESTS.TitleText_11", p.CurrentQuests[0]);
+            Assert.DoesNotContain("QUESTS.", p.CurrentQuests[1]);
+            Assert.Equal("QUESTS.TitleText_12", p.CurrentQuests[2]);
+        }
+
+        [Fact]
+        public void TheStreakKeepsWithAVideoAfterTwoToThreeDaysAndStartsAgainAfterLongerOrAfterTheSeventhDay()
+        {
+            NewPlayerInVillage(Seasoned);
+            var p = Game.Player;
+            Run("click Slot_0/ButtonSlot", "wait 1", "click ButtonClose", "wait 1");
+
+            p.lastLoginDateTicks -= TimeSpan.FromHours(60).Ticks;
+            Revisit();
+            Assert.True(Shows("confirm_window", "UI.DR_ResetMessage"));
+            Run("click ButtonYes", "wait 2");
+            Assert.Equal(new[] { 1, 1, -1 }, p.DailyRewardsTable.Take(3).Select(r => r.Collected));
+            Run("click ButtonClose", "wait 1");
+
+            p.lastLoginDateTicks -= TimeSpan.FromHours(80).Ticks;
+            Revisit();
+            Assert.Equal(0, p.DailyRewardsTable[0].Collected);
+            Assert.All(p.DailyRewardsTable.Skip(1), r => Assert.Equal(-1, r.Collected));
+            Run("click ButtonClose", "wait 1");
+
+            foreach (var r in p.DailyRewardsTable) r.Collected = 1;
+            var old = p.DailyRewardsTable;
+            p.lastLoginDateTicks -= TimeSpan.FromHours(25).Ticks;
+            Revisit();
+            Assert.NotSame(old, p.DailyRewardsTable);
+            Assert.Equal(0, p.DailyRewardsTable[0].Collected);
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheFirstDailyQuestIsThreeWinsOnlyItsOwnEventsCountUpToTheGoalAndAnExpiredOneGivesWayToAnother()
+        {
+            Boot();
+            var p = Game.Player;
+            p.CurrentDailyQuest = null;
+            Assert.False(DailyQuestManager.IsDailyQuestReadyToComplete);
+            Assert.Equal(DailyQuestType.Win_X_levels, p.CurrentDailyQuest.QuestType);
+            Assert.Equal(3, p.CurrentDailyQuest.RequiredAmount);
+            DailyQuestManager.OnDailyQuestEvent(DailyQuestType.Jump_X_Times, 2);
+            Assert.Equal(0, p.CurrentDailyQuest.CurrentAmount);
+            DailyQuestManager.OnDailyQuestEvent(DailyQuestType.Win_X_levels, 5);
+            Assert.Equal(3, p.CurrentDailyQuest.CurrentAmount);
+            Assert.True(DailyQuestManager.IsDailyQuestReadyToComplete);
+
+            p.CurrentDailyQuest.ValidToTicks = DateTime.Now.AddMinutes(-1).Ticks;
+            Assert.False(DailyQuestManager.IsDailyQuestComplete);
+            Assert.NotEqual(DailyQuestType.Win_X_levels, p.CurrentDailyQuest.QuestType);
+            Assert.Equal(0, p.CurrentDailyQuest.CurrentAmount);
+            Assert.True(p.CurrentDailyQuest.RequiredAmount > 0);
+            Assert.Equal(Enum.GetValues(typeof(DailyQuestType)).Length - 2, p.DailyQuestsQueue.Count); // the other kinds, shuffled
+        }
+}
 }

@@ -50,7 +50,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        [SerializeField] bool m_Enabled = true;
+        [SerializeField] internal bool m_Enabled = true;
 
         public bool enabled
         {

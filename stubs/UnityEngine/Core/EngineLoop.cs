@@ -78,6 +78,7 @@ namespace UnityEngine
             QuitRequested = false;
             Exceptions.Clear();
             Time.Reset();
+            Random.InitState(Random.DefaultSeed);
             Input.Reset();
             SceneManager.Reset();
             PlayerPrefs.Reload();

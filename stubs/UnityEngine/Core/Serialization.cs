@@ -207,6 +207,7 @@ namespace UnityEngine
             {
                 if (c is Transform || !Object.Alive(c)) continue;
                 var nc = EngineLoop.CreateComponent(c.GetType());
+                if (c is Behaviour b) ((Behaviour)nc).m_Enabled = b.m_Enabled;
                 nc.AttachTo(go);
                 go.ComponentList.Add(nc);
                 map[c] = nc;
