@@ -141,6 +141,8 @@ namespace Host
             if (text != null && text.enabled) s += " text=\"" + text.text + "\"";
             var input = go.GetComponent<TMP_InputField>();
             if (input != null) s += " input=\"" + input.text + "\"";
+            var graphic = go.GetComponent<Graphic>();
+            if (graphic != null && graphic.enabled && graphic.color.a * graphic.canvasRenderer.GetAlpha() <= 0.001f) s += " [transparent]";
             var image = go.GetComponent<Image>();
             if (image != null && image.enabled && image.sprite != null) s += " sprite=" + image.sprite.name;
             var sr = go.GetComponent<SpriteRenderer>();

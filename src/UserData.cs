@@ -506,6 +506,8 @@ public class UserData
 		OutOfTime = false;
 		FreeGemsBonus = true;
 		WinLevel = true;
+		if (badge)
+			Badges++;
 
 		DailyQuestManager.OnDailyQuestEvent(DailyQuestType.Win_X_levels, 1);
 		MelvedexAnalyticsWrapper.LevelComplete(id, OutOfTime, Resurrections, Attempts, AmountOfAditionalLevelTimes);

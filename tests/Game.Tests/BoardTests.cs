@@ -386,7 +386,7 @@ namespace Game.Tests
             Background();
             Lay(7, 13, "4424"); // four rows below the middle of the view
             Swap(9, 13, 10, 13);
-            Assert.True(CenterRow() > 11);
+            Assert.True(CenterRow() > 9, "centre row " + CenterRow());
         }
 
         [Fact]

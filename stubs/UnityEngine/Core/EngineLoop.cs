@@ -33,6 +33,7 @@ namespace UnityEngine
         internal static int SceneForNewObjects => _buildScene != 0 ? _buildScene : SceneManager.ActiveHandle;
         internal static int _buildScene;
         internal static bool BuildingAsset;
+        static float _fixedTime;
         internal static bool SuppressFill;
 
         // ---- driving the loop
@@ -45,7 +46,9 @@ namespace UnityEngine
             Canvas.ForceUpdateCanvases();
             foreach (var a in _frameStart.ToList()) Guard(a);
             RunStarts();
-            Dispatch("FixedUpdate");
+            // FixedUpdate runs once per fixedDeltaTime of game time, as many times as the frame's time holds.
+            for (_fixedTime += Time.deltaTime; _fixedTime >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0; _fixedTime -= Time.fixedDeltaTime)
+                Dispatch("FixedUpdate");
             Dispatch("Update");
             RunInvokes();
             RunCoroutines(false);
@@ -78,6 +81,7 @@ namespace UnityEngine
             QuitRequested = false;
             Exceptions.Clear();
             Time.Reset();
+            _fixedTime = 0;
             Random.InitState(Random.DefaultSeed);
             Input.Reset();
             SceneManager.Reset();

@@ -156,10 +156,11 @@ namespace UnityEngine
             Transform cur = this;
             if (n.StartsWith("/"))
             {
-                // An absolute path starts at the root of this transform's hierarchy, which it names.
+                // An absolute path starts at a root object, this hierarchy's own first.
                 var parts = n.Substring(1).Split(new[] { '/' }, 2);
-                cur = root;
-                if (cur.gameObject.name != parts[0]) return null;
+                cur = root.gameObject.name == parts[0] ? root
+                    : GameObject.Roots.Where(g => g.name == parts[0]).Select(g => g.transform).FirstOrDefault();
+                if (cur == null) return null;
                 n = parts.Length > 1 ? parts[1] : "";
             }
             foreach (var part in n.Split('/'))

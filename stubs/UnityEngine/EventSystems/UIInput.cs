@@ -309,6 +309,9 @@ namespace UnityEngine.EventSystems
             };
             if (es != null && ExecuteEvents.GetEventHandler<ISelectHandler>(go) != es.currentSelectedGameObject) es.SetSelectedGameObject(null, ped);
             var clickTarget = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            // Whether the target takes the click is decided before it runs (its handler may disable it).
+            var targetSel = (clickTarget ?? ExecuteEvents.GetEventHandler<IPointerDownHandler>(go))?.GetComponent<Selectable>();
+            bool interactable = targetSel == null || targetSel.IsInteractable();
             var down = ExecuteEvents.ExecuteHierarchy(go, ped, ExecuteEvents.pointerDownHandler);
             ped.pointerPress = down ?? clickTarget;
             ped.rawPointerPress = go;
@@ -318,9 +321,7 @@ namespace UnityEngine.EventSystems
             ped.eligibleForClick = false;
             ped.pointerPress = null;
             var target = click ?? down ?? up;
-            if (target == null) return false;
-            var sel = target.GetComponent<Selectable>();
-            return sel == null || sel.IsInteractable();
+            return target != null && interactable;
         }
     }
 
