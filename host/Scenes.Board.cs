@@ -17,11 +17,13 @@ namespace Host
             Prefab("Prefabs/Match3/CaveStatisticWindow", canvas.transform);
         }
 
-        // A challenge level: as a level, with the challenge's end window.
+        // A challenge level: as a level, with the challenge's end window and its play window (which
+        // has no form id).
         static void GameBoardChallengeScene()
         {
             var canvas = Level();
             Prefab("Prefabs/Match3/ChallengeStatisticWindow", canvas.transform);
+            Prefab("Prefabs/Match3/ChallengePlayWindow", canvas.transform);
         }
 
         static GameObject Level()

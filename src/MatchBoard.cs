@@ -1214,6 +1214,7 @@ public class MatchBoard : ZActionWorker
                 data.Data["FinishLevel"] = true;
                 Singleton<GameManager>.Instance.EventManager.CallOnFreePowerUpClickedEvent(data);
 
+                BoardState = GameBoardState.GBS_Failed; // sent once, as FinishLevel marks a win at once
                 AddParalelAction(new ExecuteAction(() =>
                 {
                     SetBoardValue(BoardValueType.BVT_OutOfMoves);

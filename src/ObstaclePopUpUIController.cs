@@ -87,15 +87,16 @@ public class ObstaclePopUpUIController : BasePopUpController
 
     /// <summary>
     /// Hides first, then raises exactly one kind of request: the mini-game branch returns early, so
-    /// mini-games send no item-used event and close no tutorial step.
+    /// mini-games send no item-used event and close no tutorial step. The item branch hides once it
+    /// has read the resource flags, which hiding clears.
     /// </summary>
     public void ButtonOkOnClick()
     {
         _tutor37lock = false;
-        Hide();
         
         if (_required == "minigame")
         {
+            Hide();
             EventData minigameEventData = new EventData("OnOpenFormNeededEvent");
             minigameEventData.Data["type"] = _obsName;
             minigameEventData.Data["form"] = UIConsts.FORM_ID.MINIGAME;
@@ -134,6 +135,7 @@ public class ObstaclePopUpUIController : BasePopUpController
             closekeyEventData.Data["goldCount"] = _goldCount;
         }
 
+        Hide();
         Singleton<GameManager>.Instance.EventManager.CallOnObstacleItemUsedEvent(closekeyEventData);
 
         // On level four using the item also closes tutorial step TUTORIAL_28 and logs an analytics
@@ -624,11 +626,15 @@ public class ObstaclePopUpUIController : BasePopUpController
     }
 
     /// <summary>
-    /// Only deactivates; the resource flags and built children stay as they are.
+    /// Deactivates; hiding a shown pop-up raises OnHideObstaclePopupEvent, so the board's obstacle
+    /// strategy knows it is closed and the resource flags are cleared. Built children stay.
     /// </summary>
     public override void Hide()
     {
+        bool shown = gameObject.activeSelf;
         gameObject.SetActive(false);
+        if (shown)
+            Singleton<GameManager>.Instance.EventManager.CallOnHideObstaclePopupEvent(new EventData("OnHideObstaclePopupEvent"));
     }
 
     private void OnShowObstaclePopupEvent(EventData e)

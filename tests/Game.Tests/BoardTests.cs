@@ -224,7 +224,7 @@ namespace Game.Tests
             Swap(7, 6, 8, 6);
             Run("wait 1");
             Assert.Equal(0, Data.MoveCount);
-            Assert.Contains(UIConsts.FORM_ID.OUT_OF_TIME_WINDOW, Forms);
+            Assert.Single(Forms, f => f == UIConsts.FORM_ID.OUT_OF_TIME_WINDOW); // once, though the board settles more than once
             Assert.Equal(GameBoardState.GBS_Failed, Board.BoardState);
         }
 
@@ -258,11 +258,7 @@ namespace Game.Tests
             Assert.Equal("item", popup.Data["required"]);
             Assert.Equal(1, popup.Data["obstacleId"]);
 
-            // What the pop-up's OK ends in, once the inventory bar has flown the amulet to the gate.
-            var unlock = new EventData("OnPlayObstacleUnlockAnimEvent");
-            unlock.Data["obstacleId"] = 1;
-            Game.EventManager.CallOnPlayObstacleUnlockAnimEvent(unlock);
-            Run("wait 4");
+            Run("click ButtonOk", "wait 4"); // the bag bar flies the amulet to the gate
             Assert.True(Data.ObstaclesData[1].Unlocked);
             Assert.All(Enumerable.Range(1, 10), y => Assert.True(!At(13, y).Locked && At(13, y).Visible && At(13, y).IsChip()));
         }
@@ -289,7 +285,8 @@ namespace Game.Tests
             Swap(6, 6, 7, 6);
             Assert.Contains(GameData.ItemType.gold_treasure_chest_key, Game.Player.ObstacleItems);
             Tap(11, 3);
-            Run("click TCButtonOk", "wait 3");
+            Run("click TCButtonOk", "wait 3"); // the key flies from the bag bar to the chest
+            Assert.DoesNotContain("Exception", Log.ToString());
             Assert.True(Data.TreasureChestsData[0].IsOpened);
             Assert.Equal(1, Data.BadgeStatistic.TrasureChestsOpened);
             Assert.True(Game.Player.Gem > gems);

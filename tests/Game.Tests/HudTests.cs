@@ -343,7 +343,7 @@ namespace Game.Tests
             var p = ScreenOf(cell);
             Run($"press {(int)p.x} {(int)p.y}", "wait 0.1", $"release {(int)p.x} {(int)p.y}", "wait 1.5");
             var popUp = Run("show obstacle_pop-up");
-            Assert.Contains("text=\"" + gate.Item + "\"", popUp);
+            Assert.Contains("text=\"" + Localer.GetText(gate.Item) + "\"", popUp);
             Assert.Contains("ButtonOk", popUp);
             Assert.Contains("[button disabled]", popUp);
 
@@ -390,9 +390,7 @@ namespace Game.Tests
             Assert.Equal(gate, clicked);
         }
 
-        const string NoRunes = "levels 1, 2 and 5 have no rune yet (their maps need a Runes layer; board data, issues 4/5)";
-
-        [Fact(Skip = NoRunes)]
+        [Fact]
         public void BombTutorialOnLevelFiveLeadsTheBombToTheRuneRewardsItAndHandsOver()
         {
             StartLevel(5, p => { p.PowerUpsState[GameData.PowerUpType.Bomb] = 0; p.Gem = 10; }, tutorials: true);
@@ -410,7 +408,7 @@ namespace Game.Tests
             Assert.Contains("TutorHint_Tutorial_10", Run("show tutor"));
         }
 
-        [Fact(Skip = NoRunes)]
+        [Fact]
         public void LevelOneArrowsLeadToTheFirstRuneAndItsRock()
         {
             StartLevel(1, tutorials: true);

@@ -69,7 +69,7 @@ namespace Game.Tests
             Assert.Contains("LockPickingminigame", Run("show minigame"));
         }
 
-        [Fact(Skip = "Needs the bag bar (/tmp/views/meta_inventory_bar.json) as match_3_main_menu's Inventory: requested from the HUD")]
+        [Fact]
         public void KeyChestSpendsTheKeyFromTheBagAndPaysOrSendsToTheShopWithoutOne()
         {
             PlayLevel(6);
@@ -99,7 +99,7 @@ namespace Game.Tests
 
         // ---- inventory
 
-        [Fact(Skip = "Needs the village's form line 'inventory' (Data/Scenes/VillageScene.txt) and Prefabs/UI/inventory/InventorySlot in the village's MatchPrefabsCache: requested")]
+        [Fact]
         public void InventoryWindowPagesThroughTheUsersItems()
         {
             NewPlayer();
@@ -123,7 +123,7 @@ namespace Game.Tests
 
         static int CountIcons(string shown) => shown.Split('\n').Count(l => l.TrimStart().StartsWith("Icon ("));
 
-        [Fact(Skip = "Needs the bag bar (/tmp/views/meta_inventory_bar.json) as match_3_main_menu's Inventory: requested from the HUD")]
+        [Fact]
         public void BagBarHoldsTheRefillsAndTheItemsFoundInTheLevel()
         {
             PlayLevel(1);
@@ -139,7 +139,7 @@ namespace Game.Tests
         // ---- leaderboard
 
         [Fact]
-        public void AvatarDockOpensTheLeaderboardOfFakePlayersAndTheUserSortedByPoints()
+        public void AvatarDockOpensTheLeaderboardOfFakePlayersAndTheUserSortedByPointsAndAClickBesideItClosesIt()
         {
             PlayLevel(1);
             Game.Player.MapPointsData["1"].MaxPoints = 1500;
@@ -152,6 +152,9 @@ namespace Game.Tests
             Assert.Equal(1500, int.Parse(user.PointsText.text));
             Assert.All(rows.Where(r => r != user), r => Assert.False(r.Highlight.gameObject.activeSelf));
             Assert.Equal(Enumerable.Range(1, 6).Select(i => i.ToString()), rows.Select(r => r.PlaceText.text));
+            // A click on it keeps it; a click beside it closes it.
+            Assert.Contains("LeaderBoardList", Run("press 960 540", "release 960 540", "wait 1", "show leaderboard"));
+            Assert.Contains("no active object", Run("press 200 540", "release 200 540", "wait 1", "show leaderboard"));
         }
 
         // ---- friends
@@ -238,7 +241,7 @@ namespace Game.Tests
 
         // ---- challenge (level 12 is a challenge map)
 
-        [Fact(Skip = "Needs challenge_main_menu in Data/Scenes/GameBoardChallengeScene.txt and Prefabs/Match3/ChallengePlayWindow in the challenge scene: requested")]
+        [Fact]
         public void ChallengeMenuAndPlayWindowGoToTheChallengeLevelAndASolvedChallengePaysAToken()
         {
             PlayLevel(12, UIConsts.SCENE_ID.MATCH3_CHALLANGE);
@@ -257,7 +260,7 @@ namespace Game.Tests
             play.gameObject.SetActive(true);
             Assert.True(play.OpenForm(e));
             play.Show();
-            Assert.Contains("text=\"level 12\"", Run("wait 1", "show ChallengePlayWindow"));
+            Assert.Contains("text=\"Level 12\"", Run("wait 1", "show ChallengePlayWindow"));
             Run("click PlayWindowPlayButton", "wait 15");
             Assert.Contains("scene: GameBoardChallengeScene", Run("scene"));
             Assert.Equal(12, Game.Player.CurrentLevelNumber);

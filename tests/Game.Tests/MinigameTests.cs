@@ -65,7 +65,7 @@ namespace Game.Tests
         {
             PlayLevel(10);
             OpenFrom("Cell_4_9", "TCButtonOk");
-            Assert.DoesNotContain("ButtonSkip", Run("show Buttons"));
+            Assert.DoesNotContain("ButtonSkip", Run("show minigame/Buttons"));
             Assert.Equal(35, All<LockpickingFieldSlot>().Length);
             Assert.Equal(1, Springs());
 
@@ -292,7 +292,7 @@ namespace Game.Tests
             OpenFrom("Cell_4_9", "TCButtonOk");
             Run("click ButtonClose", "wait 2");
             OpenFrom("Cell_4_4", "ButtonOk");
-            var buttons = Run("show Buttons");
+            var buttons = Run("show minigame/Buttons");
             Assert.Contains("ButtonInstructions (510,140)", buttons);
             Assert.Contains("ButtonSkip (1110,140)", buttons);
             Assert.Contains("ButtonClose (1410,140)", buttons);
@@ -304,7 +304,6 @@ namespace Game.Tests
             PlayLevel(10);
             OpenFrom("Cell_10_6", "ButtonOk");
             Run("click ButtonClose", "wait 2");
-            Run("press " + At("Cell_0_6"), "release " + At("Cell_0_6")); // the board forgets the pop-up
             OpenFrom("Cell_10_6", "ButtonOk");
             Assert.Equal(85, All<BridgeBuilderSlot>().Length);
             Assert.Equal(85, Find<Transform>("tiles_chips").childCount);

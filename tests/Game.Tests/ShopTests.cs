@@ -90,7 +90,7 @@ namespace Game.Tests
             Assert.Contains("purchase BagOfGems: not paid", Log.ToString());
         }
 
-        [Fact(Skip = "Needs the gems dock's sale button named FlashSaleButton (GemsDock.FlashSaleButtonOnClick): requested")]
+        [Fact]
         public void FlashAndTimedSalesOpenFromTheGemsDockAndGoToTheStore()
         {
             ToVillage();

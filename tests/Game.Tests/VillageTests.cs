@@ -22,10 +22,10 @@ namespace Game.Tests
             Run("wait " + wait);
         }
 
-        /// <summary>A player past the intro, the first story dialogue, the Stove lesson and the slot machine's introduction.</summary>
+        /// <summary>A player past the intro, the first story dialogue and the Stove lesson.</summary>
         static void Seasoned(UserData p)
         {
-            p.TutorialsShowed.AddRange(new[] { "Intro", TutorialConsts.TUTORIAL_8, TutorialConsts.TUTORIAL_SLOTMACHINE_UNLOCK });
+            p.TutorialsShowed.AddRange(new[] { "Intro", TutorialConsts.TUTORIAL_8 });
             p.SetDialogShowed("IntroDialogue");
         }
 
@@ -83,14 +83,14 @@ namespace Game.Tests
         {
             NewPlayerInVillage(p => p.AutoDialogs = false, 1);
             Assert.True(WaitFor(() => Run("scene").Contains("scene: VillageScene")));
-            Assert.True(WaitFor(() => Shows("MessageText", "IntroDialogue_1")));
+            Assert.True(WaitFor(() => Shows("MessageText", "Welcome to Rivermoor")));
             var walker = GameObject.Find("Village/Villagers/pers_d").transform;
             var from = walker.position;
             Run("wait 3");
-            Assert.True(Shows("MessageText", "IntroDialogue_1"));
+            Assert.True(Shows("MessageText", "Welcome to Rivermoor"));
             Assert.NotEqual(from, walker.position);
             Run("click NextButton");
-            Assert.True(WaitFor(() => Shows("MessageText", "IntroDialogue_2"), 3));
+            Assert.True(WaitFor(() => Shows("MessageText", "The valley still holds"), 3));
             Run("wait 1", "click SkipButton", "wait 2");
             Assert.False(Find<DialogsViewer>("DialogsViewer").IsShowing());
             Assert.True(Game.Player.IntroSkipped);
@@ -120,7 +120,7 @@ namespace Game.Tests
             Assert.Equal(new[] { 90f, 90f, 0f }, new[] { p2.Resources[ResourceType.Gold], p2.Resources[ResourceType.Wood], p2.Resources[ResourceType.Stone] });
             Assert.Equal(99, Game.Settings.GetUpgradeProgress("Stove"));
             Assert.Equal(0, p2.PowerUpsState[GameData.PowerUpType.Bomb]);
-            Assert.True(Shows("NewUpgradeConfirm(Clone)", "UpgradesBonuses.Bomb"));
+            Assert.True(Shows("NewUpgradeConfirm(Clone)", "Unlocks the bomb power-up"));
             Assert.True(Shows("Village/Upgrades/Stove", "Upgraded"));
             Run("press 960 540", "release 960 540", "wait 1");
             Assert.False(Shows("NewUpgradeConfirm(Clone)", "Bomb"));
@@ -129,6 +129,26 @@ namespace Game.Tests
             Assert.True(Shows("UpgradePopUp(Clone)", "text=\"35\""));
             Assert.Contains("no active object", Run("show ButtonBuy"));
             Assert.Equal(0, Game.Settings.GetUpgradeProgress("ChoppingBlock"));
+            NoErrors();
+        }
+
+        [Fact]
+        public void ClosingTheTributeTutorialFromLevelThreeIntroducesTheSlotMachineWhoseButtonThenStays()
+        {
+            NewPlayerInVillage(AtLevel(3, p => { AddRunes(p, 2); p.AddItem(GameData.ItemType.bread, 2); }));
+            Run("click ButtonClose", "wait 1");
+            Assert.True(Shows("tutor", "TutorHint_Tutorial_14"));
+            Assert.Contains("no active object", Run("show SlotMachineButton"));
+            Run("click TributeButton", "wait 3");
+            Assert.True(Shows("SlotMachineIntroduceWindow(Clone)", "Bubble"));
+            Run("click SlotMachineIntroduceWindow(Clone)/RaycastBlocker", "wait 2");
+            Assert.Contains("no active object", Run("show SlotMachineIntroduceWindow(Clone)"));
+            Assert.True(Game.Player.IsTutorialShowed(TutorialConsts.TUTORIAL_SLOTMACHINE_UNLOCK));
+            Assert.True(Shows("SlotMachineText", "Free spin!"));
+
+            Revisit();
+            Assert.True(Shows("GemsPanel", "SlotMachineButton"));
+            Assert.Contains("no active object", Run("show SlotMachineIntroduceWindow(Clone)"));
             NoErrors();
         }
 
@@ -163,7 +183,7 @@ namespace Game.Tests
             var p = Game.Player;
             Assert.Equal(new[] { "QUESTS.TitleText_1" }, p.CurrentQuests);
             Assert.True(p.IsDialogShowed("quest_1"));
-            Assert.True(Shows("QuestsPanel", "QUESTS.TitleText_1"));
+            Assert.True(Shows("QuestsPanel", "Bread for Alonso"));
             Assert.False(Shows("QuestsPanel", "sprite=checkmark"));
 
             p.AddItem(GameData.ItemType.bread, 1); // brought from a level
@@ -171,7 +191,7 @@ namespace Game.Tests
             Run("click ButtonClose", "wait 1");
             Revisit(1);
             Assert.True(WaitFor(() => Shows("QuestsPanel", "sprite=checkmark")));
-            Assert.True(WaitFor(() => Shows("MessageText", "after_quest_1_1")));
+            Assert.True(WaitFor(() => Shows("MessageText", "Alonso thanks you for the bread")));
             Assert.True(WaitFor(() => p.CompletedQuests.Contains("QUESTS.TitleText_1")));
             Assert.Equal(200, p.Resources[ResourceType.Gold]);
             Assert.Equal(0, p.GetItemsCount("bread"));
@@ -227,7 +247,7 @@ namespace Game.Tests
             NoErrors();
         }
 
-        [Fact(Skip = "waits for the level's scene to hold the map cameras, the minimap's SuperMap and the two map forms")]
+        [Fact]
         public void TheSuperMapJumpsTheCameraAndTheEyeballMapRevealsFreeFirstThenForGems()
         {
             NewPlayerInVillage(Seasoned);
@@ -266,13 +286,12 @@ namespace Game.Tests
         {
             NewPlayerInVillage(AtLevel(2, p => { p.Lives = 0; p.LivesStartCounterTime = DateTime.Now.Ticks; }), 20);
             Run("click ButtonClose", "wait 1", "click ButtonPlayNextLevel/ButtonPlayNextLevel", "wait 1");
-            Assert.True(Shows("LevelText", "level 2"));
+            Assert.True(Shows("LevelText", "Level 2"));
             Assert.True(Shows("PlayWindowPlayButton", "[button disabled]"));
             var button = Commands.FindActive("PlayWindowPlayButton");
             var at = UIQuery.ScreenPosition(button);
             Run(FormattableString.Invariant($"move {at.x} {at.y}"), "wait 1");
-            System.IO.File.WriteAllText("/tmp/vt/dbg.txt", Run("show play_window") + Log);
-            Assert.True(Shows("play_window", "NoLivesPopup"));
+            Assert.True(Shows("play_window", "You have no lives left"));
             Run("click StatisticWindowCloseButton", "wait 1");
 
             Game.Player.Lives = 5;
@@ -281,6 +300,17 @@ namespace Game.Tests
             Assert.Contains("scene: GameBoardScene", Run("scene"));
             Assert.Equal(4, Game.Player.Lives);
             Assert.Equal(2, Game.Player.CurrentLevelNumber);
+
+            // Every third level starts after an interstitial and the offer to remove ads; going on plays it.
+            Game.Player.CurrentLevelNumber = 3;
+            Game.Player.SetDialogShowed("StoryDialogue-3");
+            Game.GameFlow.TransitToScene(UIConsts.SCENE_ID.VILLAGE);
+            Run("wait 12", "click ButtonPlayNextLevel/ButtonPlayNextLevel", "wait 1", "click PlayWindowPlayButton", "wait 1");
+            Assert.Contains("interstitial ad shown", Log.ToString());
+            Assert.True(Shows("remove_ads_window", "ButtonRemoveAds"));
+            Run("click remove_ads_window/RemoveAdsFon/ButtonClose", "wait 8");
+            Assert.Contains("scene: GameBoardScene", Run("scene"));
+            Assert.Equal(3, Game.Player.CurrentLevelNumber);
             NoErrors();
         }
 
@@ -307,7 +337,7 @@ namespace Game.Tests
             Assert.True(WaitFor(() => Game.Player.IsTutorialShowed("Outro")));
             Run("wait 1");
             Assert.Contains("no active object", Run("show OutroCanvas"));
-            Assert.True(Shows("LastQuest(Clone)", "AfterOutroMessage"));
+            Assert.True(Shows("LastQuest(Clone)", "The story is told"));
             NoErrors();
         }
     
@@ -383,7 +413,7 @@ namespace Game.Tests
 
             p.lastLoginDateTicks -= TimeSpan.FromHours(60).Ticks;
             Revisit();
-            Assert.True(Shows("confirm_window", "UI.DR_ResetMessage"));
+            Assert.True(Shows("confirm_window", "You missed a day"));
             Run("click ButtonYes", "wait 2");
             Assert.Equal(new[] { 1, 1, -1 }, p.DailyRewardsTable.Take(3).Select(r => r.Collected));
             Run("click ButtonClose", "wait 1");
