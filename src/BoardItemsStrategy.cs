@@ -227,7 +227,6 @@ public class BoardItemsStrategy : IBoardStrategy
         string itemName = GameData.GetStringFromInventoryItem(item);
         MatchBoardData data = _board.MatchBoardData;
 
-        Singleton<GameManager>.Instance.Player.ObstacleItems.Add(item);
         data.ObstacleItemsRemained.Remove(item);
         if (!itemName.StartsWith("OB_") && item != GameData.ItemType.gold_treasure_chest_key)
         {
@@ -238,8 +237,19 @@ public class BoardItemsStrategy : IBoardStrategy
             }
         }
 
+        PutInLevelInventory(item, screenPos);
+    }
+
+    /// <summary>
+    /// The item goes into the level's inventory (the player's ObstacleItems and the inventory bar),
+    /// shown flying up from screenPos; a chest's item goes in this way too.
+    /// </summary>
+    public static void PutInLevelInventory(GameData.ItemType item, Vector3 screenPos)
+    {
+        Singleton<GameManager>.Instance.Player.ObstacleItems.Add(item);
+
         EventData collected = new EventData("OnObstacleItemCollectedEvent");
-        collected.Data["itemName"] = itemName;
+        collected.Data["itemName"] = GameData.GetStringFromInventoryItem(item);
         collected.Data["x"] = screenPos.x;
         collected.Data["y"] = screenPos.y;
         Singleton<GameManager>.Instance.EventManager.CallOnObstacleItemCollectedEvent(collected);
@@ -281,9 +291,8 @@ public class BoardItemsStrategy : IBoardStrategy
         if (powerUp == GameData.PowerUpType.None || player.PowerUpsState[powerUp] <= 0)
         {
             powerUp = GameData.PowerUpType.None;
-            foreach (GameData.ItemType needed in MatchHelperTools.GetNeededInstaCharges())
+            foreach (GameData.PowerUpType candidate in MatchHelperTools.GetUnfilledPowerups())
             {
-                GameData.PowerUpType candidate = MatchHelperTools.GetPowerUpForInsta(needed);
                 if (player.PowerUpsState[candidate] > 0)
                 {
                     powerUp = candidate;

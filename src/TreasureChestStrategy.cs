@@ -286,22 +286,7 @@ public class TreasureChestStrategy : IBoardStrategy
         {
             return;
         }
-        GameData.ItemType item = items[Random.Range(0, items.Count)];
-        player.ObstacleItems.Add(item);
-
-        EventData collected = new EventData("OnObstacleItemCollectedEvent");
-        collected.Data["itemName"] = GameData.GetStringFromInventoryItem(item);
-        collected.Data["x"] = screenPos.x;
-        collected.Data["y"] = screenPos.y;
-        Singleton<GameManager>.Instance.EventManager.CallOnObstacleItemCollectedEvent(collected);
-
-        EventData anim = new EventData("OnItemCollectedShowAnimaion");
-        anim.Data["x"] = screenPos.x;
-        anim.Data["y"] = screenPos.y;
-        anim.Data["item"] = item;
-        anim.Data["moveup"] = true;
-        anim.Data["count"] = 1;
-        Singleton<GameManager>.Instance.EventManager.CallOnItemCollectedShowAnimaion(anim);
+        BoardItemsStrategy.PutInLevelInventory(items[Random.Range(0, items.Count)], screenPos);
     }
 
     private void HideChestArt(TreasureChest chest, bool animated)

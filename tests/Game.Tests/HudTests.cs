@@ -83,7 +83,7 @@ namespace Game.Tests
         // ---------------------------------------------------------------- jobs
 
         [Fact]
-        public void BombClearsThreeByThreeAndLightningEveryChipOfTheColourAndTheButtonsEmpty()
+        public void BombClearsThreeByThreeLightningEveryChipOfTheColourTornadoItsRingAndTheButtonsEmpty()
         {
             StartWithPowerUps();
             var target = MiddleChip();
@@ -103,6 +103,20 @@ namespace Game.Tests
             Run("wait 3");
             Assert.All(hit, chip => Assert.True(chip == null));
             Assert.Equal(0, Player.PowerUpCounter[GameData.PowerUpType.Lightning]);
+
+            target = MiddleChip();
+            var ring = Tornado.GetCells(GameData.PowerUpType.Tornado, Board, target.BoardPos);
+            hit = ring.Select(c => c.ChipGameObject).ToList();
+            Run("click PowerUpTornado", "wait 0.5");
+            DropOn(target);
+            Assert.Equal(0, Player.PowerUpCounter[GameData.PowerUpType.Tornado]);
+            Assert.Contains("PowerUpTornadoBuy", Run("show PowerUpsDock"));
+            Run("wait 2"); // the ring is held and swirled for 4 s, then matched
+            Assert.All(ring, c => Assert.True(c.Locked));
+            Assert.Contains(hit, chip => chip != null && chip.transform.localPosition != Vector3.zero);
+            Run("wait 3");
+            Assert.All(hit, chip => Assert.True(chip == null));
+            Assert.DoesNotContain(ring, c => c.Locked);
         }
 
         [Fact]
@@ -128,6 +142,22 @@ namespace Game.Tests
             Assert.Contains("no active object", Run("show PowerUpTimerPrefab(Clone)"));
             foreach (var t in new[] { GameData.PowerUpType.Wind, GameData.PowerUpType.Zoom, GameData.PowerUpType.Morningstar })
                 Assert.Equal(0, Player.PowerUpCounter[t]);
+        }
+
+        [Fact]
+        public void BootsRunsItsShortTurnReportsItsUseAndEmptiesItsButton()
+        {
+            StartLevel(6, p => { foreach (var t in PowerUpTypes) p.PowerUpsState[t] = 0; p.JumpMeterx2 = true; });
+            Run("click NoThanks", "wait 1");
+            int used = 0;
+            EventManager.OnPowerUpUsedEvent += e => used += (int)e.Data["type"] == (int)GameData.PowerUpType.Boots ? 1 : 0;
+            Run("click PowerUpJump", "wait 1.5");
+            Assert.Equal(1, used);
+            Assert.Contains("JumpMeterFill2XComplete", Run("show JumpMeter")); // a press fills the doubled jump meter
+            Assert.Contains(GameData.PowerUpType.Boots, Board.MatchBoardData.UsedPowerupsHistory);
+            Assert.DoesNotContain(Board.PowerUpWorker.GetAAction(), p => p.GetPowerUpType() == GameData.PowerUpType.Boots);
+            Assert.Equal(0, Player.PowerUpCounter[GameData.PowerUpType.Boots]);
+            Assert.Contains("PowerUpJumpBuy", Run("show PowerUpsDock"));
         }
 
         [Fact]
