@@ -42,6 +42,11 @@ public class ButtonPlayNextLevel : BaseUIController
         e.Data["form"] = UIConsts.FORM_ID.PLAY_WINDOW;
         e.Data["level"] = GameManager.Instance.Player.CurrentLevelNumber;
         e.Data["type"] = "normal";
+        new MatchMapDataLoader(GameManager.Instance.Player.GetCurrentLevelName(), mapData =>
+        {
+            if (mapData.LevelType == LevelType.Challenge)
+                e.Data["type"] = "challenge";
+        });
         GameManager.Instance.EventManager.CallOnOpenFormNeededEvent(e);
     }
 

@@ -6,6 +6,7 @@
  * holds; any other form is made the first time it is asked for, as a Dynamic form. The back key
  * (Escape) opens the exit window.
  */
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -67,7 +68,7 @@ public class UICreator : MonoBehaviour
         UIRect = transform as RectTransform;
     }
 
-    private void Start()
+    private IEnumerator Start()
     {
         foreach (FormData form in LoadSceneData(gameObject.scene.name).Forms)
         {
@@ -76,6 +77,8 @@ public class UICreator : MonoBehaviour
             else
                 CreateForm(form.Id, false);
         }
+        // The forms run their own Start before the frame's Update: the UI is ready after that.
+        yield return null;
         Ready = true;
     }
 

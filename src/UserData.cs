@@ -506,8 +506,13 @@ public class UserData
 		OutOfTime = false;
 		FreeGemsBonus = true;
 		WinLevel = true;
-		if (badge)
+		MapPointData point;
+		if (badge && (!MapPointsData.TryGetValue(id, out point) || !point.Badge))
+		{
 			Badges++;
+			if (point != null)
+				point.Badge = true;
+		}
 
 		DailyQuestManager.OnDailyQuestEvent(DailyQuestType.Win_X_levels, 1);
 		MelvedexAnalyticsWrapper.LevelComplete(id, OutOfTime, Resurrections, Attempts, AmountOfAditionalLevelTimes);

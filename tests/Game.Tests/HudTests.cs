@@ -176,7 +176,7 @@ namespace Game.Tests
             Assert.Contains("PowerUpBomb (", Run("show PowerUpsDock"));
 
             Run("click PowerUpBomb", "wait 0.5");
-            DropOn(MiddleChip());
+            DropOn(Board.GetCell(11, 6)); // away from the dirt, whose hidden insta-charge would charge it again
             Run("wait 2", "click PowerUpBombBuy", "wait 1", "click PowerupBuyButton", "wait 1");
             Assert.Equal(2, Player.Gem);
             Assert.True(Game.GameFlow.IsWindowOpened(UIConsts.FORM_ID.SHOP));
