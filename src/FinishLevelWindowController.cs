@@ -376,9 +376,6 @@ public class FinishLevelWindowController: BaseUIController
         Singleton<GameManager>.Instance.EventManager.CallOnFinishLevelButtonPressed(eventData);
 
         Singleton<GameManager>.Instance.Player.OnWinLevel(Singleton<GameManager>.Instance.Player.CurrentLevelNumber.ToString(), 0, false, 0);
-        EventData nextLevelData = new EventData("OnFinishLevelButtonPressed");
-        nextLevelData.Data["nextlvl"] = true;
-        Singleton<GameManager>.Instance.EventManager.CallOnFinishLevelButtonPressed(nextLevelData);
 
         Singleton<GameManager>.Instance.Settings.Save((bool success) =>
         {

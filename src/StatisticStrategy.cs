@@ -134,6 +134,15 @@ public class StatisticStrategy : IBoardStrategy
       window = canvas.GetComponentInChildren<ChallengeStatisticWindowController>(true);
     if (window != null && window.OpenForm(new EventData("OnOpenFormNeededEvent")))
       window.Show();
+
+    // A normal level's win is recorded: the next level is offered, and the save holds the count.
+    if (_board.MatchBoardData.LevelType == LevelType.Normal)
+    {
+      EventData nextLevelData = new EventData("OnFinishLevelButtonPressed");
+      nextLevelData.Data["nextlvl"] = true;
+      Singleton<GameManager>.Instance.EventManager.CallOnFinishLevelButtonPressed(nextLevelData);
+      Singleton<GameManager>.Instance.Settings.SaveLocal();
+    }
   }
 
   private void CommitLevelResources()

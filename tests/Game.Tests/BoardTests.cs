@@ -508,5 +508,82 @@ namespace Game.Tests
             Assert.Equal(gems + 5, Game.Player.Gem);
             Assert.Equal(1, Game.Settings.User.BadgesStage);
         }
+
+        // ---------------------------------------------------------------- issue 12: a won level leads on
+
+        /// <summary>A new player in the village, past the first dialogue; setup changes the profile first.</summary>
+        void NewPlayerInVillage(System.Action<UserData> setup = null)
+        {
+            Boot();
+            Run("type InputField Anna", "click NewUserButtonOkForce");
+            setup?.Invoke(Game.Player);
+            Run("wait 12", "click SkipButton", "wait 2");
+        }
+
+        /// <summary>The village's play button, then the play window's, past the video and remove-ads offers.</summary>
+        string PlayNextLevel()
+        {
+            var offered = Run("click ButtonPlayNextLevel/ButtonPlayNextLevel", "wait 1", "show LevelText");
+            Run("click PlayWindowPlayButton", "wait 1");
+            if (Run("show ButtonNo").StartsWith("ButtonNo")) Run("click ButtonNo");
+            if (Run("wait 1", "show remove_ads_window").StartsWith("remove_ads_window")) Run("click remove_ads_window/RemoveAdsFon/ButtonClose");
+            Run("wait 10");
+            if (Run("show NoThanks").StartsWith("NoThanks")) Run("click NoThanks", "wait 1");
+            return offered;
+        }
+
+        [Fact]
+        public void ALevelWonThroughTheFinishWindowOffersTheNextLevelAndTheSaveCountsIt()
+        {
+            NewPlayerInVillage(p => { p.Tutorials = false; p.TutorialsShowed.Add(TutorialConsts.TUTORIAL_8); }); // past the Stove lesson of level 2
+            Assert.Contains("text=\"Level 1\"", PlayNextLevel());
+            Background();
+            Lay(5, 10, "111211");
+            Lay(8, 9, "1");
+            Swap(8, 9, 8, 10); // clears the level tiles
+            Run("wait 3", "click FinishButton", "wait 3", "click FinishLevel", "wait 1", "click FinishLevel", "wait 12");
+            Assert.Contains("scene: VillageScene", Run("scene"));
+            Assert.Contains("text=\"Level 2\"", Run("click ButtonPlayNextLevel/ButtonPlayNextLevel", "wait 1", "show LevelText"));
+
+            Restart();
+            Assert.Equal(2, Game.Player.CurrentLevelNumber);
+            Assert.Equal(1, Game.Player.LevelsCompleted);
+        }
+
+        [Fact]
+        public void AChallengeLevelFromTheVillagePlaysAsOneAndPaysItsTokenAndBadgeOnce()
+        {
+            NewPlayerInVillage(p => p.CurrentLevelNumber = 12);
+            for (int win = 1; win <= 2; win++)
+            {
+                PlayNextLevel();
+                Assert.Contains("scene: GameBoardChallengeScene", Run("scene"));
+                Swap(7, 6, 8, 6);
+                Swap(7, 6, 8, 6); // every chip cleared in the fewest moves
+                Run("wait 4", "click ChallengeStatisticWindow/ButtonYes", "wait 12");
+                Assert.Equal(1, Game.Player.SlotTokens);
+                Assert.Equal(1, Game.Player.Badges);
+            }
+        }
+
+        [Fact]
+        public void LeavingWithAFoundItemAndContinuingRestoresItInTheBagForTheGate()
+        {
+            NewPlayerInVillage(p => { p.CurrentLevelNumber = 3; p.Tutorials = false; });
+            PlayNextLevel();
+            Background();
+            Lay(4, 6, "4424"); // over the dirt, which hides the gate's amulet
+            Swap(6, 6, 7, 6);
+            Run("key Escape", "wait 1", "click ButtonYes", "wait 1");
+
+            Restart();
+            Run("click ButtonPlay", "wait 12");
+            PlayNextLevel();
+            Assert.Contains("sprite=OB_gate_amulet", Run("show Inventory"));
+            Assert.Empty(EngineLoop.Exceptions);
+            Tap(10, 5);
+            Run("click ButtonOk", "wait 4"); // the bag bar flies the amulet to the gate
+            Assert.True(Data.ObstaclesData[1].Unlocked);
+        }
     }
 }
