@@ -140,10 +140,11 @@ public class PowerupMetter : MonoBehaviour
     {
         if (e.Data.ContainsKey("type") && ((int)e.Data["type"] == (int)ResourceType.Powerup))
         {
-            int count = (int)e.Data["amount"];
+            int count = (int)e.Data["count"];
             if (_currentCount < MAX_FILLER_VALUE)
             {
-                SetPoints(count);
+                Singleton<GameManager>.Instance.Player.BluePotionsMeter += count;
+                SetPoints((int)Singleton<GameManager>.Instance.Player.BluePotionsMeter);
             }
         }
     }

@@ -211,17 +211,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BlueBottleFullOf500PotionsShowsAButtonThatChargesAnEmptyPowerUp()
+        public void BlueBottleKeepsItsPotionsFromLevelToLevelAndWhenFullItsButtonChargesAnEmptyPowerUp()
         {
             StartWithPowerUps();
+            Game.EventManager.CallOnResourceCollectedEvent(PotionsCollected(300));
+            Run("wait 2");
+            Player.CurrentLevelNumber = 7;
+            Game.GameFlow.TransitToScene(UIConsts.SCENE_ID.MATCH3);
+            Run("wait 12", "click NoThanks", "wait 1");
+            float grey = Object.FindObjectOfType<PowerupMetter>().GreyHeight; // the mask hides the bottle's empty part
+            Assert.Equal(grey * (1 - 300f / PowerupMetter.MAX_FILLER_VALUE), Find<RectTransform>("PowerupMetter/Meter/Mask").rect.height, 1);
             Run("click PowerUpBomb", "wait 0.5");
             DropOn(MiddleChip());
             Run("wait 2");
             Player.PowerUpMeter[GameData.PowerUpType.Bomb] = 0.5f; // not full, so the potions alone don't charge it
-            Game.EventManager.CallOnResourceCollectedEvent(PotionsCollected(PowerupMetter.MAX_FILLER_VALUE - 1));
-            Run("wait 2");
             Assert.Contains("no active object", Run("show FreePowerUpButton"));
-            Game.EventManager.CallOnResourceCollectedEvent(PotionsCollected(PowerupMetter.MAX_FILLER_VALUE));
+            Game.EventManager.CallOnResourceCollectedEvent(PotionsCollected(PowerupMetter.MAX_FILLER_VALUE - 300));
             Run("wait 2", "click FreePowerUpButton", "wait 1");
             Assert.Equal(1, Player.PowerUpCounter[GameData.PowerUpType.Bomb]);
             Assert.Contains("no active object", Run("wait 1", "show FreePowerUpButton"));
@@ -232,7 +237,7 @@ namespace Game.Tests
             var e = new EventData("OnResourceCollectedEvent");
             e.Data["type"] = (int)ResourceType.Powerup;
             e.Data["amount"] = amount;
-            e.Data["count"] = 1;
+            e.Data["count"] = amount;
             return e;
         }
 
