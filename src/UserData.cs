@@ -669,6 +669,7 @@ public class UserData
 		}
 		if ((curDate - new TimeSpan(lastLoginDateTicks)).TotalHours > 24)
 		{
+			DailyRewardWindowShowed = false;
 			if (DailyRewardsTable[DailyRewardsTable.Count - 1].Collected == 1)
 			{
 				GenerateNewDailyRewardsTable();

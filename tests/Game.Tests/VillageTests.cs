@@ -434,6 +434,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheRewardsWindowLeftOpenOnQuittingOpensAgainOnALaterDayAndAfterSeventyTwoHoursStartsANewStreak()
+        {
+            NewPlayerInVillage(Seasoned);
+            Run("click Slot_0/ButtonSlot", "wait 1", "click ButtonClose", "wait 1");
+            Game.Player.lastLoginDateTicks -= TimeSpan.FromHours(25).Ticks;
+            Revisit();
+            Assert.True(Shows("Slot_1", "ButtonSlot"));
+            Run("key Escape", "wait 1", "click ButtonYes", "wait 1"); // quits with the window open
+            Assert.True(EngineLoop.QuitRequested);
+
+            Restart();
+            var p = Game.Player;
+            p.lastLoginDateTicks -= TimeSpan.FromHours(60).Ticks; // 85 hours since the last reward
+            Run("click ButtonPlay", "wait 12");
+            Assert.True(Shows("Slot_0", "ButtonSlot"));
+            Assert.Equal(0, p.DailyRewardsTable[0].Collected);
+            Assert.All(p.DailyRewardsTable.Skip(1), r => Assert.Equal(-1, r.Collected));
+            NoErrors();
+        }
+
+        [Fact]
         public void TheFirstDailyQuestIsThreeWinsOnlyItsOwnEventsCountUpToTheGoalAndAnExpiredOneGivesWayToAnother()
         {
             Boot();
