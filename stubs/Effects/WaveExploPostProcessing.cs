@@ -12,11 +12,6 @@ public class WaveExploPostProcessing : MonoBehaviour
     public Vector2 Center { get; private set; }
     public float Strength { get; private set; }
 
-    public bool IsRunning
-    {
-        get { return _timeLeft > 0f; }
-    }
-
     public static WaveExploPostProcessing Get(Camera camera)
     {
         WaveExploPostProcessing effect = camera.GetComponent<WaveExploPostProcessing>();

@@ -60,12 +60,6 @@ public class Enhance
         Debug.Log("[Enhance] service terms opted in");
     }
 
-    public static void ServiceTermsOptOut()
-    {
-        PlayerPrefs.SetInt(OptInKey, 0);
-        Debug.Log("[Enhance] service terms opted out");
-    }
-
     // ---- interstitial ads
     public static bool IsInterstitialReady(string placement = "default") => true;
 
@@ -147,23 +141,6 @@ public class Enhance
         {
             Hook();
             return _owned.TryGetValue(sku ?? "", out int n) && n > 0;
-        }
-
-        public static int GetOwnedItemCount(string sku)
-        {
-            Hook();
-            return _owned.TryGetValue(sku ?? "", out int n) ? n : 0;
-        }
-
-        /// <summary>The store has no price list: the caller's default is shown.</summary>
-        public static string GetDisplayPrice(string sku, string defaultPrice) => defaultPrice;
-        public static string GetDisplayTitle(string sku, string defaultTitle) => defaultTitle;
-        public static string GetDisplayDescription(string sku, string defaultDescription) => defaultDescription;
-
-        /// <summary>Nothing was ever bought from a real store: restoring fails unless TestPurchasesSucceed is set.</summary>
-        public static void RestorePurchases(Action onRestoreSuccess, Action onRestoreFailed)
-        {
-            Post(TestPurchasesSucceed ? onRestoreSuccess : onRestoreFailed);
         }
     }
 }

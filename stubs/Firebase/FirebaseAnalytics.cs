@@ -13,7 +13,6 @@ namespace Firebase.Analytics
 
         public Parameter(string parameterName, string parameterValue) { Name = parameterName; Value = parameterValue; }
         public Parameter(string parameterName, long parameterValue) { Name = parameterName; Value = parameterValue; }
-        public Parameter(string parameterName, double parameterValue) { Name = parameterName; Value = parameterValue; }
 
         public override string ToString() => Name + ": " + System.Convert.ToString(Value, CultureInfo.InvariantCulture);
     }
@@ -28,8 +27,6 @@ namespace Firebase.Analytics
         public static void LogEvent(string name) => Write(name);
         public static void LogEvent(string name, string parameterName, string parameterValue) => Write(name, new Parameter(parameterName, parameterValue));
         public static void LogEvent(string name, string parameterName, int parameterValue) => Write(name, new Parameter(parameterName, parameterValue));
-        public static void LogEvent(string name, string parameterName, long parameterValue) => Write(name, new Parameter(parameterName, parameterValue));
-        public static void LogEvent(string name, string parameterName, double parameterValue) => Write(name, new Parameter(parameterName, parameterValue));
         public static void LogEvent(string name, params Parameter[] parameters) => Write(name, parameters);
 
         static void Write(string name, params Parameter[] parameters)

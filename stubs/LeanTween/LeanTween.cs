@@ -18,9 +18,6 @@ public static class LeanTween
         EngineLoop.AddResetter(() => _tweens.Clear());
     }
 
-    /// <summary>The number of tweens started and not yet finished or cancelled.</summary>
-    public static int tweensRunning => _tweens.Count(t => !t.OwnerDestroyed);
-
     static LTDescr Push(LTDescr d)
     {
         _tweens.Add(d);
@@ -128,17 +125,4 @@ public static class LeanTween
         var t = _tweens.FirstOrDefault(x => x.uniqueId == uniqueId);
         if (t != null && ReferenceEquals(t.ltRect, ltRect)) Remove(t);
     }
-    public static void cancelAll() => cancelAll(false);
-    public static void cancelAll(bool callComplete)
-    {
-        foreach (var t in _tweens.ToList())
-        {
-            if (t.removed) continue;
-            Remove(t);
-            if (callComplete) t.CallOnComplete();
-        }
-    }
-
-    public static bool isTweening(GameObject gameObject)
-        => !(gameObject is null) && _tweens.Any(t => ReferenceEquals(t.owner, gameObject));
 }

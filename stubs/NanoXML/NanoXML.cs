@@ -48,14 +48,6 @@ namespace TObject.Shared
         /// <summary>The element's own text (trimmed), null when it has none.</summary>
         public string Value { get; }
         public IEnumerable<NanoXMLNode> SubNodes => _subNodes;
-        public IEnumerable<NanoXMLAttribute> Attributes => _attributes;
-
-        /// <summary>The first sub-node with this name, or null.</summary>
-        public NanoXMLNode SelectNode(string nodeName)
-        {
-            foreach (var n in _subNodes) if (n.Name == nodeName) return n;
-            return null;
-        }
 
         /// <summary>The attribute with this name, or null.</summary>
         public NanoXMLAttribute GetAttribute(string attributeName)
@@ -63,8 +55,6 @@ namespace TObject.Shared
             foreach (var a in _attributes) if (a.Name == attributeName) return a;
             return null;
         }
-
-        public NanoXMLNode this[string nodeName] => SelectNode(nodeName);
     }
 
     public class NanoXMLAttribute

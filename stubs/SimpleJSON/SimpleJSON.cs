@@ -8,7 +8,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 using System.Text;
 
 namespace SimpleJSON
@@ -21,30 +20,8 @@ namespace SimpleJSON
         public virtual string Value { get { return ""; } set { } }
         public virtual int Count => 0;
 
-        public virtual bool IsNumber => false;
-        public virtual bool IsString => false;
-        public virtual bool IsBoolean => false;
-        public virtual bool IsNull => false;
-        public virtual bool IsArray => false;
-        public virtual bool IsObject => false;
-
         public virtual void Add(string aKey, JSONNode aItem) { }
         public virtual void Add(JSONNode aItem) { Add("", aItem); }
-        public virtual JSONNode Remove(string aKey) => null;
-        public virtual JSONNode Remove(int aIndex) => null;
-        public virtual JSONNode Remove(JSONNode aNode) => aNode;
-
-        /// <summary>The values of an array or object, in order.</summary>
-        public virtual IEnumerable<JSONNode> Children { get { yield break; } }
-        /// <summary>The key/value pairs of an object (keys "" for an array's items).</summary>
-        protected virtual IEnumerable<KeyValuePair<string, JSONNode>> Pairs { get { yield break; } }
-
-        public IEnumerable<string> Keys => Pairs.Select(p => p.Key).ToList();
-        public IEnumerable<JSONNode> Values => Children.ToList();
-        public IEnumerator<KeyValuePair<string, JSONNode>> GetEnumerator() => Pairs.ToList().GetEnumerator();
-
-        public virtual bool HasKey(string aKey) => false;
-        public virtual JSONNode GetValueOrDefault(string aKey, JSONNode aDefault) => aDefault;
 
         // ---- typed reads
         public virtual double AsDouble
@@ -53,33 +30,11 @@ namespace SimpleJSON
             set { Value = value.ToString(CultureInfo.InvariantCulture); }
         }
         public virtual int AsInt { get { return (int)AsDouble; } set { AsDouble = value; } }
-        public virtual float AsFloat { get { return (float)AsDouble; } set { AsDouble = value; } }
-        public virtual long AsLong
-        {
-            get { return long.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out long v) ? v : (long)AsDouble; }
-            set { Value = value.ToString(CultureInfo.InvariantCulture); }
-        }
         public virtual bool AsBool
         {
             get { return bool.TryParse(Value, out bool v) ? v : !string.IsNullOrEmpty(Value); }
             set { Value = value ? "true" : "false"; }
         }
-        public virtual JSONArray AsArray => this as JSONArray;
-        public virtual JSONObject AsObject => this as JSONObject;
-
-        // ---- conversions
-        public static implicit operator JSONNode(string s) => s == null ? (JSONNode)JSONNull.CreateOrGet() : new JSONString(s);
-        public static implicit operator string(JSONNode d) => ReferenceEquals(d, null) ? null : d.Value;
-        public static implicit operator JSONNode(double n) => new JSONNumber(n);
-        public static implicit operator double(JSONNode d) => ReferenceEquals(d, null) ? 0 : d.AsDouble;
-        public static implicit operator JSONNode(float n) => new JSONNumber(n);
-        public static implicit operator float(JSONNode d) => ReferenceEquals(d, null) ? 0 : d.AsFloat;
-        public static implicit operator JSONNode(int n) => new JSONNumber(n);
-        public static implicit operator int(JSONNode d) => ReferenceEquals(d, null) ? 0 : d.AsInt;
-        public static implicit operator JSONNode(long n) => new JSONNumber(n);
-        public static implicit operator long(JSONNode d) => ReferenceEquals(d, null) ? 0L : d.AsLong;
-        public static implicit operator JSONNode(bool b) => new JSONBool(b);
-        public static implicit operator bool(JSONNode d) => !ReferenceEquals(d, null) && d.AsBool;
 
         static bool IsNullLike(object o) => ReferenceEquals(o, null) || o is JSONNull || o is JSONLazyCreator;
 
@@ -99,13 +54,6 @@ namespace SimpleJSON
         {
             var sb = new StringBuilder();
             Write(sb, 0, 0, false);
-            return sb.ToString();
-        }
-
-        public virtual string ToString(int aIndent)
-        {
-            var sb = new StringBuilder();
-            Write(sb, 0, aIndent, true);
             return sb.ToString();
         }
 
@@ -133,15 +81,12 @@ namespace SimpleJSON
             }
             return sb.ToString();
         }
-
-        public static JSONNode Parse(string aJSON) => JSONParser.Parse(aJSON);
     }
 
     public class JSONArray : JSONNode
     {
         readonly List<JSONNode> _list = new List<JSONNode>();
 
-        public override bool IsArray => true;
         public override int Count => _list.Count;
 
         public override JSONNode this[int aIndex]
@@ -162,19 +107,6 @@ namespace SimpleJSON
 
         public override void Add(string aKey, JSONNode aItem) { _list.Add(aItem ?? JSONNull.CreateOrGet()); }
 
-        public override JSONNode Remove(int aIndex)
-        {
-            if (aIndex < 0 || aIndex >= _list.Count) return null;
-            var n = _list[aIndex];
-            _list.RemoveAt(aIndex);
-            return n;
-        }
-
-        public override JSONNode Remove(JSONNode aNode) { _list.Remove(aNode); return aNode; }
-
-        public override IEnumerable<JSONNode> Children => _list.ToList();
-        protected override IEnumerable<KeyValuePair<string, JSONNode>> Pairs => _list.Select(n => new KeyValuePair<string, JSONNode>("", n));
-
         internal override void Write(StringBuilder sb, int indent, int indentInc, bool indented)
         {
             sb.Append('[');
@@ -194,7 +126,6 @@ namespace SimpleJSON
         // Insertion order is kept, as SimpleJSON's ordered dictionary does.
         readonly List<KeyValuePair<string, JSONNode>> _items = new List<KeyValuePair<string, JSONNode>>();
 
-        public override bool IsObject => true;
         public override int Count => _items.Count;
 
         int IndexOf(string key)
@@ -232,41 +163,6 @@ namespace SimpleJSON
             else _items.Add(new KeyValuePair<string, JSONNode>(aKey, aItem));
         }
 
-        public override JSONNode Remove(string aKey)
-        {
-            int i = IndexOf(aKey);
-            if (i < 0) return null;
-            var n = _items[i].Value;
-            _items.RemoveAt(i);
-            return n;
-        }
-
-        public override JSONNode Remove(int aIndex)
-        {
-            if (aIndex < 0 || aIndex >= _items.Count) return null;
-            var n = _items[aIndex].Value;
-            _items.RemoveAt(aIndex);
-            return n;
-        }
-
-        public override JSONNode Remove(JSONNode aNode)
-        {
-            for (int i = 0; i < _items.Count; i++)
-                if (ReferenceEquals(_items[i].Value, aNode)) { _items.RemoveAt(i); return aNode; }
-            return null;
-        }
-
-        public override bool HasKey(string aKey) => IndexOf(aKey) >= 0;
-
-        public override JSONNode GetValueOrDefault(string aKey, JSONNode aDefault)
-        {
-            int i = IndexOf(aKey);
-            return i >= 0 ? _items[i].Value : aDefault;
-        }
-
-        public override IEnumerable<JSONNode> Children => _items.Select(p => p.Value).ToList();
-        protected override IEnumerable<KeyValuePair<string, JSONNode>> Pairs => _items.ToList();
-
         internal override void Write(StringBuilder sb, int indent, int indentInc, bool indented)
         {
             sb.Append('{');
@@ -289,7 +185,6 @@ namespace SimpleJSON
 
         public JSONString(string aData) { _data = aData ?? ""; }
 
-        public override bool IsString => true;
         public override string Value { get { return _data; } set { _data = value ?? ""; } }
 
         public override bool Equals(object obj)
@@ -309,9 +204,6 @@ namespace SimpleJSON
         double _data;
 
         public JSONNumber(double aData) { _data = aData; }
-        public JSONNumber(string aData) { Value = aData; }
-
-        public override bool IsNumber => true;
 
         public override string Value
         {
@@ -320,7 +212,6 @@ namespace SimpleJSON
         }
 
         public override double AsDouble { get { return _data; } set { _data = value; } }
-        public override long AsLong { get { return (long)_data; } set { _data = value; } }
 
         public override bool Equals(object obj)
         {
@@ -341,9 +232,6 @@ namespace SimpleJSON
         bool _data;
 
         public JSONBool(bool aData) { _data = aData; }
-        public JSONBool(string aData) { Value = aData; }
-
-        public override bool IsBoolean => true;
 
         public override string Value
         {
@@ -372,7 +260,6 @@ namespace SimpleJSON
 
         JSONNull() { }
 
-        public override bool IsNull => true;
         public override string Value { get { return "null"; } set { } }
         public override bool AsBool { get { return false; } set { } }
 
@@ -424,12 +311,8 @@ namespace SimpleJSON
         public override int GetHashCode() => 0;
 
         public override int AsInt { get { return 0; } set { Set(new JSONNumber(value)); } }
-        public override float AsFloat { get { return 0f; } set { Set(new JSONNumber(value)); } }
         public override double AsDouble { get { return 0.0; } set { Set(new JSONNumber(value)); } }
-        public override long AsLong { get { return 0L; } set { Set(new JSONNumber(value)); } }
         public override bool AsBool { get { return false; } set { Set(new JSONBool(value)); } }
-        public override JSONArray AsArray => Set(new JSONArray());
-        public override JSONObject AsObject => Set(new JSONObject());
 
         internal override void Write(StringBuilder sb, int indent, int indentInc, bool indented) => sb.Append("null");
     }

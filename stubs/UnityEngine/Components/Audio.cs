@@ -10,10 +10,9 @@ namespace UnityEngine
     {
         [SerializeField] AudioClip m_Clip;
         [SerializeField] float m_Volume = 1f, m_Pitch = 1f;
-        [SerializeField] bool m_Loop, m_Mute;
+        [SerializeField] bool m_Loop;
         [SerializeField] bool m_PlayOnAwake = true;
-        [SerializeField] float m_SpatialBlend, m_PanStereo;
-        [SerializeField] int m_Priority = 128;
+        [SerializeField] float m_PanStereo;
         [NonSerialized] bool _playing, _paused;
         [NonSerialized] float _position, _delay, _oneShotLeft;
         [NonSerialized] ActivationWatch _watch;
@@ -22,26 +21,12 @@ namespace UnityEngine
 
         public AudioClip clip { get { Sync(); return m_Clip; } set { Sync(); m_Clip = value; } }
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
-        public float pitch { get => m_Pitch; set => m_Pitch = value; }
         public bool loop { get => m_Loop; set => m_Loop = value; }
-        public bool mute { get => m_Mute; set => m_Mute = value; }
         public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
-        public float spatialBlend { get => m_SpatialBlend; set => m_SpatialBlend = Mathf.Clamp01(value); }
         public float panStereo { get => m_PanStereo; set => m_PanStereo = Mathf.Clamp(value, -1f, 1f); }
-        public int priority { get => m_Priority; set => m_Priority = value; }
-        public bool ignoreListenerPause { get; set; }
-        public bool ignoreListenerVolume { get; set; }
 
         /// <summary>True while the clip plays (or waits out a PlayDelayed delay), and while a one-shot sounds.</summary>
         public bool isPlaying { get { Sync(); return (_playing && !_paused) || _oneShotLeft > 0f; } }
-
-        /// <summary>Playback position in seconds within the clip.</summary>
-        public float time { get { Sync(); return _position; } set { Sync(); _position = Mathf.Max(0f, value); } }
-        public int timeSamples
-        {
-            get => m_Clip == null ? 0 : (int)(time * m_Clip.frequency);
-            set => time = m_Clip == null ? 0f : (float)value / m_Clip.frequency;
-        }
 
         public void Play()
         {
@@ -51,8 +36,6 @@ namespace UnityEngine
             _playing = true; _paused = false; _position = 0f; _delay = 0f;
         }
         public void Play(ulong delaySamples) { Play(); _delay = m_Clip == null ? 0f : (float)delaySamples / 44100f; }
-        public void PlayDelayed(float delay) { Play(); _delay = Mathf.Max(0f, delay); }
-        public void PlayScheduled(double time) => Play();
 
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
         public void PlayOneShot(AudioClip clip, float volumeScale)
@@ -64,8 +47,6 @@ namespace UnityEngine
         }
 
         public void Stop() { Sync(); _playing = false; _paused = false; _position = 0f; _delay = 0f; _oneShotLeft = 0f; }
-        public void Pause() { Sync(); if (_playing) _paused = true; }
-        public void UnPause() { Sync(); _paused = false; }
 
         float Duration(AudioClip c) => c.length / Mathf.Max(0.01f, Mathf.Abs(m_Pitch));
 

@@ -1,9 +1,9 @@
-// Stand-in for UnityEngine.ParticleSystem and its modules (plain headless engine replacement): no
+// Stand-in for UnityEngine.ParticleSystem and its shape module (plain headless engine replacement): no
 // particle is simulated or drawn; the system keeps its settings and its play state, and its time
-// advances in virtual time. A non-looping system plays for main.duration, then stays alive (still
-// playing) while its last particles live (main.startLifetime), then stops by itself. Play on awake
-// starts it when its object becomes active; deactivating stops and clears it. The modules are
-// structs that write through to their system, as in Unity.
+// advances in virtual time. A non-looping system plays for its duration, then stays alive (still
+// playing) while its last particles live (its start lifetime), then stops by itself. Play on awake
+// starts it when its object becomes active; deactivating stops and clears it. The module is a
+// struct that writes through to its system, as in Unity.
 using System;
 using System.Collections.Generic;
 
@@ -20,20 +20,8 @@ namespace UnityEngine
     {
         [SerializeField] ParticleSystemCurveMode m_Mode;
         [SerializeField] float m_ConstantMin, m_ConstantMax, m_CurveMultiplier;
-        [SerializeField] AnimationCurve m_CurveMin, m_CurveMax;
 
-        public MinMaxCurve(float constant) { m_Mode = ParticleSystemCurveMode.Constant; m_ConstantMin = m_ConstantMax = constant; m_CurveMultiplier = 1f; m_CurveMin = m_CurveMax = null; }
-        public MinMaxCurve(float min, float max) { m_Mode = ParticleSystemCurveMode.TwoConstants; m_ConstantMin = min; m_ConstantMax = max; m_CurveMultiplier = 1f; m_CurveMin = m_CurveMax = null; }
-        public MinMaxCurve(float multiplier, AnimationCurve curve) { m_Mode = ParticleSystemCurveMode.Curve; m_ConstantMin = m_ConstantMax = 0f; m_CurveMultiplier = multiplier; m_CurveMin = null; m_CurveMax = curve; }
-
-        public ParticleSystemCurveMode mode { get => m_Mode; set => m_Mode = value; }
-        public float constant { get => m_ConstantMax; set { m_ConstantMax = value; m_ConstantMin = value; } }
-        public float constantMin { get => m_ConstantMin; set => m_ConstantMin = value; }
-        public float constantMax { get => m_ConstantMax; set => m_ConstantMax = value; }
-        public float curveMultiplier { get => m_CurveMultiplier; set => m_CurveMultiplier = value; }
-        public AnimationCurve curve { get => m_CurveMax; set => m_CurveMax = value; }
-        public AnimationCurve curveMin { get => m_CurveMin; set => m_CurveMin = value; }
-        public AnimationCurve curveMax { get => m_CurveMax; set => m_CurveMax = value; }
+        public MinMaxCurve(float constant) { m_Mode = ParticleSystemCurveMode.Constant; m_ConstantMin = m_ConstantMax = constant; m_CurveMultiplier = 1f; }
 
         /// <summary>The largest value the curve gives (used for how long particles live).</summary>
         internal float Max
@@ -49,20 +37,6 @@ namespace UnityEngine
             }
         }
 
-        public float Evaluate(float time) => Evaluate(time, 1f);
-        public float Evaluate(float time, float lerpFactor)
-        {
-            switch (m_Mode)
-            {
-                case ParticleSystemCurveMode.Constant: return m_ConstantMax;
-                case ParticleSystemCurveMode.TwoConstants: return Mathf.Lerp(m_ConstantMin, m_ConstantMax, lerpFactor);
-                case ParticleSystemCurveMode.Curve: return m_CurveMax != null ? m_CurveMax.Evaluate(time) * m_CurveMultiplier : m_CurveMultiplier;
-                default:
-                    float a = m_CurveMin != null ? m_CurveMin.Evaluate(time) : 0f, b = m_CurveMax != null ? m_CurveMax.Evaluate(time) : 0f;
-                    return Mathf.Lerp(a, b, lerpFactor) * m_CurveMultiplier;
-            }
-        }
-
         public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
     }
 
@@ -74,20 +48,13 @@ namespace UnityEngine
         [SerializeField] bool m_PlayOnAwake = true;
         [SerializeField] float m_SimulationSpeed = 1f;
         [SerializeField] bool m_UseUnscaledTime;
-        [SerializeField] MinMaxCurve m_StartDelay = 0f, m_StartLifetime = 5f, m_StartSpeed = 5f, m_StartSize = 1f;
-        [SerializeField] Color m_StartColor = Color.white;
-        [SerializeField] int m_MaxParticles = 1000;
-        // emission module
-        [SerializeField] bool m_EmissionEnabled = true;
-        [SerializeField] MinMaxCurve m_RateOverTime = 10f;
+        [SerializeField] MinMaxCurve m_StartDelay = 0f, m_StartLifetime = 5f;
         // shape module
         [SerializeField] bool m_ShapeEnabled = true;
         [SerializeField] ParticleSystemShapeType m_ShapeType = ParticleSystemShapeType.Cone;
         [SerializeField] ParticleSystemMeshShapeType m_MeshShapeType;
         [SerializeField] Sprite m_ShapeSprite;
-        [SerializeField] SpriteRenderer m_ShapeSpriteRenderer;
-        [SerializeField] Vector3 m_ShapePosition, m_ShapeRotation, m_ShapeScale = Vector3.one;
-        [SerializeField] float m_ShapeRadius = 1f, m_ShapeAngle = 25f;
+        [SerializeField] Vector3 m_ShapePosition, m_ShapeScale = Vector3.one;
 
         [NonSerialized] bool _playing, _paused;
         [NonSerialized] float _time, _age;
@@ -97,34 +64,7 @@ namespace UnityEngine
         public ParticleSystem() { ComponentClock.Add(this); }
 
         // ---- modules
-        public MainModule main => new MainModule(this);
-        public EmissionModule emission => new EmissionModule(this);
         public ShapeModule shape => new ShapeModule(this);
-
-        public struct MainModule
-        {
-            readonly ParticleSystem _ps;
-            internal MainModule(ParticleSystem ps) { _ps = ps; }
-            public float duration { get => _ps.m_Duration; set => _ps.m_Duration = Mathf.Max(0.05f, value); }
-            public bool loop { get => _ps.m_Looping; set => _ps.m_Looping = value; }
-            public bool playOnAwake { get => _ps.m_PlayOnAwake; set => _ps.m_PlayOnAwake = value; }
-            public float simulationSpeed { get => _ps.m_SimulationSpeed; set => _ps.m_SimulationSpeed = value; }
-            public bool useUnscaledTime { get => _ps.m_UseUnscaledTime; set => _ps.m_UseUnscaledTime = value; }
-            public MinMaxCurve startDelay { get => _ps.m_StartDelay; set => _ps.m_StartDelay = value; }
-            public MinMaxCurve startLifetime { get => _ps.m_StartLifetime; set => _ps.m_StartLifetime = value; }
-            public MinMaxCurve startSpeed { get => _ps.m_StartSpeed; set => _ps.m_StartSpeed = value; }
-            public MinMaxCurve startSize { get => _ps.m_StartSize; set => _ps.m_StartSize = value; }
-            public Color startColor { get => _ps.m_StartColor; set => _ps.m_StartColor = value; }
-            public int maxParticles { get => _ps.m_MaxParticles; set => _ps.m_MaxParticles = value; }
-        }
-
-        public struct EmissionModule
-        {
-            readonly ParticleSystem _ps;
-            internal EmissionModule(ParticleSystem ps) { _ps = ps; }
-            public bool enabled { get => _ps.m_EmissionEnabled; set => _ps.m_EmissionEnabled = value; }
-            public MinMaxCurve rateOverTime { get => _ps.m_RateOverTime; set => _ps.m_RateOverTime = value; }
-        }
 
         public struct ShapeModule
         {
@@ -134,44 +74,20 @@ namespace UnityEngine
             public ParticleSystemShapeType shapeType { get => _ps.m_ShapeType; set => _ps.m_ShapeType = value; }
             public ParticleSystemMeshShapeType meshShapeType { get => _ps.m_MeshShapeType; set => _ps.m_MeshShapeType = value; }
             public Sprite sprite { get => _ps.m_ShapeSprite; set => _ps.m_ShapeSprite = value; }
-            public SpriteRenderer spriteRenderer { get => _ps.m_ShapeSpriteRenderer; set => _ps.m_ShapeSpriteRenderer = value; }
             public Vector3 position { get => _ps.m_ShapePosition; set => _ps.m_ShapePosition = value; }
-            public Vector3 rotation { get => _ps.m_ShapeRotation; set => _ps.m_ShapeRotation = value; }
             public Vector3 scale { get => _ps.m_ShapeScale; set => _ps.m_ShapeScale = value; }
-            public float radius { get => _ps.m_ShapeRadius; set => _ps.m_ShapeRadius = value; }
-            public float angle { get => _ps.m_ShapeAngle; set => _ps.m_ShapeAngle = value; }
         }
 
         // ---- the old (obsolete in Unity, still compiling) shortcuts onto the main module
         public bool loop { get => m_Looping; set => m_Looping = value; }
         public float playbackSpeed { get => m_SimulationSpeed; set => m_SimulationSpeed = value; }
-        public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
-        public float duration => m_Duration;
 
         // ---- state
         public bool isPlaying { get { Sync(); return _playing && !_paused; } }
-        public bool isPaused { get { Sync(); return _paused; } }
-        public bool isStopped { get { Sync(); return !_playing && !_paused; } }
-        /// <summary>Emitting: playing, not paused, and within the duration (or looping).</summary>
-        public bool isEmitting { get { Sync(); return _playing && !_paused && (m_Looping || _age < m_Duration + m_StartDelay.Max); } }
-        /// <summary>Playback position in seconds within the duration.</summary>
-        public float time { get { Sync(); return _time; } set { Sync(); _time = Mathf.Clamp(value, 0f, m_Duration); _age = _time; } }
-        /// <summary>Only the particles made by Emit are counted (nothing else is simulated).</summary>
-        public int particleCount { get { Sync(); int n = 0; foreach (var e in _emitted) n += e.count; return Mathf.Min(n, m_MaxParticles); } }
-
-        public bool IsAlive() => IsAlive(true);
-        public bool IsAlive(bool withChildren)
-        {
-            Sync();
-            if (_playing || _paused || particleCount > 0) return true;
-            if (withChildren) foreach (var ps in Children()) if (ps.IsAlive(false)) return true;
-            return false;
-        }
 
         public void Play() => Play(true);
         public void Play(bool withChildren) { foreach (var ps in Family(withChildren)) ps.PlaySelf(); }
         public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);
-        public void Stop(bool withChildren) => Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
         {
             foreach (var ps in Family(withChildren))
@@ -183,24 +99,10 @@ namespace UnityEngine
         }
         public void Pause() => Pause(true);
         public void Pause(bool withChildren) { foreach (var ps in Family(withChildren)) { ps.Sync(); if (ps._playing) ps._paused = true; } }
-        public void Clear() => Clear(true);
-        public void Clear(bool withChildren) { foreach (var ps in Family(withChildren)) { ps.Sync(); ps._emitted.Clear(); } }
         public void Emit(int count)
         {
             Sync();
             if (count > 0) _emitted.Add((count, _clockNow + m_StartLifetime.Max));
-        }
-        /// <summary>Fast-forwards by t seconds (from the start when restart), leaving the system paused, as in Unity.</summary>
-        public void Simulate(float t, bool withChildren = true, bool restart = true, bool fixedTimeStep = true)
-        {
-            foreach (var ps in Family(withChildren))
-            {
-                ps.Sync();
-                if (restart) { ps._time = 0f; ps._age = 0f; ps._emitted.Clear(); }
-                ps._playing = true; ps._paused = false;
-                ps.Advance(t);
-                if (ps._playing) ps._paused = true;
-            }
         }
 
         void PlaySelf()
@@ -216,12 +118,6 @@ namespace UnityEngine
         {
             if (!withChildren || gameObject == null) return new[] { this };
             return gameObject.GetComponentsInChildren<ParticleSystem>(true);
-        }
-
-        IEnumerable<ParticleSystem> Children()
-        {
-            if (gameObject == null) yield break;
-            foreach (var ps in gameObject.GetComponentsInChildren<ParticleSystem>(true)) if (ps != this) yield return ps;
         }
 
         float _clockNow => m_UseUnscaledTime ? Time.unscaledTime : Time.time;

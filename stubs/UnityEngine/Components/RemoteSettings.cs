@@ -1,11 +1,10 @@
 // Stand-in for UnityEngine.RemoteSettings (plain headless engine replacement): no server is asked.
 // Every getter answers "no value" (the caller's default) unless values were loaded from a JSON file:
-// the shipped Resources/RemoteSettings.json, or one given to RemoteSettings.LoadFrom. Updated is raised only by ForceUpdate.
+// the shipped Resources/RemoteSettings.json, or one given to RemoteSettings.LoadFrom. No event is raised.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
@@ -40,44 +39,15 @@ namespace UnityEngine
             foreach (var p in obj.Properties()) _values[p.Name] = p.Value;
         }
 
-        /// <summary>Host-facing: forgets every loaded value.</summary>
-        public static void Clear() => _values.Clear();
-
-        /// <summary>Raises BeforeFetchFromServer, Updated and Completed, as a finished fetch would.</summary>
-        public static void ForceUpdate()
-        {
-            BeforeFetchFromServer?.Invoke();
-            Updated?.Invoke();
-            Completed?.Invoke(false, _values.Count > 0, 0);
-        }
-
-        public static bool WasLastUpdatedFromServer() => false;
         public static bool HasKey(string key) => key != null && _values.ContainsKey(key);
-        public static int GetCount() => _values.Count;
-        public static string[] GetKeys() => _values.Keys.ToArray();
 
-        public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue)
         {
             if (!HasKey(key)) return defaultValue;
             var v = _values[key];
             return v.Type == JTokenType.String ? (string)v : v.Type == JTokenType.Null ? defaultValue : v.ToString(Newtonsoft.Json.Formatting.None);
         }
-        public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => TryNumber(key, out var d) ? (int)d : defaultValue;
-        public static long GetLong(string key) => GetLong(key, 0L);
-        public static long GetLong(string key, long defaultValue) => TryNumber(key, out var d) ? (long)d : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => TryNumber(key, out var d) ? (float)d : defaultValue;
-        public static bool GetBool(string key) => GetBool(key, false);
-        public static bool GetBool(string key, bool defaultValue)
-        {
-            if (!HasKey(key)) return defaultValue;
-            var v = _values[key];
-            if (v.Type == JTokenType.Boolean) return (bool)v;
-            if (v.Type == JTokenType.String && bool.TryParse((string)v, out var b)) return b;
-            return TryNumber(key, out var d) ? d != 0 : defaultValue;
-        }
 
         static bool TryNumber(string key, out double d)
         {

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.WWW and WWWForm (plain headless engine replacement): there is no
-// network. A file:// URL or a plain local path reads the file (text, bytes; GetAudioClip gives a
+// network. A file:// URL or a plain local path reads the file (text; GetAudioClip gives a
 // blank clip named after the file); a missing file sets error. An http(s) (or any other web)
 // address fails as with no network: error set, nothing downloaded. The request is done at once;
 // `yield return www` waits for it as for any CustomYieldInstruction.
@@ -20,7 +20,6 @@ namespace UnityEngine
 
         public WWW(string url) : this(url, (byte[])null, null) { }
         public WWW(string url, WWWForm form) : this(url, form?.data, form?.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             _url = url ?? "";
@@ -50,34 +49,16 @@ namespace UnityEngine
 
         public override bool keepWaiting => false;
         public bool isDone => true;
-        public float progress => 1f;
-        public float uploadProgress => 1f;
-        public int bytesDownloaded => _bytes.Length;
-        public string url => _url;
         public string error => _error;
-        public byte[] bytes => _bytes;
         public string text => _bytes.Length >= 3 && _bytes[0] == 0xEF && _bytes[1] == 0xBB && _bytes[2] == 0xBF ? Encoding.UTF8.GetString(_bytes, 3, _bytes.Length - 3) : Encoding.UTF8.GetString(_bytes);
-        public Dictionary<string, string> responseHeaders => new Dictionary<string, string>();
 
         /// <summary>A blank clip named after the file; null when the request failed.</summary>
         public AudioClip GetAudioClip() => GetAudioClip(true, false, AudioType.UNKNOWN);
-        public AudioClip GetAudioClip(bool threeD) => GetAudioClip(threeD, false, AudioType.UNKNOWN);
-        public AudioClip GetAudioClip(bool threeD, bool stream) => GetAudioClip(threeD, stream, AudioType.UNKNOWN);
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
         {
             if (_error != null) return null;
             return new AudioClip { name = Path.GetFileNameWithoutExtension(LocalPath(_url) ?? _url) };
         }
-        public AudioClip audioClip => GetAudioClip();
-
-        public Texture2D texture
-        {
-            get { var t = new Texture2D(4, 4) { name = Path.GetFileNameWithoutExtension(LocalPath(_url) ?? _url) }; t.LoadImage(_bytes); return t; }
-        }
-        public void LoadImageIntoTexture(Texture2D tex) { if (tex != null) tex.LoadImage(_bytes); }
-
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s ?? "");
 
         public void Dispose() { }
     }
@@ -89,9 +70,7 @@ namespace UnityEngine
 
         public void AddField(string fieldName, string value) => AddField(fieldName, value, Encoding.UTF8);
         public void AddField(string fieldName, string value, Encoding e) => _fields.Add((fieldName, (e ?? Encoding.UTF8).GetBytes(value ?? ""), null, null));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
         public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream");
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) => AddBinaryData(fieldName, contents, fileName, "application/octet-stream");
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) => _fields.Add((fieldName, contents ?? new byte[0], fileName ?? "file.dat", mimeType ?? "application/octet-stream"));
 
         bool Multipart => _fields.Exists(f => f.fileName != null);

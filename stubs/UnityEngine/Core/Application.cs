@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-    public enum SystemLanguage { English = 10, Unknown = 43 }
 
     public static class Application
     {
@@ -21,23 +20,11 @@ namespace UnityEngine
                 return dir;
             }
         }
-        public static string dataPath => AppContext.BaseDirectory;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string temporaryCachePath => Path.GetTempPath();
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
-        public static bool isPlaying => true;
-        public static bool isFocused => true;
         public static string version => "1.0";
         public static string identifier => "com.game.headless";
-        public static string productName => "Game";
-        public static string companyName => "";
-        public static string unityVersion => "2019.4.0f1";
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
-        public static int targetFrameRate { get; set; } = 30;
-        public static bool runInBackground { get; set; }
 
         public static event Func<bool> wantsToQuit;
         public static event Action quitting;

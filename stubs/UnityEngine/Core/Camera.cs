@@ -5,7 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
     public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
 
     public struct Ray
@@ -13,34 +12,25 @@ namespace UnityEngine
         public Vector3 origin { get; set; }
         public Vector3 direction { get; set; }
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public sealed class Camera : Behaviour
     {
         public delegate void CameraCallback(Camera cam);
-        public static CameraCallback onPreCull, onPreRender, onPostRender;
+        public static CameraCallback onPostRender;
 
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; } = Color.black;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public RenderTexture targetTexture { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
-        public Rect pixelRect => new Rect(0, 0, pixelWidth, pixelHeight);
         public float aspect => (float)pixelWidth / pixelHeight;
 
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
-        public static Camera current => main;
-        public static Camera[] allCameras => Object.FindObjectsOfType<Camera>();
-        public static int allCamerasCount => allCameras.Length;
 
         Vector3 ToLocal(Vector3 world) => Quaternion.Inverse(transform.rotation) * (world - transform.position);
         Vector3 FromLocal(Vector3 local) => transform.position + transform.rotation * local;
@@ -70,7 +60,6 @@ namespace UnityEngine
             var far = ViewportToWorldPoint(new Vector3(position.x, position.y, 1f));
             return new Ray(transform.position, far - transform.position);
         }
-        public void Render() { }
     }
 
     public sealed class Canvas : Behaviour
@@ -83,12 +72,9 @@ namespace UnityEngine
         public bool pixelPerfect { get; set; }
         public bool overrideSorting { get; set; }
         public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int renderOrder => sortingOrder;
         public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
         public Canvas rootCanvas { get { var c = this; for (var t = transform.parent; t != null; t = t.parent) { var p = t.GetComponent<Canvas>(); if (p != null) c = p; } return c; } }
-        public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
         public static void ForceUpdateCanvases() { foreach (var c in Object.FindObjectsOfType<Canvas>()) c.Layout(); }
 
         /// <summary>A root screen-space canvas spans the screen: one unit a pixel (divided by scaleFactor),

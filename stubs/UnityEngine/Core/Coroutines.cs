@@ -15,7 +15,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -25,35 +24,11 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float _until = -1f;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (_until < 0) _until = Time.realtimeSinceStartup + waitTime;
-                if (Time.realtimeSinceStartup + 1e-5f < _until) return true;
-                _until = -1f;
-                return false;
-            }
-        }
-    }
-
     public sealed class WaitUntil : CustomYieldInstruction
     {
         readonly Func<bool> _predicate;
         public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
         public override bool keepWaiting => !_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting => _predicate();
     }
 
     public class AsyncOperation : YieldInstruction
@@ -64,13 +39,7 @@ namespace UnityEngine
         internal Action<bool> AllowChanged;
         public bool isDone => _done;
         public float progress => _done ? 1f : _progress;
-        public int priority { get; set; }
         public bool allowSceneActivation { get => _allow; set { _allow = value; AllowChanged?.Invoke(value); } }
-        public event Action<AsyncOperation> completed
-        {
-            add { _completed += value; if (_done) value(this); }
-            remove { _completed -= value; }
-        }
         Action<AsyncOperation> _completed;
         internal void Complete() { if (_done) return; _done = true; _progress = 1f; _completed?.Invoke(this); }
     }
@@ -78,7 +47,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour Owner;
-        internal readonly IEnumerator Root;
         internal readonly string MethodName;
         readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         object _wait;
@@ -88,7 +56,7 @@ namespace UnityEngine
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
-            Owner = owner; Root = routine; MethodName = methodName;
+            Owner = owner; MethodName = methodName;
             _stack.Push(routine);
         }
 

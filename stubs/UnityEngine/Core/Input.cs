@@ -12,10 +12,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
         public TouchType type { get; set; }
     }
@@ -48,42 +44,18 @@ namespace UnityEngine
 
         public static Vector3 mousePosition => _mouse;
         public static Vector2 mouseScrollDelta => Vector2.zero;
-        public static bool mousePresent => true;
         public static bool GetMouseButton(int button) => button >= 0 && button < 3 && _button[button];
         public static bool GetMouseButtonDown(int button) => button >= 0 && button < 3 && _buttonDown[button];
         public static bool GetMouseButtonUp(int button) => button >= 0 && button < 3 && _buttonUp[button];
 
         public static bool GetKey(KeyCode key) => _keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => _keysDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => _keysUp.Contains(key);
-        public static bool GetKey(string name) => TryKey(name, out var k) && GetKey(k);
-        public static bool GetKeyDown(string name) => TryKey(name, out var k) && GetKeyDown(k);
-        public static bool GetKeyUp(string name) => TryKey(name, out var k) && GetKeyUp(k);
-        public static bool anyKey => _keys.Count > 0 || _button[0] || _button[1] || _button[2];
-        public static bool anyKeyDown => _keysDown.Count > 0 || _buttonDown[0] || _buttonDown[1] || _buttonDown[2];
         public static string inputString => _inputString;
-        static bool TryKey(string name, out KeyCode k) => Enum.TryParse(name.Replace(" ", ""), true, out k);
-
-        public static float GetAxis(string axisName) => GetAxisRaw(axisName);
-        public static float GetAxisRaw(string axisName)
-        {
-            switch (axisName)
-            {
-                case "Horizontal": return (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1 : 0) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1 : 0);
-                case "Vertical": return (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1 : 0) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1 : 0);
-                default: return 0;
-            }
-        }
-        public static bool GetButton(string buttonName) => false;
-        public static bool GetButtonDown(string buttonName) => false;
-        public static bool GetButtonUp(string buttonName) => false;
 
         public static int touchCount => 0;
         public static Touch[] touches => Array.Empty<Touch>();
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
-        public static bool touchSupported => false;
         public static bool multiTouchEnabled { get; set; }
-        public static bool simulateMouseWithTouches { get; set; } = true;
 
         internal static void EndFrame()
         {

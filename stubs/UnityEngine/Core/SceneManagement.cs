@@ -17,18 +17,13 @@ namespace UnityEngine.SceneManagement
         public int handle => _handle;
         internal SceneManager.Loaded Info => SceneManager.Find(_handle);
         public string name => _handle == SceneManager.DontDestroyHandle ? "DontDestroyOnLoad" : Info?.Name;
-        public string path => Info == null ? "" : "Assets/Scenes/" + Info.Name + ".unity";
         public int buildIndex => Info?.BuildIndex ?? -1;
         public bool isLoaded => Info != null || _handle == SceneManager.DontDestroyHandle;
         public bool IsValid() => isLoaded;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects() { int h = _handle; return GameObject.Roots.Where(g => g._sceneHandle == h).ToArray(); }
-        public void GetRootGameObjects(List<GameObject> roots) { roots.Clear(); roots.AddRange(GetRootGameObjects()); }
         public bool Equals(Scene other) => _handle == other._handle;
         public override bool Equals(object o) => o is Scene s && Equals(s);
         public override int GetHashCode() => _handle;
-        public static bool operator ==(Scene a, Scene b) => a._handle == b._handle;
-        public static bool operator !=(Scene a, Scene b) => a._handle != b._handle;
     }
 
     public static class SceneManager
@@ -68,20 +63,8 @@ namespace UnityEngine.SceneManagement
         }
         internal static Loaded Find(int handle) => _loaded.FirstOrDefault(l => l.Handle == handle);
 
-        public static int sceneCount => _loaded.Count;
-        public static int sceneCountInBuildSettings => _build.Count;
         public static Scene GetActiveScene() => new Scene(ActiveHandle);
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.IsValid() || scene.handle == DontDestroyHandle) return false;
-            var old = GetActiveScene();
-            _active = scene.handle;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
-        public static Scene GetSceneAt(int index) => new Scene(_loaded[index].Handle);
         public static Scene GetSceneByName(string name) => new Scene(_loaded.FirstOrDefault(l => l.Name == name)?.Handle ?? 0);
-        public static Scene GetSceneByBuildIndex(int i) => new Scene(_loaded.FirstOrDefault(l => l.BuildIndex == i)?.Handle ?? 0);
 
         static int IndexOf(string name)
         {
@@ -91,14 +74,11 @@ namespace UnityEngine.SceneManagement
         }
 
         public static void LoadScene(string sceneName) => LoadScene(IndexOf(sceneName), LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadScene(IndexOf(sceneName), mode);
         public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Queue(sceneBuildIndex, mode);
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => Queue(IndexOf(sceneName), LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(IndexOf(sceneName), mode);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => Queue(sceneBuildIndex, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => Queue(sceneBuildIndex, mode);
 
         static AsyncOperation Queue(int index, LoadSceneMode mode)
         {
@@ -109,7 +89,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
-        public static AsyncOperation UnloadSceneAsync(int buildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(buildIndex));
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
             var op = new AsyncOperation();
@@ -119,7 +98,6 @@ namespace UnityEngine.SceneManagement
             op.Complete();
             return op;
         }
-        [Obsolete] public static bool UnloadScene(string sceneName) { UnloadSceneAsync(sceneName); return true; }
 
         static void Unload(Loaded l)
         {

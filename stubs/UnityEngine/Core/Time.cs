@@ -8,13 +8,8 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float timeSinceLevelLoad => time - _levelLoadTime;
         public static float realtimeSinceStartup => unscaledTime;
-        public static float fixedTime => time;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float smoothDeltaTime => deltaTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; private set; }
         public static float timeScale { get => _timeScale; set => _timeScale = value < 0 ? 0 : value; }
         static float _levelLoadTime;

@@ -1,12 +1,10 @@
 // Stand-in for UnityEngine.EventSystems event data (plain headless engine replacement):
-// BaseEventData, PointerEventData, AxisEventData and RaycastResult, holding what the event system
+// BaseEventData, PointerEventData and RaycastResult, holding what the event system
 // fills in when it delivers an event.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
-    public enum MoveDirection { Left = 0, Up = 1, Right = 2, Down = 3, None = 4 }
-
     public abstract class AbstractEventData
     {
         protected bool m_Used;
@@ -17,27 +15,12 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData : AbstractEventData
     {
-        readonly EventSystem m_EventSystem;
-        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-        public BaseInputModule currentInputModule => m_EventSystem != null ? m_EventSystem.currentInputModule : null;
-        public GameObject selectedObject
-        {
-            get => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
-            set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
-        }
-    }
-
-    public class AxisEventData : BaseEventData
-    {
-        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 moveVector { get; set; }
-        public MoveDirection moveDir { get; set; }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-        public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
 
         GameObject m_PointerPress;
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
@@ -61,8 +44,6 @@ namespace UnityEngine.EventSystems
         public bool useDragThreshold { get; set; } = true;
         public bool dragging { get; set; }
         public InputButton button { get; set; }
-        public Camera enterEventCamera => pointerCurrentRaycast.module != null ? pointerCurrentRaycast.module.eventCamera : null;
-        public Camera pressEventCamera => pointerPressRaycast.module != null ? pointerPressRaycast.module.eventCamera : null;
         public GameObject pointerPress
         {
             get => m_PointerPress;
@@ -77,18 +58,13 @@ namespace UnityEngine.EventSystems
     {
         GameObject m_GameObject;
         public GameObject gameObject { get => m_GameObject; set => m_GameObject = value; }
-        public BaseRaycaster module;
-        public float distance;
         public float index;
         public int depth;
-        public int sortingLayer;
         public int sortingOrder;
         public Vector3 worldPosition;
         public Vector3 worldNormal;
         public Vector2 screenPosition;
-        public int displayIndex;
         public bool isValid => m_GameObject != null;
-        public void Clear() { this = default; }
         public override string ToString() => isValid ? "Name: " + m_GameObject + "\nsortingOrder: " + sortingOrder + "\ndepth: " + depth : "";
     }
 }

@@ -16,7 +16,7 @@ namespace UnityEngine.EventSystems
     public class EventTrigger : MonoBehaviour,
         IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler,
         IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler, IScrollHandler,
-        IUpdateSelectedHandler, ISelectHandler, IDeselectHandler, IMoveHandler, ISubmitHandler, ICancelHandler
+        IUpdateSelectedHandler, ISelectHandler, IDeselectHandler, ISubmitHandler, ICancelHandler
     {
         [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
 
@@ -30,7 +30,6 @@ namespace UnityEngine.EventSystems
         [SerializeField] List<Entry> m_Delegates = new List<Entry>();
 
         public List<Entry> triggers { get => m_Delegates; set => m_Delegates = value; }
-        [Obsolete("Please use triggers instead")] public List<Entry> delegates { get => triggers; set => triggers = value; }
 
         void Execute(EventTriggerType id, BaseEventData eventData)
         {
@@ -53,7 +52,6 @@ namespace UnityEngine.EventSystems
         public virtual void OnUpdateSelected(BaseEventData eventData) => Execute(EventTriggerType.UpdateSelected, eventData);
         public virtual void OnSelect(BaseEventData eventData) => Execute(EventTriggerType.Select, eventData);
         public virtual void OnDeselect(BaseEventData eventData) => Execute(EventTriggerType.Deselect, eventData);
-        public virtual void OnMove(AxisEventData eventData) => Execute(EventTriggerType.Move, eventData);
         public virtual void OnSubmit(BaseEventData eventData) => Execute(EventTriggerType.Submit, eventData);
         public virtual void OnCancel(BaseEventData eventData) => Execute(EventTriggerType.Cancel, eventData);
     }

@@ -30,7 +30,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler { get; } = (h, d) => h.OnUpdateSelected(d);
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
-        public static EventFunction<IMoveHandler> moveHandler { get; } = (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));
         public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
         public static EventFunction<ICancelHandler> cancelHandler { get; } = (h, d) => h.OnCancel(d);
 
@@ -70,12 +69,6 @@ namespace UnityEngine.EventSystems
             for (var t = root != null ? root.transform : null; t != null; t = t.parent)
                 if (CanHandleEvent<T>(t.gameObject)) return t.gameObject;
             return null;
-        }
-
-        public static void GetEventChain(GameObject root, IList<Transform> eventChain)
-        {
-            eventChain.Clear();
-            for (var t = root != null ? root.transform : null; t != null; t = t.parent) eventChain.Add(t);
         }
     }
 }

@@ -34,7 +34,7 @@ namespace UnityEngine.EventSystems
         }
 
         // ---- raycast
-        struct Hit { public Graphic graphic; public int overlay, order, index; public Canvas canvas; }
+        struct Hit { public Graphic graphic; public int overlay, order, index; }
 
         internal static List<RaycastResult> Raycast(Vector2 point)
         {
@@ -47,11 +47,9 @@ namespace UnityEngine.EventSystems
             for (int i = 0; i < hits.Count; i++)
             {
                 var h = hits[i];
-                var rootCanvas = h.canvas.rootCanvas;
                 results.Add(new RaycastResult
                 {
                     gameObject = h.graphic.gameObject,
-                    module = rootCanvas.GetComponent<BaseRaycaster>(),
                     index = i,
                     depth = h.index,
                     sortingOrder = h.order,
@@ -95,7 +93,7 @@ namespace UnityEngine.EventSystems
                     if (!(comps[i] is Graphic gr) || !Object.Alive(gr) || !gr.enabled || !gr.raycastTarget) continue;
                     if (contains == null) contains = ScreenRectContains(rt, canvas, point);
                     if (contains == true)
-                        hits.Add(new Hit { graphic = gr, overlay = overlay, order = order, index = myIndex, canvas = canvas });
+                        hits.Add(new Hit { graphic = gr, overlay = overlay, order = order, index = myIndex });
                 }
             }
             var children = go.transform.Children;
@@ -342,15 +340,5 @@ namespace UnityEngine.EventSystems
             var cam = Camera.main;
             return cam != null ? (Vector2)cam.WorldToScreenPoint(go.transform.position) : (Vector2)go.transform.position;
         }
-
-        /// <summary>True when a pointer at this screen point would hit the object or one of its children first.</summary>
-        public static bool IsTopmostAt(GameObject go, Vector2 screenPoint)
-        {
-            var hits = UIInput.Raycast(screenPoint);
-            return hits.Count > 0 && hits[0].gameObject.transform.IsChildOf(go.transform);
-        }
-
-        /// <summary>The UI objects a pointer at this screen point hits, topmost first.</summary>
-        public static List<GameObject> RaycastAll(Vector2 screenPoint) => UIInput.Raycast(screenPoint).Select(r => r.gameObject).ToList();
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's AnimationCurve and Keyframe (plain headless engine replacement).
 using System;
-using System.Collections.Generic;
 using Newtonsoft.Json;
 
 namespace UnityEngine
@@ -14,22 +13,6 @@ namespace UnityEngine
         [SerializeField] private float m_Value;
         [SerializeField] private float m_InTangent;
         [SerializeField] private float m_OutTangent;
-
-        public Keyframe(float time, float value)
-        {
-            m_Time = time;
-            m_Value = value;
-            m_InTangent = 0;
-            m_OutTangent = 0;
-        }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            m_Time = time;
-            m_Value = value;
-            m_InTangent = inTangent;
-            m_OutTangent = outTangent;
-        }
 
         public float time { get => m_Time; set => m_Time = value; }
         public float value { get => m_Value; set => m_Value = value; }
@@ -50,41 +33,7 @@ namespace UnityEngine
 
         public AnimationCurve() { }
 
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        /// <summary>A copy of the keys; assigning sorts them by time.</summary>
-        public Keyframe[] keys
-        {
-            get => Curve.Length == 0 ? new Keyframe[0] : (Keyframe[])Curve.Clone();
-            set
-            {
-                var list = new List<Keyframe>(value ?? new Keyframe[0]);
-                StableSortByTime(list);
-                m_Curve = list.ToArray();
-            }
-        }
-
         private Keyframe[] Curve => m_Curve ?? (m_Curve = new Keyframe[0]);
-
-        public int length => Curve.Length;
-
-        public Keyframe this[int index] => Curve[index];
-
-        private static void StableSortByTime(List<Keyframe> list)
-        {
-            // Insertion sort: stable and fine for the handful of keys a curve holds.
-            for (int i = 1; i < list.Count; i++)
-            {
-                Keyframe k = list[i];
-                int j = i - 1;
-                while (j >= 0 && list[j].time > k.time)
-                {
-                    list[j + 1] = list[j];
-                    j--;
-                }
-                list[j + 1] = k;
-            }
-        }
 
         public float Evaluate(float time)
         {
@@ -122,75 +71,6 @@ namespace UnityEngine
             float d = -2F * t3 + 3F * t2;
             return a * k0.value + b * m0 + c * m1 + d * k1.value;
         }
-
-        /// <summary>Adds the key in time order; -1 (and nothing added) if a key already sits at that time.</summary>
-        public int AddKey(Keyframe key)
-        {
-            Keyframe[] k = Curve;
-            int index = 0;
-            while (index < k.Length && k[index].time < key.time) index++;
-            if (index < k.Length && k[index].time == key.time) return -1;
-            var list = new List<Keyframe>(k);
-            list.Insert(index, key);
-            m_Curve = list.ToArray();
-            return index;
-        }
-
-        /// <summary>Adds a key with smooth tangents (the mean slope to its neighbours).</summary>
-        public int AddKey(float time, float value)
-        {
-            int index = AddKey(new Keyframe(time, value));
-            if (index < 0) return index;
-            Keyframe[] k = m_Curve;
-            int n = k.Length;
-            if (n < 2) return index;
-            float slope;
-            if (index == 0) slope = Slope(k[0], k[1]);
-            else if (index == n - 1) slope = Slope(k[n - 2], k[n - 1]);
-            else slope = 0.5F * Slope(k[index - 1], k[index]) + 0.5F * Slope(k[index], k[index + 1]);
-            k[index].inTangent = slope;
-            k[index].outTangent = slope;
-            return index;
-        }
-
-        private static float Slope(Keyframe a, Keyframe b)
-        {
-            float dx = b.time - a.time;
-            return dx == 0F ? 0F : (b.value - a.value) / dx;
-        }
-
-        /// <summary>Replaces the key at index; returns its new index after re-sorting.</summary>
-        public int MoveKey(int index, Keyframe key)
-        {
-            RemoveKey(index);
-            int newIndex = AddKey(key);
-            return newIndex;
-        }
-
-        public void RemoveKey(int index)
-        {
-            var list = new List<Keyframe>(Curve);
-            list.RemoveAt(index);
-            m_Curve = list.ToArray();
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0.0f, tangent),
-                new Keyframe(timeEnd, valueEnd, tangent, 0.0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0.0f, 0.0f),
-                new Keyframe(timeEnd, valueEnd, 0.0f, 0.0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-            => Linear(timeStart, value, timeEnd, value);
 
         public override bool Equals(object o) => o is AnimationCurve other && Equals(other);
 

@@ -84,9 +84,6 @@ namespace UnityEngine
 
         public static Matrix4x4 zero => new Matrix4x4(Vector4.zero, Vector4.zero, Vector4.zero, Vector4.zero);
 
-        public static Matrix4x4 identity => new Matrix4x4(
-            new Vector4(1, 0, 0, 0), new Vector4(0, 1, 0, 0), new Vector4(0, 0, 1, 0), new Vector4(0, 0, 0, 1));
-
         public Vector4 GetColumn(int index)
         {
             switch (index)
@@ -97,34 +94,6 @@ namespace UnityEngine
                 case 3: return new Vector4(m03, m13, m23, m33);
                 default: throw new IndexOutOfRangeException("Invalid column index!");
             }
-        }
-
-        public Vector4 GetRow(int index)
-        {
-            switch (index)
-            {
-                case 0: return new Vector4(m00, m01, m02, m03);
-                case 1: return new Vector4(m10, m11, m12, m13);
-                case 2: return new Vector4(m20, m21, m22, m23);
-                case 3: return new Vector4(m30, m31, m32, m33);
-                default: throw new IndexOutOfRangeException("Invalid row index!");
-            }
-        }
-
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x;
-            this[1, index] = column.y;
-            this[2, index] = column.z;
-            this[3, index] = column.w;
-        }
-
-        public void SetRow(int index, Vector4 row)
-        {
-            this[index, 0] = row.x;
-            this[index, 1] = row.y;
-            this[index, 2] = row.z;
-            this[index, 3] = row.w;
         }
 
         public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
@@ -152,38 +121,6 @@ namespace UnityEngine
             return res;
         }
 
-        public static Vector4 operator *(Matrix4x4 lhs, Vector4 vector)
-        {
-            Vector4 res;
-            res.x = lhs.m00 * vector.x + lhs.m01 * vector.y + lhs.m02 * vector.z + lhs.m03 * vector.w;
-            res.y = lhs.m10 * vector.x + lhs.m11 * vector.y + lhs.m12 * vector.z + lhs.m13 * vector.w;
-            res.z = lhs.m20 * vector.x + lhs.m21 * vector.y + lhs.m22 * vector.z + lhs.m23 * vector.w;
-            res.w = lhs.m30 * vector.x + lhs.m31 * vector.y + lhs.m32 * vector.z + lhs.m33 * vector.w;
-            return res;
-        }
-
-        /// <summary>Compares column by column with Vector4's approximate equality, as Unity does.</summary>
-        public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs)
-            => lhs.GetColumn(0) == rhs.GetColumn(0) && lhs.GetColumn(1) == rhs.GetColumn(1)
-               && lhs.GetColumn(2) == rhs.GetColumn(2) && lhs.GetColumn(3) == rhs.GetColumn(3);
-
-        public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) => !(lhs == rhs);
-
-        /// <summary>Transforms a position, with the projective divide.</summary>
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            Vector3 res;
-            res.x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-            res.y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-            res.z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-            float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            w = 1F / w;
-            res.x *= w;
-            res.y *= w;
-            res.z *= w;
-            return res;
-        }
-
         /// <summary>Transforms a position by an affine matrix (no projective divide).</summary>
         public Vector3 MultiplyPoint3x4(Vector3 point)
         {
@@ -193,37 +130,6 @@ namespace UnityEngine
             res.z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
             return res;
         }
-
-        /// <summary>Transforms a direction (no translation).</summary>
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
-            Vector3 res;
-            res.x = m00 * vector.x + m01 * vector.y + m02 * vector.z;
-            res.y = m10 * vector.x + m11 * vector.y + m12 * vector.z;
-            res.z = m20 * vector.x + m21 * vector.y + m22 * vector.z;
-            return res;
-        }
-
-        public static Matrix4x4 Scale(Vector3 vector)
-        {
-            Matrix4x4 m = zero;
-            m.m00 = vector.x;
-            m.m11 = vector.y;
-            m.m22 = vector.z;
-            m.m33 = 1F;
-            return m;
-        }
-
-        public static Matrix4x4 Translate(Vector3 vector)
-        {
-            Matrix4x4 m = identity;
-            m.m03 = vector.x;
-            m.m13 = vector.y;
-            m.m23 = vector.z;
-            return m;
-        }
-
-        public static Matrix4x4 Rotate(Quaternion q) => TRS(Vector3.zero, q, Vector3.one);
 
         /// <summary>Translation, rotation and scale: M = T * R * S.</summary>
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -239,25 +145,6 @@ namespace UnityEngine
             m.m02 = (xz + wy) * s.z; m.m12 = (yz - wx) * s.z; m.m22 = (1F - (xx + yy)) * s.z; m.m32 = 0F;
             m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z; m.m33 = 1F;
             return m;
-        }
-
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
-        public static Matrix4x4 Inverse(Matrix4x4 m) => m.inverse;
-        public static Matrix4x4 Transpose(Matrix4x4 m) => m.transpose;
-        public static float Determinant(Matrix4x4 m) => m.determinant;
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                Matrix4x4 t;
-                t.m00 = m00; t.m01 = m10; t.m02 = m20; t.m03 = m30;
-                t.m10 = m01; t.m11 = m11; t.m12 = m21; t.m13 = m31;
-                t.m20 = m02; t.m21 = m12; t.m22 = m22; t.m23 = m32;
-                t.m30 = m03; t.m31 = m13; t.m32 = m23; t.m33 = m33;
-                return t;
-            }
         }
 
         private double[] ToRowMajor()
@@ -285,16 +172,6 @@ namespace UnityEngine
             return inv;
         }
 
-        public float determinant
-        {
-            get
-            {
-                double[] m = ToRowMajor();
-                double[] inv = Cofactors(m);
-                return (float)(m[0] * inv[0] + m[1] * inv[4] + m[2] * inv[8] + m[3] * inv[12]);
-            }
-        }
-
         /// <summary>General inverse; a singular matrix gives the zero matrix.</summary>
         public Matrix4x4 inverse
         {
@@ -314,59 +191,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isIdentity => this == identity;
-
-        /// <summary>The rotation part (the scale divided out of the columns).</summary>
-        public Quaternion rotation
-        {
-            get
-            {
-                Vector3 forward = new Vector3(m02, m12, m22);
-                Vector3 up = new Vector3(m01, m11, m21);
-                if (forward.sqrMagnitude < 1e-20f || up.sqrMagnitude < 1e-20f) return Quaternion.identity;
-                return Quaternion.LookRotation(forward, up);
-            }
-        }
-
-        /// <summary>Scale along the rotated axes: the diagonal of rotation⁻¹ * M (signs kept).</summary>
-        public Vector3 lossyScale
-        {
-            get
-            {
-                Quaternion inv = Quaternion.Inverse(rotation);
-                Vector3 c0 = inv * new Vector3(m00, m10, m20);
-                Vector3 c1 = inv * new Vector3(m01, m11, m21);
-                Vector3 c2 = inv * new Vector3(m02, m12, m22);
-                return new Vector3(c0.x, c1.y, c2.z);
-            }
-        }
-
-        /// <summary>OpenGL-style orthographic projection, as Unity builds it.</summary>
-        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            Matrix4x4 m = identity;
-            m.m00 = 2F / (right - left);
-            m.m11 = 2F / (top - bottom);
-            m.m22 = -2F / (zFar - zNear);
-            m.m03 = -(right + left) / (right - left);
-            m.m13 = -(top + bottom) / (top - bottom);
-            m.m23 = -(zFar + zNear) / (zFar - zNear);
-            return m;
-        }
-
-        /// <summary>OpenGL-style perspective projection; fov is vertical, in degrees.</summary>
-        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-        {
-            float f = 1F / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5F);
-            Matrix4x4 m = zero;
-            m.m00 = f / aspect;
-            m.m11 = f;
-            m.m22 = (zFar + zNear) / (zNear - zFar);
-            m.m23 = 2F * zFar * zNear / (zNear - zFar);
-            m.m32 = -1F;
-            return m;
-        }
-
         public override bool Equals(object other) => other is Matrix4x4 m && Equals(m);
 
         public bool Equals(Matrix4x4 other)
@@ -377,7 +201,6 @@ namespace UnityEngine
             => GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
 
         public override string ToString() => ToString(null, null);
-        public string ToString(string format) => ToString(format, null);
 
         public string ToString(string format, IFormatProvider formatProvider)
         {

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine's Random (plain headless engine replacement).
-using System;
 
 namespace UnityEngine
 {
@@ -40,40 +39,6 @@ namespace UnityEngine
             if (minInclusive > maxExclusive)
                 return (int)((long)minInclusive - s_Rng.NextInt64(0, (long)minInclusive - maxExclusive));
             return minInclusive;
-        }
-
-        /// <summary>A point inside or on the circle of radius 1 (uniform over the disc).</summary>
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double angle = s_Rng.NextDouble() * 2.0 * Math.PI;
-                double radius = Math.Sqrt(NextInclusive01());
-                return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
-            }
-        }
-
-        /// <summary>A point on the sphere of radius 1 (uniform over the surface).</summary>
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                double z = 2.0 * s_Rng.NextDouble() - 1.0;
-                double angle = s_Rng.NextDouble() * 2.0 * Math.PI;
-                double r = Math.Sqrt(Math.Max(0.0, 1.0 - z * z));
-                return new Vector3((float)(r * Math.Cos(angle)), (float)(r * Math.Sin(angle)), (float)z);
-            }
-        }
-
-        /// <summary>A point inside or on the sphere of radius 1 (uniform over the ball).</summary>
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                Vector3 dir = onUnitSphere;
-                float radius = (float)Math.Cbrt(NextInclusive01());
-                return dir * radius;
-            }
         }
     }
 }

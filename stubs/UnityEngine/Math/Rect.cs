@@ -23,26 +23,6 @@ namespace UnityEngine
             this.x = x; this.y = y; this.width = width; this.height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size)
-        {
-            x = position.x; y = position.y; width = size.x; height = size.y;
-        }
-
-        public Rect(Rect source)
-        {
-            x = source.x; y = source.y; width = source.width; height = source.height;
-        }
-
-        public static Rect zero => new Rect(0.0f, 0.0f, 0.0f, 0.0f);
-
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-            => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-
-        public void Set(float x, float y, float width, float height)
-        {
-            this.x = x; this.y = y; this.width = width; this.height = height;
-        }
-
         public Vector2 position
         {
             get => new Vector2(x, y);
@@ -100,43 +80,6 @@ namespace UnityEngine
         public bool Contains(Vector2 point)
             => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 
-        public bool Contains(Vector3 point)
-            => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-
-        public bool Contains(Vector3 point, bool allowInverse)
-        {
-            if (!allowInverse) return Contains(point);
-            bool xAxis = (width < 0f && point.x <= x && point.x > x + width) || (width >= 0f && point.x >= x && point.x < x + width);
-            bool yAxis = (height < 0f && point.y <= y && point.y > y + height) || (height >= 0f && point.y >= y && point.y < y + height);
-            return xAxis && yAxis;
-        }
-
-        private static Rect OrderMinMax(Rect rect)
-        {
-            if (rect.x > rect.x + rect.width) { rect.x += rect.width; rect.width = -rect.width; }
-            if (rect.y > rect.y + rect.height) { rect.y += rect.height; rect.height = -rect.height; }
-            return rect;
-        }
-
-        public bool Overlaps(Rect other)
-            => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-
-        public bool Overlaps(Rect other, bool allowInverse)
-        {
-            Rect self = this;
-            if (allowInverse)
-            {
-                self = OrderMinMax(self);
-                other = OrderMinMax(other);
-            }
-            return self.Overlaps(other);
-        }
-
-        public static bool operator ==(Rect lhs, Rect rhs)
-            => lhs.x == rhs.x && lhs.y == rhs.y && lhs.width == rhs.width && lhs.height == rhs.height;
-
-        public static bool operator !=(Rect lhs, Rect rhs) => !(lhs == rhs);
-
         public override bool Equals(object other) => other is Rect r && Equals(r);
         public bool Equals(Rect other)
             => x.Equals(other.x) && y.Equals(other.y) && width.Equals(other.width) && height.Equals(other.height);
@@ -144,7 +87,6 @@ namespace UnityEngine
             => x.GetHashCode() ^ (width.GetHashCode() << 2) ^ (y.GetHashCode() >> 2) ^ (height.GetHashCode() >> 1);
 
         public override string ToString() => ToString(null, null);
-        public string ToString(string format) => ToString(format, null);
 
         public string ToString(string format, IFormatProvider formatProvider)
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Grid, GridLayout and UnityEngine.Tilemaps (Tilemap, TileBase, Tile)
+// Stand-in for UnityEngine.Grid, GridLayout and UnityEngine.Tilemaps (Tilemap, TileBase)
 // (plain headless engine replacement): nothing is drawn; a tilemap keeps its tiles by cell, and
 // converts between cells and world positions through its Grid (the Grid on itself or a parent:
 // cell size, gap, rectangle or isometric layout) and its own transform.
@@ -10,7 +10,6 @@ namespace UnityEngine
     public class GridLayout : Behaviour
     {
         public enum CellLayout { Rectangle = 0, Hexagon = 1, Isometric = 2, IsometricZAsY = 3 }
-        public enum CellSwizzle { XYZ = 0, XZY = 1, YXZ = 2, YZX = 3, ZXY = 4, ZYX = 5 }
 
         public Vector3 cellSize => CellSizeValue;
         public Vector3 cellGap => CellGapValue;
@@ -19,15 +18,6 @@ namespace UnityEngine
         internal virtual Vector3 CellGapValue => Vector3.zero;
         internal virtual CellLayout CellLayoutValue => CellLayout.Rectangle;
 
-        /// <summary>The cell's origin corner in local space (bottom vertex of the diamond when isometric).</summary>
-        public Vector3 CellToLocal(Vector3Int cell) => CellToLocalInterpolated(new Vector3(cell.x, cell.y, cell.z));
-        public Vector3 CellToLocalInterpolated(Vector3 cell)
-        {
-            Vector3 s = cellSize, g = cellGap;
-            if (cellLayout == CellLayout.Isometric || cellLayout == CellLayout.IsometricZAsY)
-                return new Vector3((cell.x - cell.y) * s.x * 0.5f, (cell.x + cell.y) * s.y * 0.5f + (cellLayout == CellLayout.IsometricZAsY ? cell.z * s.z : 0f), cellLayout == CellLayout.Isometric ? cell.z * s.z : 0f);
-            return new Vector3(cell.x * (s.x + g.x), cell.y * (s.y + g.y), cell.z * (s.z + g.z));
-        }
         public Vector3 LocalToCellInterpolated(Vector3 local)
         {
             Vector3 s = cellSize, g = cellGap;
@@ -43,13 +33,8 @@ namespace UnityEngine
             var c = LocalToCellInterpolated(local);
             return new Vector3Int(Mathf.FloorToInt(c.x + 1e-5f), Mathf.FloorToInt(c.y + 1e-5f), Mathf.FloorToInt(c.z + 1e-5f));
         }
-        public Vector3 CellToWorld(Vector3Int cell) => LocalToWorld(CellToLocal(cell));
         public Vector3Int WorldToCell(Vector3 world) => LocalToCell(WorldToLocal(world));
-        public Vector3 LocalToWorld(Vector3 local) => transform != null ? transform.TransformPoint(local) : local;
         public Vector3 WorldToLocal(Vector3 world) => transform != null ? transform.InverseTransformPoint(world) : world;
-        /// <summary>The cell's middle in world space.</summary>
-        public Vector3 GetCellCenterWorld(Vector3Int cell) => LocalToWorld(GetCellCenterLocal(cell));
-        public Vector3 GetCellCenterLocal(Vector3Int cell) => CellToLocalInterpolated(new Vector3(cell.x + 0.5f, cell.y + 0.5f, cell.z));
 
         static float Div(float a, float b) => b != 0 ? a / b : 0f;
     }
@@ -60,9 +45,6 @@ namespace UnityEngine
         [SerializeField] Vector3 m_CellGap = Vector3.zero;
         [SerializeField] CellLayout m_CellLayout = CellLayout.Rectangle;
 
-        public new Vector3 cellSize { get => m_CellSize; set => m_CellSize = value; }
-        public new Vector3 cellGap { get => m_CellGap; set => m_CellGap = value; }
-        public new CellLayout cellLayout { get => m_CellLayout; set => m_CellLayout = value; }
         internal override Vector3 CellSizeValue => m_CellSize;
         internal override Vector3 CellGapValue => m_CellGap;
         internal override CellLayout CellLayoutValue => m_CellLayout;
@@ -75,25 +57,14 @@ namespace UnityEngine.Tilemaps
     {
     }
 
-    /// <summary>The ordinary tile: a sprite and a colour.</summary>
-    public class Tile : TileBase
-    {
-        [SerializeField] Sprite m_Sprite;
-        [SerializeField] Color m_Color = Color.white;
-        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Color color { get => m_Color; set => m_Color = value; }
-    }
-
     public class Tilemap : GridLayout
     {
         [SerializeField] Color m_Color = Color.white;
-        [SerializeField] Vector3 m_TileAnchor = new Vector3(0.5f, 0.5f, 0f);
         [SerializeField] List<Vector3Int> m_Cells = new List<Vector3Int>();
         [SerializeField] List<TileBase> m_CellTiles = new List<TileBase>();
         [NonSerialized] Dictionary<Vector3Int, TileBase> _tiles;
 
         public Color color { get => m_Color; set => m_Color = value; }
-        public Vector3 tileAnchor { get => m_TileAnchor; set => m_TileAnchor = value; }
 
         /// <summary>The Grid this tilemap lies on: the one on its own object or its nearest parent.</summary>
         public GridLayout layoutGrid => gameObject != null ? (GridLayout)gameObject.GetComponentInParent<Grid>(true) : null;
@@ -116,26 +87,6 @@ namespace UnityEngine.Tilemaps
             }
         }
 
-        public void SetTile(Vector3Int position, TileBase tile)
-        {
-            int i = Tiles.ContainsKey(position) ? m_Cells.IndexOf(position) : -1;
-            if (tile == null) { if (i >= 0) { m_Cells.RemoveAt(i); m_CellTiles.RemoveAt(i); } Tiles.Remove(position); return; }
-            if (i >= 0) m_CellTiles[i] = tile; else { m_Cells.Add(position); m_CellTiles.Add(tile); }
-            Tiles[position] = tile;
-        }
-        public void SetTiles(Vector3Int[] positionArray, TileBase[] tileArray)
-        {
-            for (int i = 0; i < positionArray.Length && i < tileArray.Length; i++) SetTile(positionArray[i], tileArray[i]);
-        }
         public TileBase GetTile(Vector3Int position) => Tiles.TryGetValue(position, out var t) && t != null ? t : null;
-        public T GetTile<T>(Vector3Int position) where T : TileBase => GetTile(position) as T;
-        public bool HasTile(Vector3Int position) => GetTile(position) != null;
-        public Sprite GetSprite(Vector3Int position) => (GetTile(position) as Tile)?.sprite;
-        public Color GetColor(Vector3Int position) => (GetTile(position) as Tile)?.color ?? Color.white;
-        public void ClearAllTiles() { m_Cells.Clear(); m_CellTiles.Clear(); _tiles = null; }
-        public int GetUsedTilesCount() { var set = new HashSet<TileBase>(); foreach (var t in Tiles.Values) if (t != null) set.Add(t); return set.Count; }
-        public void RefreshAllTiles() { }
-        public void RefreshTile(Vector3Int position) { }
-        public void CompressBounds() { }
     }
 }

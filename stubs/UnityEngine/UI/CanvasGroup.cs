@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         [SerializeField] int m_Left, m_Right, m_Top, m_Bottom;
         public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { m_Left = left; m_Right = right; m_Top = top; m_Bottom = bottom; }
         public int left { get => m_Left; set => m_Left = value; }
         public int right { get => m_Right; set => m_Right = value; }
         public int top { get => m_Top; set => m_Top = value; }
@@ -35,34 +34,15 @@ namespace UnityEngine
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public bool blocksRaycasts { get => m_BlocksRaycasts; set => m_BlocksRaycasts = value; }
         public bool ignoreParentGroups { get => m_IgnoreParentGroups; set => m_IgnoreParentGroups = value; }
-        public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => blocksRaycasts;
     }
 
     public sealed class CanvasRenderer : Component
     {
         [SerializeField] Color m_Color = Color.white;
-        public bool cull { get; set; }
-        public bool hasMoved => false;
-        public bool cullTransparentMesh { get; set; }
-        public int absoluteDepth => -1;
-        public int materialCount { get; set; }
         public void SetColor(Color color) => m_Color = color;
         public Color GetColor() => m_Color;
         public void SetAlpha(float alpha) => m_Color.a = alpha;
         public float GetAlpha() => m_Color.a;
-        public float GetInheritedAlpha()
-        {
-            float a = m_Color.a;
-            for (var t = transform; t != null; t = t.parent)
-                foreach (var g in t.GetComponents<CanvasGroup>())
-                    if (g.enabled) a *= g.alpha;
-            return a;
-        }
-        public void Clear() { }
-        public void SetMaterial(Material material, int index) { }
-        public void SetMaterial(Material material, Texture texture) { }
-        public void SetTexture(Texture texture) { }
-        public void SetMesh(Mesh mesh) { }
     }
 
     public static class RectTransformUtility
@@ -104,14 +84,10 @@ namespace UnityEngine
             return true;
         }
 
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
             => ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
 
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
             => cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
-
-        public static Vector2 PixelAdjustPoint(Vector2 point, Transform elementTransform, Canvas canvas) => point;
-        public static Rect PixelAdjustRect(RectTransform rectTransform, Canvas canvas) => rectTransform.rect;
     }
 }

@@ -1,8 +1,7 @@
 // Stand-in for UnityEngine.UI.CanvasScaler and GraphicRaycaster (plain headless engine replacement):
 // the scaler really sets its root canvas's scaleFactor from the 1920x1080 screen (constant pixel size,
-// scale with screen size by match/expand/shrink, or physical size at 96 dpi); the raycaster reports the
-// UI raycast's hits on its canvas.
-using System.Collections.Generic;
+// scale with screen size by match/expand/shrink, or physical size at 96 dpi); the raycaster is only
+// a marker (UIInput does the UI raycast).
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -21,18 +20,11 @@ namespace UnityEngine.UI
         [SerializeField] protected ScreenMatchMode m_ScreenMatchMode = ScreenMatchMode.MatchWidthOrHeight;
         [SerializeField] protected float m_MatchWidthOrHeight = 0;
         [SerializeField] protected Unit m_PhysicalUnit = Unit.Points;
-        [SerializeField] protected float m_FallbackScreenDPI = 96, m_DefaultSpriteDPI = 96, m_DynamicPixelsPerUnit = 1;
+        [SerializeField] protected float m_FallbackScreenDPI = 96;
 
         public ScaleMode uiScaleMode { get => m_UiScaleMode; set { m_UiScaleMode = value; Handle(); } }
-        public float referencePixelsPerUnit { get => m_ReferencePixelsPerUnit; set { m_ReferencePixelsPerUnit = value; Handle(); } }
-        public float scaleFactor { get => m_ScaleFactor; set { m_ScaleFactor = Mathf.Max(0.01f, value); Handle(); } }
         public Vector2 referenceResolution { get => m_ReferenceResolution; set { m_ReferenceResolution = value; Handle(); } }
-        public ScreenMatchMode screenMatchMode { get => m_ScreenMatchMode; set { m_ScreenMatchMode = value; Handle(); } }
         public float matchWidthOrHeight { get => m_MatchWidthOrHeight; set { m_MatchWidthOrHeight = value; Handle(); } }
-        public Unit physicalUnit { get => m_PhysicalUnit; set => m_PhysicalUnit = value; }
-        public float fallbackScreenDPI { get => m_FallbackScreenDPI; set => m_FallbackScreenDPI = value; }
-        public float defaultSpriteDPI { get => m_DefaultSpriteDPI; set => m_DefaultSpriteDPI = value; }
-        public float dynamicPixelsPerUnit { get => m_DynamicPixelsPerUnit; set => m_DynamicPixelsPerUnit = value; }
 
         protected override void OnEnable() { base.OnEnable(); Handle(); }
         protected virtual void Update() => Handle();
@@ -74,29 +66,5 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : BaseRaycaster
     {
-        public enum BlockingObjects { None = 0, TwoD = 1, ThreeD = 2, All = 3 }
-        [SerializeField] bool m_IgnoreReversedGraphics = true;
-        [SerializeField] BlockingObjects m_BlockingObjects = BlockingObjects.None;
-        [SerializeField] protected LayerMask m_BlockingMask = -1;
-
-        public bool ignoreReversedGraphics { get => m_IgnoreReversedGraphics; set => m_IgnoreReversedGraphics = value; }
-        public BlockingObjects blockingObjects { get => m_BlockingObjects; set => m_BlockingObjects = value; }
-        Canvas canvas => GetComponent<Canvas>();
-        public override int sortOrderPriority => canvas != null && canvas.renderMode == RenderMode.ScreenSpaceOverlay ? canvas.sortingOrder : base.sortOrderPriority;
-        public override int renderOrderPriority => canvas != null && canvas.renderMode == RenderMode.ScreenSpaceOverlay ? canvas.rootCanvas.renderOrder : base.renderOrderPriority;
-        public override Camera eventCamera
-        {
-            get
-            {
-                var c = canvas;
-                if (c == null || c.renderMode == RenderMode.ScreenSpaceOverlay || (c.renderMode == RenderMode.ScreenSpaceCamera && c.worldCamera == null)) return null;
-                return c.worldCamera != null ? c.worldCamera : Camera.main;
-            }
-        }
-        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
-        {
-            foreach (var r in UIInput.Raycast(eventData.position))
-                if (r.module == this) resultAppendList.Add(r);
-        }
     }
 }

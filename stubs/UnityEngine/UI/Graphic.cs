@@ -7,7 +7,6 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Text.RegularExpressions;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -42,8 +41,6 @@ namespace UnityEngine.UI
         public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
         public int depth => -1;
         public virtual Material defaultMaterial => defaultGraphicMaterial;
-        public virtual Material material { get => m_Material != null ? m_Material : defaultMaterial; set { if (m_Material == value) return; m_Material = value; SetMaterialDirty(); } }
-        public virtual Material materialForRendering => material;
         public virtual Texture mainTexture => s_WhiteTexture2D;
 
         public virtual void SetAllDirty() { SetLayoutDirty(); SetVerticesDirty(); SetMaterialDirty(); }
@@ -51,39 +48,6 @@ namespace UnityEngine.UI
         public virtual void SetVerticesDirty() { }
         public virtual void SetMaterialDirty() { }
         public virtual void SetNativeSize() { }
-        public virtual void Rebuild() { }
-        public void GraphicUpdateComplete() { }
-        public void LayoutComplete() { }
-        public void RegisterDirtyVerticesCallback(UnityAction action) { }
-        public void UnregisterDirtyVerticesCallback(UnityAction action) { }
-        public void RegisterDirtyLayoutCallback(UnityAction action) { }
-        public void UnregisterDirtyLayoutCallback(UnityAction action) { }
-        public void RegisterDirtyMaterialCallback(UnityAction action) { }
-        public void UnregisterDirtyMaterialCallback(UnityAction action) { }
-
-        /// <summary>The quad of the rect in the graphic's colour, as Unity's default mesh.</summary>
-        protected virtual void OnPopulateMesh(VertexHelper vh)
-        {
-            var r = rectTransform.rect;
-            Color32 c = color;
-            vh.Clear();
-            vh.AddVert(new Vector3(r.xMin, r.yMin), c, new Vector2(0, 0));
-            vh.AddVert(new Vector3(r.xMin, r.yMax), c, new Vector2(0, 1));
-            vh.AddVert(new Vector3(r.xMax, r.yMax), c, new Vector2(1, 1));
-            vh.AddVert(new Vector3(r.xMax, r.yMin), c, new Vector2(1, 0));
-            vh.AddTriangle(0, 1, 2);
-            vh.AddTriangle(2, 3, 0);
-        }
-
-        /// <summary>True when the screen point lies in this graphic's rect (through its canvas) and nothing blocks raycasts to it.</summary>
-        public virtual bool Raycast(Vector2 sp, Camera eventCamera)
-        {
-            var c = canvas;
-            return isActiveAndEnabled && c != null && UIInput.ScreenRectContains(rectTransform, c, sp) && !UIInput.BlockedByGroup(gameObject);
-        }
-
-        public Vector2 PixelAdjustPoint(Vector2 point) => point;
-        public Rect GetPixelAdjustedRect() => rectTransform.rect;
 
         // ---- cross fades (a coroutine on the graphic, as Unity's TweenRunner)
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => CrossFadeColor(targetColor, duration, ignoreTimeScale, useAlpha, true);
@@ -125,40 +89,19 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [Serializable] public class CullStateChangedEvent : UnityEvent<bool> { }
-        [SerializeField] bool m_Maskable = true;
-        [SerializeField] CullStateChangedEvent m_OnCullStateChanged = new CullStateChangedEvent();
-        public bool maskable { get => m_Maskable; set => m_Maskable = value; }
-        public bool isMaskingGraphic { get; set; }
-        public CullStateChangedEvent onCullStateChanged { get => m_OnCullStateChanged; set => m_OnCullStateChanged = value; }
-        public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
-        public virtual void Cull(Rect clipRect, bool validRect) { }
-        public virtual void SetClipRect(Rect clipRect, bool validRect) { }
-        public virtual void RecalculateClipping() { }
-        public virtual void RecalculateMasking() { }
     }
 
     public class Image : MaskableGraphic, ILayoutElement
     {
         public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
         public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
-        public enum OriginHorizontal { Left = 0, Right = 1 }
-        public enum OriginVertical { Bottom = 0, Top = 1 }
-        public enum Origin90 { BottomLeft = 0, TopLeft = 1, TopRight = 2, BottomRight = 3 }
-        public enum Origin180 { Bottom = 0, Left = 1, Top = 2, Right = 3 }
-        public enum Origin360 { Bottom = 0, Right = 1, Top = 2, Left = 3 }
 
         [SerializeField] Sprite m_Sprite;
         [NonSerialized] Sprite m_OverrideSprite;
         [SerializeField] Type m_Type = Type.Simple;
         [SerializeField] bool m_PreserveAspect;
-        [SerializeField] bool m_FillCenter = true;
         [SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
         [SerializeField] float m_FillAmount = 1f;
-        [SerializeField] bool m_FillClockwise = true;
-        [SerializeField] int m_FillOrigin;
-        [SerializeField] float m_AlphaHitTestMinimumThreshold;
-        [SerializeField] bool m_UseSpriteMesh;
         [SerializeField] float m_PixelsPerUnitMultiplier = 1f;
 
         public Sprite sprite { get => m_Sprite; set { if (m_Sprite == value) return; m_Sprite = value; SetAllDirty(); } }
@@ -166,15 +109,8 @@ namespace UnityEngine.UI
         Sprite activeSprite => m_OverrideSprite != null ? m_OverrideSprite : sprite;
         public Type type { get => m_Type; set { m_Type = value; SetVerticesDirty(); } }
         public bool preserveAspect { get => m_PreserveAspect; set { m_PreserveAspect = value; SetVerticesDirty(); } }
-        public bool fillCenter { get => m_FillCenter; set => m_FillCenter = value; }
-        public FillMethod fillMethod { get => m_FillMethod; set { if (m_FillMethod != value) { m_FillMethod = value; m_FillOrigin = 0; } } }
+        public FillMethod fillMethod { get => m_FillMethod; set { if (m_FillMethod != value) { m_FillMethod = value; } } }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-        public bool fillClockwise { get => m_FillClockwise; set => m_FillClockwise = value; }
-        public int fillOrigin { get => m_FillOrigin; set => m_FillOrigin = value; }
-        public float alphaHitTestMinimumThreshold { get => m_AlphaHitTestMinimumThreshold; set => m_AlphaHitTestMinimumThreshold = value; }
-        public bool useSpriteMesh { get => m_UseSpriteMesh; set => m_UseSpriteMesh = value; }
-        public float pixelsPerUnitMultiplier { get => m_PixelsPerUnitMultiplier; set => m_PixelsPerUnitMultiplier = Mathf.Max(0.01f, value); }
-        public bool hasBorder => activeSprite != null && activeSprite.border.sqrMagnitude > 0f;
         public float pixelsPerUnit
         {
             get
@@ -246,13 +182,9 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic, ILayoutElement
     {
         [SerializeField] protected string m_Text = "";
-        [SerializeField] Font m_Font;
         [SerializeField] int m_FontSize = 14;
-        [SerializeField] TextAnchor m_Alignment = TextAnchor.UpperLeft;
         [SerializeField] float m_LineSpacing = 1f;
         [SerializeField] bool m_RichText = true;
-        [SerializeField] bool m_BestFit;
-        [SerializeField] int m_MinSize = 10, m_MaxSize = 40;
 
         public virtual string text
         {
@@ -265,14 +197,6 @@ namespace UnityEngine.UI
                 SetVerticesDirty(); SetLayoutDirty();
             }
         }
-        public Font font { get => m_Font; set => m_Font = value; }
-        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
-        public TextAnchor alignment { get => m_Alignment; set => m_Alignment = value; }
-        public float lineSpacing { get => m_LineSpacing; set => m_LineSpacing = value; }
-        public bool supportRichText { get => m_RichText; set => m_RichText = value; }
-        public bool resizeTextForBestFit { get => m_BestFit; set => m_BestFit = value; }
-        public int resizeTextMinSize { get => m_MinSize; set => m_MinSize = value; }
-        public int resizeTextMaxSize { get => m_MaxSize; set => m_MaxSize = value; }
         public override Texture mainTexture => s_WhiteTexture2D;
 
         string[] Lines => (m_RichText ? Regex.Replace(m_Text ?? "", "<[^>]*>", "") : m_Text ?? "").Split('\n');

@@ -1,6 +1,6 @@
 // Stand-in for the UnityEngine.UI auto layout (plain headless engine replacement): ILayoutElement and
-// friends, LayoutElement, LayoutUtility, LayoutRebuilder, ContentSizeFitter and the Horizontal/Vertical/
-// Grid layout groups. The groups really place their active children (anchors, sizeDelta and
+// friends, LayoutElement, LayoutUtility, LayoutRebuilder and the Horizontal/Vertical
+// layout groups. The groups really place their active children (anchors, sizeDelta and
 // anchoredPosition, with Unity's min/preferred/flexible sizing) when enabled, every frame in LateUpdate
 // and on LayoutRebuilder.ForceRebuildLayoutImmediate.
 using System;
@@ -74,11 +74,6 @@ namespace UnityEngine.UI
             Control(layoutRoot, c => c.SetLayoutVertical());
         }
 
-        public static void MarkLayoutForRebuild(RectTransform rect)
-        {
-            // The groups and fitters rebuild every frame in LateUpdate, as Unity does before drawing.
-        }
-
         static void Calculate(RectTransform rect, Action<ILayoutElement> action)
         {
             if (rect == null) return;
@@ -119,36 +114,6 @@ namespace UnityEngine.UI
         public virtual float flexibleWidth { get => m_FlexibleWidth; set => m_FlexibleWidth = value; }
         public virtual float flexibleHeight { get => m_FlexibleHeight; set => m_FlexibleHeight = value; }
         public virtual int layoutPriority { get => m_LayoutPriority; set => m_LayoutPriority = value; }
-    }
-
-    [RequireComponent(typeof(RectTransform))]
-    public class ContentSizeFitter : UIBehaviour, ILayoutSelfController
-    {
-        public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }
-        [SerializeField] protected FitMode m_HorizontalFit = FitMode.Unconstrained;
-        [SerializeField] protected FitMode m_VerticalFit = FitMode.Unconstrained;
-        public FitMode horizontalFit { get => m_HorizontalFit; set => m_HorizontalFit = value; }
-        public FitMode verticalFit { get => m_VerticalFit; set => m_VerticalFit = value; }
-        RectTransform rectTransform => transform as RectTransform;
-
-        void Fit(int axis)
-        {
-            var fit = axis == 0 ? m_HorizontalFit : m_VerticalFit;
-            if (fit == FitMode.Unconstrained) return;
-            var rt = rectTransform;
-            float size = fit == FitMode.MinSize ? LayoutUtility.GetMinSize(rt, axis) : LayoutUtility.GetPreferredSize(rt, axis);
-            rt.SetSizeWithCurrentAnchors((RectTransform.Axis)axis, size);
-        }
-        public virtual void SetLayoutHorizontal() => Fit(0);
-        public virtual void SetLayoutVertical() => Fit(1);
-
-        protected override void OnEnable() { base.OnEnable(); Rebuild(); }
-        protected virtual void LateUpdate() => Rebuild();
-        void Rebuild()
-        {
-            if (GetComponent<LayoutGroup>() is LayoutGroup g && g.isActiveAndEnabled) return; // the group's pass covers this object
-            if (!LayoutRebuilder.HasParentGroup(transform)) LayoutRebuilder.ForceRebuildLayoutImmediate(rectTransform);
-        }
     }
 
     [DisallowMultipleComponent, RequireComponent(typeof(RectTransform))]
@@ -223,7 +188,6 @@ namespace UnityEngine.UI
             rect.anchoredPosition = p;
         }
 
-        protected void SetDirty() { if (isActiveAndEnabled) Rebuild(); }
         protected override void OnEnable() { base.OnEnable(); Rebuild(); }
         protected virtual void LateUpdate() => Rebuild();
         void Rebuild()
@@ -237,7 +201,6 @@ namespace UnityEngine.UI
         [SerializeField] protected float m_Spacing;
         [SerializeField] protected bool m_ChildForceExpandWidth = true, m_ChildForceExpandHeight = true;
         [SerializeField] protected bool m_ChildControlWidth = true, m_ChildControlHeight = true;
-        [SerializeField] protected bool m_ChildScaleWidth, m_ChildScaleHeight;
         [SerializeField] protected bool m_ReverseArrangement;
 
         public float spacing { get => m_Spacing; set => m_Spacing = value; }
@@ -245,9 +208,6 @@ namespace UnityEngine.UI
         public bool childForceExpandHeight { get => m_ChildForceExpandHeight; set => m_ChildForceExpandHeight = value; }
         public bool childControlWidth { get => m_ChildControlWidth; set => m_ChildControlWidth = value; }
         public bool childControlHeight { get => m_ChildControlHeight; set => m_ChildControlHeight = value; }
-        public bool childScaleWidth { get => m_ChildScaleWidth; set => m_ChildScaleWidth = value; }
-        public bool childScaleHeight { get => m_ChildScaleHeight; set => m_ChildScaleHeight = value; }
-        public bool reverseArrangement { get => m_ReverseArrangement; set => m_ReverseArrangement = value; }
 
         void GetChildSizes(RectTransform child, int axis, bool controlSize, bool forceExpand, out float min, out float preferred, out float flexible)
         {
@@ -351,109 +311,5 @@ namespace UnityEngine.UI
         public override void CalculateLayoutInputVertical() => CalcAlongAxis(1, true);
         public override void SetLayoutHorizontal() => SetChildrenAlongAxis(0, true);
         public override void SetLayoutVertical() => SetChildrenAlongAxis(1, true);
-    }
-
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public enum Corner { UpperLeft = 0, UpperRight = 1, LowerLeft = 2, LowerRight = 3 }
-        public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
-
-        [SerializeField] protected Corner m_StartCorner = Corner.UpperLeft;
-        [SerializeField] protected Axis m_StartAxis = Axis.Horizontal;
-        [SerializeField] protected Vector2 m_CellSize = new Vector2(100, 100);
-        [SerializeField] protected Vector2 m_Spacing = Vector2.zero;
-        [SerializeField] protected Constraint m_Constraint = Constraint.Flexible;
-        [SerializeField] protected int m_ConstraintCount = 2;
-
-        public Corner startCorner { get => m_StartCorner; set => m_StartCorner = value; }
-        public Axis startAxis { get => m_StartAxis; set => m_StartAxis = value; }
-        public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
-        public Vector2 spacing { get => m_Spacing; set => m_Spacing = value; }
-        public Constraint constraint { get => m_Constraint; set => m_Constraint = value; }
-        public int constraintCount { get => m_ConstraintCount; set => m_ConstraintCount = Mathf.Max(1, value); }
-
-        public override void CalculateLayoutInputHorizontal()
-        {
-            base.CalculateLayoutInputHorizontal();
-            int n = rectChildren.Count, minColumns, preferredColumns;
-            if (m_Constraint == Constraint.FixedColumnCount) minColumns = preferredColumns = m_ConstraintCount;
-            else if (m_Constraint == Constraint.FixedRowCount) minColumns = preferredColumns = Mathf.CeilToInt(n / (float)m_ConstraintCount - 0.001f);
-            else { minColumns = 1; preferredColumns = Mathf.CeilToInt(Mathf.Sqrt(n)); }
-            SetLayoutInputForAxis(padding.horizontal + (cellSize.x + spacing.x) * minColumns - spacing.x,
-                                  padding.horizontal + (cellSize.x + spacing.x) * preferredColumns - spacing.x, -1, 0);
-        }
-
-        public override void CalculateLayoutInputVertical()
-        {
-            int n = rectChildren.Count, minRows;
-            if (m_Constraint == Constraint.FixedColumnCount) minRows = Mathf.CeilToInt(n / (float)m_ConstraintCount - 0.001f);
-            else if (m_Constraint == Constraint.FixedRowCount) minRows = m_ConstraintCount;
-            else
-            {
-                float width = rectTransform.rect.size.x;
-                int cellCountX = Mathf.Max(1, Mathf.FloorToInt((width - padding.horizontal + spacing.x + 0.001f) / (cellSize.x + spacing.x)));
-                minRows = Mathf.CeilToInt(n / (float)cellCountX);
-            }
-            float minSpace = padding.vertical + (cellSize.y + spacing.y) * minRows - spacing.y;
-            SetLayoutInputForAxis(minSpace, minSpace, -1, 1);
-        }
-
-        public override void SetLayoutHorizontal() => SetCells(0);
-        public override void SetLayoutVertical() => SetCells(1);
-
-        void SetCells(int axis)
-        {
-            var children = rectChildren;
-            int n = children.Count;
-            if (axis == 0)
-            {
-                foreach (var c in children) { c.anchorMin = Vector2.up; c.anchorMax = Vector2.up; c.sizeDelta = cellSize; }
-                return;
-            }
-            float width = rectTransform.rect.size.x, height = rectTransform.rect.size.y;
-            int cellCountX = 1, cellCountY = 1;
-            if (m_Constraint == Constraint.FixedColumnCount)
-            {
-                cellCountX = m_ConstraintCount;
-                if (n > cellCountX) cellCountY = n / cellCountX + (n % cellCountX > 0 ? 1 : 0);
-            }
-            else if (m_Constraint == Constraint.FixedRowCount)
-            {
-                cellCountY = m_ConstraintCount;
-                if (n > cellCountY) cellCountX = n / cellCountY + (n % cellCountY > 0 ? 1 : 0);
-            }
-            else
-            {
-                cellCountX = cellSize.x + spacing.x <= 0 ? int.MaxValue : Mathf.Max(1, Mathf.FloorToInt((width - padding.horizontal + spacing.x + 0.001f) / (cellSize.x + spacing.x)));
-                cellCountY = cellSize.y + spacing.y <= 0 ? int.MaxValue : Mathf.Max(1, Mathf.FloorToInt((height - padding.vertical + spacing.y + 0.001f) / (cellSize.y + spacing.y)));
-            }
-            int cornerX = (int)startCorner % 2, cornerY = (int)startCorner / 2;
-            int cellsPerMainAxis, actualX, actualY;
-            if (startAxis == Axis.Horizontal)
-            {
-                cellsPerMainAxis = cellCountX;
-                actualX = Mathf.Clamp(cellCountX, 1, Mathf.Max(1, n));
-                actualY = Mathf.Clamp(cellCountY, 1, Mathf.Max(1, Mathf.CeilToInt(n / (float)cellsPerMainAxis)));
-            }
-            else
-            {
-                cellsPerMainAxis = cellCountY;
-                actualY = Mathf.Clamp(cellCountY, 1, Mathf.Max(1, n));
-                actualX = Mathf.Clamp(cellCountX, 1, Mathf.Max(1, Mathf.CeilToInt(n / (float)cellsPerMainAxis)));
-            }
-            var required = new Vector2(actualX * cellSize.x + (actualX - 1) * spacing.x, actualY * cellSize.y + (actualY - 1) * spacing.y);
-            var start = new Vector2(GetStartOffset(0, required.x), GetStartOffset(1, required.y));
-            for (int i = 0; i < n; i++)
-            {
-                int posX, posY;
-                if (startAxis == Axis.Horizontal) { posX = i % cellsPerMainAxis; posY = i / cellsPerMainAxis; }
-                else { posX = i / cellsPerMainAxis; posY = i % cellsPerMainAxis; }
-                if (cornerX == 1) posX = actualX - 1 - posX;
-                if (cornerY == 1) posY = actualY - 1 - posY;
-                SetChildAlongAxis(children[i], 0, start.x + (cellSize[0] + spacing[0]) * posX, cellSize[0]);
-                SetChildAlongAxis(children[i], 1, start.y + (cellSize[1] + spacing[1]) * posY, cellSize[1]);
-            }
-        }
     }
 }

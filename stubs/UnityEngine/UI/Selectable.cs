@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.UI.Selectable, Button, Navigation, ColorBlock, SpriteState and
-// AnimationTriggers (plain headless engine replacement): interactable state (its own flag and the
+// Stand-in for UnityEngine.UI.Selectable, Button, Navigation, ColorBlock and SpriteState
+// (plain headless engine replacement): interactable state (its own flag and the
 // CanvasGroups above it), selection through the EventSystem, the normal/highlighted/pressed/selected/
 // disabled state with its colour tint (CanvasRenderer colour) or sprite swap, and Button.onClick, which a
 // click or submit invokes when the button is active and interactable.
@@ -14,10 +14,8 @@ namespace UnityEngine.UI
     {
         [Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
         [SerializeField] Mode m_Mode;
-        [SerializeField] bool m_WrapAround;
         [SerializeField] Selectable m_SelectOnUp, m_SelectOnDown, m_SelectOnLeft, m_SelectOnRight;
         public Mode mode { get => m_Mode; set => m_Mode = value; }
-        public bool wrapAround { get => m_WrapAround; set => m_WrapAround = value; }
         public Selectable selectOnUp { get => m_SelectOnUp; set => m_SelectOnUp = value; }
         public Selectable selectOnDown { get => m_SelectOnDown; set => m_SelectOnDown = value; }
         public Selectable selectOnLeft { get => m_SelectOnLeft; set => m_SelectOnLeft = value; }
@@ -58,14 +56,8 @@ namespace UnityEngine.UI
         public bool Equals(SpriteState o) => highlightedSprite == o.highlightedSprite && pressedSprite == o.pressedSprite && selectedSprite == o.selectedSprite && disabledSprite == o.disabledSprite;
     }
 
-    [Serializable]
-    public class AnimationTriggers
-    {
-        public string normalTrigger = "Normal", highlightedTrigger = "Highlighted", pressedTrigger = "Pressed", selectedTrigger = "Selected", disabledTrigger = "Disabled";
-    }
-
     [DisallowMultipleComponent]
-    public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
         public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
         protected enum SelectionState { Normal = 0, Highlighted = 1, Pressed = 2, Selected = 3, Disabled = 4 }
@@ -74,16 +66,12 @@ namespace UnityEngine.UI
         [SerializeField] Transition m_Transition = Transition.ColorTint;
         [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         [SerializeField] SpriteState m_SpriteState;
-        [SerializeField] AnimationTriggers m_AnimationTriggers = new AnimationTriggers();
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
         [NonSerialized] bool isPointerInside, isPointerDown, hasSelection;
 
         public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
-        public Transition transition { get => m_Transition; set { m_Transition = value; Evaluate(true); } }
         public ColorBlock colors { get => m_Colors; set { m_Colors = value; Evaluate(true); } }
-        public SpriteState spriteState { get => m_SpriteState; set { m_SpriteState = value; Evaluate(true); } }
-        public AnimationTriggers animationTriggers { get => m_AnimationTriggers; set => m_AnimationTriggers = value; }
         /// <summary>The graphic the transition acts on; when unset, the Graphic on the same object (as the editor wires it).</summary>
         public Graphic targetGraphic
         {
@@ -164,9 +152,6 @@ namespace UnityEngine.UI
             }
         }
 
-        protected bool IsHighlighted() => isActiveAndEnabled && IsInteractable() && isPointerInside && !isPointerDown && !hasSelection;
-        protected bool IsPressed() => isActiveAndEnabled && IsInteractable() && isPointerDown;
-
         public virtual void Select()
         {
             var es = EventSystem.current;
@@ -174,7 +159,6 @@ namespace UnityEngine.UI
             es.SetSelectedGameObject(gameObject);
         }
 
-        public virtual void OnMove(AxisEventData eventData) { }
         public virtual void OnPointerDown(PointerEventData eventData)
         {
             if (eventData.button != PointerEventData.InputButton.Left) return;
@@ -193,11 +177,6 @@ namespace UnityEngine.UI
         public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; Evaluate(false); }
         public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; Evaluate(false); }
         public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; Evaluate(false); }
-
-        public virtual Selectable FindSelectableOnLeft() => m_Navigation.mode == Navigation.Mode.Explicit ? m_Navigation.selectOnLeft : null;
-        public virtual Selectable FindSelectableOnRight() => m_Navigation.mode == Navigation.Mode.Explicit ? m_Navigation.selectOnRight : null;
-        public virtual Selectable FindSelectableOnUp() => m_Navigation.mode == Navigation.Mode.Explicit ? m_Navigation.selectOnUp : null;
-        public virtual Selectable FindSelectableOnDown() => m_Navigation.mode == Navigation.Mode.Explicit ? m_Navigation.selectOnDown : null;
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
