@@ -2,10 +2,9 @@
  * Part of the project's small replacement of the X-UniTMX library (see Map.cs): a tile layer of a
  * map, with its properties and its tiles. A layer's name may end in a number after a space
  * ("New 2", "Obstacle 11"): NameWithoutIndex is the name before it and Index the number (0 when
- * the name has none). The layer data may be CSV, base64 (raw, zlib or gzip) or <tile> elements;
- * the flip bits of a tile's id are kept on the placed tile.
+ * the name has none). The layer data is CSV; the flip bits of a tile's id are kept on the placed
+ * tile.
  */
-using System;
 using System.Collections.Generic;
 using System.Xml;
 
@@ -78,31 +77,6 @@ namespace X_UniTMX
                     {
                         ids.Add(uint.Parse(s));
                     }
-                }
-            }
-            else if (encoding == "base64")
-            {
-                byte[] bytes = Convert.FromBase64String(data.InnerText.Trim());
-                string compression = TileSet.Attr(data, "compression");
-                if (compression == "zlib")
-                {
-                    bytes = Ionic.Zlib.ZlibStream.UncompressBuffer(bytes);
-                }
-                else if (compression == "gzip")
-                {
-                    bytes = Ionic.Zlib.GZipStream.UncompressBuffer(bytes);
-                }
-                for (int i = 0; i + 3 < bytes.Length; i += 4)
-                {
-                    ids.Add((uint)(bytes[i] | bytes[i + 1] << 8 | bytes[i + 2] << 16 | bytes[i + 3] << 24));
-                }
-            }
-            else
-            {
-                foreach (XmlNode tile in data.SelectNodes("tile"))
-                {
-                    uint id;
-                    ids.Add(uint.TryParse(TileSet.Attr(tile, "gid"), out id) ? id : 0);
                 }
             }
             return ids;
