@@ -242,7 +242,7 @@ public class FinishLevelWindowController: BaseUIController
     {
         int count = MatchHelperTools.GetResourceCountForPot();
         ResourceType rType = MatchHelperTools.GetRandomResourceType();
-        match.GetGameBoard().SetBoardValue(BoardValueType.BVT_ReceiveResource, (int)rType, count, BoardPos.Zero);
+        match.GetGameBoard().SetBoardValue(BoardValueType.BVT_ReceiveResource, (int)rType, count);
         GameObject go = MatchAnimFabrik.InstantiateObjectWithName("ResourceVeinPopup",this.gameObject);
 
         // The popup starts 130 units right of the check mark and rises 60 units over 1.3 seconds,

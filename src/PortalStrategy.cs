@@ -99,7 +99,7 @@ public class PortalStrategy : IBoardStrategy
               }
             }
           }
-          SharpTools.Shuffle(validAreaCells);
+          validAreaCells.Shuffle();
           for (var i = 1; i <= portal.SlotsCount; ++i)
           {
             var cell = validAreaCells[0];
@@ -138,7 +138,7 @@ public class PortalStrategy : IBoardStrategy
             var linked = GetLinkedPortal(backup);
             CreateUnlockedPortalEffect(backup);
             CreateUnlockedPortalEffect(linked);
-            _board.SetBoardValue(BoardValueType.BVT_UnlockPortalLockedArea, linked.Id, backup.LinkedAreaIndex, BoardPos.Zero);
+            _board.SetBoardValue(BoardValueType.BVT_UnlockPortalLockedArea, linked.Id, backup.LinkedAreaIndex);
           }
         }
       }
@@ -166,7 +166,7 @@ public class PortalStrategy : IBoardStrategy
 
   private void UnlockPortal(int portalId, bool quiet)
   {
-    _board.SetBoardValue(BoardValueType.BVT_UnlockObstacle, portalId, 0, BoardPos.Zero);
+    _board.SetBoardValue(BoardValueType.BVT_UnlockObstacle, portalId, 0);
 
     var portal = GetPortalDataFromObstacle(portalId);
     var linked = GetLinkedPortal(portal);
@@ -185,7 +185,7 @@ public class PortalStrategy : IBoardStrategy
 
       TryShowPortalArrow(portal);
 
-      _board.SetBoardValue(BoardValueType.BVT_UnlockPortalLockedArea, linked.Id, portal.LinkedAreaIndex, BoardPos.Zero);
+      _board.SetBoardValue(BoardValueType.BVT_UnlockPortalLockedArea, linked.Id, portal.LinkedAreaIndex);
     }
     else 
     {
@@ -401,7 +401,7 @@ public class PortalStrategy : IBoardStrategy
           if(portal.CollectedGems == portal.SlotsCount)
           {
             MusicManager.playSound("portal_use");
-            board.SetBoardValue(BoardValueType.BVT_FlyUsingPortal, board.CellOnMouse.Obstacleid, 0f, BoardPos.Zero);
+            board.SetBoardValue(BoardValueType.BVT_FlyUsingPortal, board.CellOnMouse.Obstacleid);
           }
         }
       }

@@ -8,7 +8,7 @@ public static class SharpTools
     /// <summary>
     /// Fisher-Yates shuffle with Unity's random numbers.
     /// </summary>
-    public static void Shuffle<T>(List<T> list)
+    public static void Shuffle<T>(this List<T> list)
     {
         for (int i = list.Count - 1; i > 0; i--)
         {
