@@ -34,8 +34,7 @@ public class FlashSaleWindowUIController: BaseUIController
             slot = this.transform.Find("ButtonBuy")?.GetComponent<FlashSale>();
         }
         ShopItemData data = Singleton<GameManager>.Instance.GameData.FlashSaleData[GameData.ShopItemType.FlashSale];
-        // The name label shows the enum name BoxOfGems, not localized text.
-        slot.NameText.text = GameData.ShopItemType.BoxOfGems.ToString();
+        slot.NameText.text = Localer.GetText("ShopItemName" + GameData.ShopItemType.BoxOfGems);
         slot.Amount.text = data.Gem.ToString();
         slot.PriceNow.text = "$" + data.Cost;
         // A loop count of -1 ping-pongs the scale without end.

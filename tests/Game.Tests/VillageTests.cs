@@ -157,7 +157,7 @@ namespace Game.Tests
         {
             NewPlayerInVillage(AtLevel(3, p => { AddRunes(p, 2); p.AddItem(GameData.ItemType.bread, 2); }));
             Run("click ButtonClose", "wait 1", "click TributeButton", "wait 1");
-            Assert.True(Shows("TributePopUp", "ChronicleRune (2/2)"));
+            Assert.True(Shows("TributePopUp", "chronicle rune (2/2)"));
             Run("click SendButton", "wait 1");
             var p = Game.Player;
             Assert.Equal(1, p.TributesCount);
@@ -257,7 +257,7 @@ namespace Game.Tests
             p.Sunburst = true; // a full jump meter
             var camera = Camera.main.transform.position;
             Run("click SuperMap", "wait 1");
-            Assert.True(Shows("super_map_window", "SMB_Level1"));
+            Assert.True(Shows("super_map_window", "Level 1"));
             Run("press 700 500", "release 700 500", "wait 1", "click ButtonYes", "wait 2");
             Assert.Equal(1, p.MatchBoardData.JumpUsed);
             Assert.NotEqual(camera, Camera.main.transform.position);
@@ -312,6 +312,13 @@ namespace Game.Tests
             Assert.Contains("scene: GameBoardScene", Run("scene"));
             Assert.Equal(3, Game.Player.CurrentLevelNumber);
             NoErrors();
+        }
+
+        [Fact]
+        public void TheIntrosFirstSubtitleShowsItsTextNotItsKey()
+        {
+            NewPlayerInVillage(null, 1);
+            Assert.True(WaitFor(() => Shows("IntroCanvas", "Rivermoor was a happy village")));
         }
 
         [Fact]
