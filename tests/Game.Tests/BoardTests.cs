@@ -511,15 +511,6 @@ namespace Game.Tests
 
         // ---------------------------------------------------------------- issue 12: a won level leads on
 
-        /// <summary>A new player in the village, past the first dialogue; setup changes the profile first.</summary>
-        void NewPlayerInVillage(System.Action<UserData> setup = null)
-        {
-            Boot();
-            Run("type InputField Anna", "click NewUserButtonOkForce");
-            setup?.Invoke(Game.Player);
-            Run("wait 12", "click SkipButton", "wait 2");
-        }
-
         /// <summary>The village's play button, then the play window's, past the video and remove-ads offers.</summary>
         string PlayNextLevel()
         {
@@ -536,6 +527,7 @@ namespace Game.Tests
         public void ALevelWonThroughTheFinishWindowOffersTheNextLevelAndTheSaveCountsIt()
         {
             NewPlayerInVillage(p => { p.Tutorials = false; p.TutorialsShowed.Add(TutorialConsts.TUTORIAL_8); }); // past the Stove lesson of level 2
+            Run("click SkipButton", "wait 2"); // past the first dialogue
             Assert.Contains("text=\"Level 1\"", PlayNextLevel());
             Background();
             Lay(5, 10, "111211");
@@ -554,6 +546,7 @@ namespace Game.Tests
         public void AChallengeLevelFromTheVillagePlaysAsOneAndPaysItsTokenAndBadgeOnce()
         {
             NewPlayerInVillage(p => p.CurrentLevelNumber = 12);
+            Run("click SkipButton", "wait 2"); // past the first dialogue
             for (int win = 1; win <= 2; win++)
             {
                 PlayNextLevel();
@@ -570,6 +563,7 @@ namespace Game.Tests
         public void LeavingWithAFoundItemAndContinuingRestoresItInTheBagForTheGate()
         {
             NewPlayerInVillage(p => { p.CurrentLevelNumber = 3; p.Tutorials = false; });
+            Run("click SkipButton", "wait 2"); // past the first dialogue
             PlayNextLevel();
             Background();
             Lay(4, 6, "4424"); // over the dirt, which hides the gate's amulet

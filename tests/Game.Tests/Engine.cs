@@ -55,6 +55,15 @@ namespace Game.Tests
             Run("wait 6");
         }
 
+        /// <summary>A new player named in the new-user window; setup changes the profile before the village wakes.</summary>
+        protected void NewPlayerInVillage(Action<UserData> setup = null, float wait = 12)
+        {
+            Boot();
+            Run("type InputField Anna", "click NewUserButtonOkForce");
+            setup?.Invoke(Game.Player);
+            Run("wait " + wait);
+        }
+
         /// <summary>The component of that type on the first active object of that name.</summary>
         protected static T Find<T>(string name) where T : Component => Commands.FindActive(name).GetComponent<T>();
 

@@ -10,11 +10,7 @@ namespace Game.Tests
 {
     public class MetaTests : EngineTest
     {
-        void NewPlayer()
-        {
-            Boot();
-            Run("type InputField Anna", "click NewUserButtonOkForce", "wait 8");
-        }
+        void NewPlayer() => NewPlayerInVillage(null, 8);
 
         void Open(UIConsts.FORM_ID form, params (string key, object value)[] data)
         {

@@ -13,15 +13,6 @@ namespace Game.Tests
     {
         // ---- helpers
 
-        /// <summary>A new player named in the new-user window; setup changes the profile before the village wakes.</summary>
-        void NewPlayerInVillage(Action<UserData> setup = null, float wait = 12)
-        {
-            Boot();
-            Run("type InputField Anna", "click NewUserButtonOkForce");
-            setup?.Invoke(Game.Player);
-            Run("wait " + wait);
-        }
-
         /// <summary>A player past the intro, the first story dialogue and the Stove lesson.</summary>
         static void Seasoned(UserData p)
         {
