@@ -97,6 +97,7 @@ public class CaveStatisticWindowUIController : BaseUIController
             return;
         }
         
+        StatisticStrategy.LeadOnToNextLevel();
         if (!Consts.SWITCH_MUSIC_IN_START)
         {
             MusicManager.PlayMapTrack();

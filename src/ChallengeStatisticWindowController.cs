@@ -179,6 +179,8 @@ public class ChallengeStatisticWindowController : BaseUIController {
 		if (!_canClose)
 			return;
 
+		StatisticStrategy.LeadOnToNextLevel();
+
 		if (!Consts.SWITCH_MUSIC_IN_START)
 			MusicManager.PlayMapTrack();
 

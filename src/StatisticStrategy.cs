@@ -135,14 +135,20 @@ public class StatisticStrategy : IBoardStrategy
     if (window != null && window.OpenForm(new EventData("OnOpenFormNeededEvent")))
       window.Show();
 
-    // A normal level's win is recorded: the next level is offered, and the save holds the count.
+    // A normal level leads on at once; a cave or a challenge when its end window goes to the village.
     if (_board.MatchBoardData.LevelType == LevelType.Normal)
-    {
-      EventData nextLevelData = new EventData("OnFinishLevelButtonPressed");
-      nextLevelData.Data["nextlvl"] = true;
-      Singleton<GameManager>.Instance.EventManager.CallOnFinishLevelButtonPressed(nextLevelData);
-      Singleton<GameManager>.Instance.Settings.SaveLocal();
-    }
+      LeadOnToNextLevel();
+  }
+
+  /// <summary>
+  /// After a recorded win: the next level is offered, and the save holds it and the count.
+  /// </summary>
+  public static void LeadOnToNextLevel()
+  {
+    EventData nextLevelData = new EventData("OnFinishLevelButtonPressed");
+    nextLevelData.Data["nextlvl"] = true;
+    Singleton<GameManager>.Instance.EventManager.CallOnFinishLevelButtonPressed(nextLevelData);
+    Singleton<GameManager>.Instance.Settings.SaveLocal();
   }
 
   private void CommitLevelResources()

@@ -543,20 +543,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AChallengeLevelFromTheVillagePlaysAsOneAndPaysItsTokenAndBadgeOnce()
+        public void AChallengeLevelFromTheVillageReplaysItselfFromItsEndWindowAndLeadsOnWithOneTokenWhenLeft()
         {
             NewPlayerInVillage(p => p.CurrentLevelNumber = 12);
             Run("click SkipButton", "wait 2"); // past the first dialogue
-            for (int win = 1; win <= 2; win++)
-            {
-                PlayNextLevel();
-                Assert.Contains("scene: GameBoardChallengeScene", Run("scene"));
-                Swap(7, 6, 8, 6);
-                Swap(7, 6, 8, 6); // every chip cleared in the fewest moves
-                Run("wait 4", "click ChallengeStatisticWindow/ButtonYes", "wait 12");
-                Assert.Equal(1, Game.Player.SlotTokens);
-                Assert.Equal(1, Game.Player.Badges);
-            }
+            PlayNextLevel();
+            Assert.Contains("scene: GameBoardChallengeScene", Run("scene"));
+            Lay(5, 5, "324544");
+            Lay(5, 6, "232355");
+            Swap(7, 5, 8, 5);
+            Swap(6, 5, 6, 6);
+            Swap(7, 6, 8, 6); // every chip cleared, in more than the fewest moves: no token, a restart
+            Run("wait 4", "click ChallengeStatisticRestartButton", "wait 4");
+            Swap(7, 6, 8, 6);
+            Swap(7, 6, 8, 6); // the same level again, in the fewest moves
+            Run("wait 4", "click ChallengeStatisticWindow/ButtonYes", "wait 12");
+            Assert.Equal(1, Game.Player.SlotTokens);
+            Assert.Equal(1, Game.Player.Badges);
+            Assert.Contains("text=\"Level 13\"", Run("click ButtonPlayNextLevel/ButtonPlayNextLevel", "wait 1", "show LevelText"));
         }
 
         [Fact]
