@@ -10,6 +10,7 @@
      private Rect                        _backLevelRectInPixels;
      private Rect                        _backLevelRectInCells;
      private bool _reloaded;
+     private int _hideFaderTweenId = -1;
  
      public BackgroundStrategy(GameObject boardObject, bool reload)
      {
@@ -113,6 +114,8 @@
  
      public void ShowFader()
      {
+         LeanTween.cancel(_hideFaderTweenId);
+         _hideFaderTweenId = -1;
          _fieldFader.SetActive(true);
          LeanTween.alpha(_fieldFader, 0, 0);
          LeanTween.alpha(_fieldFader, 1, 0.5f);
@@ -120,10 +123,10 @@
  
      public void HideFader()
      {
-         LeanTween.alpha(_fieldFader, 0, 0.5f).setOnComplete(() =>
+         _hideFaderTweenId = LeanTween.alpha(_fieldFader, 0, 0.5f).setOnComplete(() =>
          {
              _fieldFader.SetActive(false);
-         });
+         }).uniqueId;
      }
      public void OnMatch(MatchBoard board, RefreshType type, BoardPos lastCell, List<Cell> aDellCell) {
      }

@@ -112,6 +112,12 @@ public static class LeanTween
             if (callOnComplete) t.CallOnComplete();
         }
     }
+    /// <summary>Cancels the tween of that id, of any object; an unknown or spent id does nothing.</summary>
+    public static void cancel(int uniqueId)
+    {
+        var t = _tweens.FirstOrDefault(x => x.uniqueId == uniqueId);
+        if (t != null) Remove(t);
+    }
     public static void cancel(GameObject gameObject, int uniqueId) => cancel(gameObject, uniqueId, false);
     public static void cancel(GameObject gameObject, int uniqueId, bool callOnComplete)
     {
