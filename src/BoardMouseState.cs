@@ -175,7 +175,7 @@ public class BoardMousePowerUpState : BoardMouseStateBase
         Cell cell = _board.GetCellOnPoint(pos + new Vector2(0, MatchConsts.CELL_SIZE.y));
         HighlightCells(cell);
 
-        if (_powerupPlacedPos != BoardPos.Zero && _powerupPlacedPos != cell.BoardPos)
+        if (_powerupPlacedPos != BoardPos.Zero && cell != null && _powerupPlacedPos != cell.BoardPos)
         {
             _board.IsPowerupDragging = true;
             EventData evd = new EventData("OnUpdateMatch3Cursor");
