@@ -362,6 +362,7 @@ public class BombUsageTutorial : MonoBehaviour
     //-----------------------------------------------------------------
     private void HideSecondDialog()
     {
+        Singleton<GameManager>.Instance.Player.TimeStop = false;
         _mainMenuController.EnableMenu();
         _arrow.HideArrow(false);
         Helpers.FadeOutCanvasGroup(_secondDialog, _secondDialog.GetComponent<CanvasGroup>(), 0.1f, false);
