@@ -49,6 +49,8 @@ public class CastleItem : MonoBehaviour
 
     public void Highlight()
     {
+        LeanTween.cancel(GoldGroup.gameObject);
+        LeanTween.cancel(DarkGroup.gameObject);
         // Scaling by the remaining distance keeps the fade speed the same from any start: gold at
         // 0.4 reaches 1 in (1 - 0.4) * 0.2 = 0.12 s.
         LeanTween.
