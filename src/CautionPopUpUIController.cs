@@ -42,7 +42,7 @@ public class CautionPopUpUIController : BasePopUpController
     protected void UpdatePosition()
     {
         if (_showing)
-            transform.position = _startPos;
+            gameObject.GetComponent<RectTransform>().anchoredPosition3D = _startPos;
     }
 
     public override void Show(Vector3 pos)

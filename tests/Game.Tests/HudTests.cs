@@ -405,7 +405,7 @@ namespace Game.Tests
             Game.EventManager.CallOnShowCautionPopupEvent(e);
             Run("wait 1");
             var popUp = GameObject.Find("caution_pop-up");
-            Assert.True(Vector3.Distance(new Vector3(2f, 1.45f, 0f), popUp.transform.position) < 0.001f);
+            Assert.True(Vector3.Distance(new Vector3(2f, 1.45f, 0f), popUp.GetComponent<RectTransform>().anchoredPosition3D) < 0.001f);
             Assert.Equal(1f, popUp.transform.Find("CautionPopUpFon").GetComponent<CanvasGroup>().alpha);
             Game.EventManager.CallOnHideCautionPopupEvent(new EventData("OnHideCautionPopupEvent"));
             Run("wait 1");
