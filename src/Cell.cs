@@ -506,7 +506,10 @@ public class Cell : MonoBehaviour
 			}
 			if (ChipTremble.IsDone())
 			{
-				ChipGameObject.transform.localPosition = Vector3.zero;
+				if (ChipGameObject != null)
+				{
+					ChipGameObject.transform.localPosition = Vector3.zero;
+				}
 				ChipTremble = null;
 			}
 		}
