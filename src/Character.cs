@@ -136,7 +136,8 @@ public class Character : MonoBehaviour {
 
 	public void ShowCharacter()
 	{
-		m_Portraits[m_currentPortraitId].CrossFadeAlpha(1f,CHANGE_SPEED,false);
+		if(m_currentPortraitId>=0)
+			m_Portraits[m_currentPortraitId].CrossFadeAlpha(1f,CHANGE_SPEED,false);
 	}
 
 	protected  void CreateBubble(string bubbleSize)
