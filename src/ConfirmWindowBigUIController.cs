@@ -60,6 +60,7 @@ public class ConfirmWindowBigUIController : BaseUIController
 		}
 		else
 		{
+			_buttonYes.gameObject.SetActive(true);
 			_buttonYes.Label = _pTextYes;
 		}
 
@@ -69,6 +70,7 @@ public class ConfirmWindowBigUIController : BaseUIController
 		}
 		else
 		{
+			_buttonNo.gameObject.SetActive(true);
 			_buttonNo.Label = _pTextNo;
 		}
 	}
