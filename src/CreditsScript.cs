@@ -70,7 +70,7 @@ public class CreditsScript : MonoBehaviour
             CurrentImage = 0;
         }
 
-        if (IsCurrentA)
+        if (!IsCurrentA)
         {
             ImageA.sprite = AvailableSprites[CurrentImage];
             ImageA.CrossFadeAlpha(1f, 1f, false);
