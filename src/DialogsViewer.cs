@@ -49,8 +49,8 @@ public  class DialogsViewer : MonoBehaviour
     public OnNeedAddQuestDelegate OnNeedAddQuest;
 
     /// <summary>
-    /// Turned on in ShowDialog and left on between queued dialogues; it is turned off only when a
-    /// close finds the queue empty.
+    /// Turned on in ShowDialog and left on between queued dialogues; it is turned off only when the
+    /// queue is found empty.
     /// </summary>
     [SerializeField]
     private Image RaycastBlocker;
@@ -119,7 +119,7 @@ public  class DialogsViewer : MonoBehaviour
     [SerializeField]
     private CanvasGroup ScrollImage;
     /// <summary>
-    /// Stays non-null until CancelFallDown runs; while it is set, NextButtonOnClick ignores taps.
+    /// Stays non-null until the fall fires or CancelFallDown runs; while it is set, NextButtonOnClick ignores taps.
     /// </summary>
     private LTDescr _tweenerFall;
 
@@ -219,6 +219,9 @@ public  class DialogsViewer : MonoBehaviour
         else
         {
             _isShowing = false;
+            RaycastBlocker.gameObject.SetActive(false);
+            HideHaze();
+            StartCoroutine(ShowText(""));
             // _isShowing is cleared even with no handler attached, so later requests start at
             // once.
             if (OnEndDialogs != null)
@@ -320,11 +323,6 @@ public  class DialogsViewer : MonoBehaviour
     /// </summary>
     public void ShowQuestDialog(string questId)
     {
-        if (OnStartDialogs != null)
-        {
-            OnStartDialogs();
-        }
-
         string dialog = "before_" + questId;
         ShowDialog(dialog);
     }
@@ -421,7 +419,12 @@ public  class DialogsViewer : MonoBehaviour
                     string sp = speech.Speaker;
                     _tweenerFall = LeanTween.delayedCall(delay, () =>
                     {
-                        _characters[sp].FallDownCharacter();
+                        Character fallen;
+                        if (_characters.TryGetValue(sp, out fallen))
+                        {
+                            fallen.FallDownCharacter();
+                        }
+                        _tweenerFall = null;
                     });
                 }
                 else
