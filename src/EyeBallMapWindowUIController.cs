@@ -60,6 +60,7 @@ public class EyeBallMapWindowUIController : BaseUIController
 
     Button _buyBtn;
     Button _btnClose;
+    float _buyBtnX;
 
     TextMeshProUGUI _price;
     TextMeshProUGUI _priceBuy;
@@ -73,6 +74,7 @@ public class EyeBallMapWindowUIController : BaseUIController
             _buyGroup = transform.Find("EyeBallMap/BuyGroup").gameObject;
             _watchAdd = _buyGroup.transform.Find("WatchAdd").gameObject;
             _buyBtn = _buyGroup.transform.Find("ButtonBuyMap").GetComponent<Button>();
+            _buyBtnX = _buyBtn.transform.localPosition.x;
             _priceBuy = _buyGroup.transform.Find("ButtonBuyMap/Text").GetComponent<TextMeshProUGUI>();
             _price = _buyGroup.transform.Find("ButtonBuyMap/PriceText").GetComponent<TextMeshProUGUI>();
 
@@ -93,6 +95,11 @@ public class EyeBallMapWindowUIController : BaseUIController
         {
             _watchAdd.SetActive(false);
             _buyBtn.transform.localPosition = new Vector3(0,_buyBtn.transform.localPosition.y,_buyBtn.transform.localPosition.z);
+        }
+        else
+        {
+            _watchAdd.SetActive(true);
+            _buyBtn.transform.localPosition = new Vector3(_buyBtnX,_buyBtn.transform.localPosition.y,_buyBtn.transform.localPosition.z);
         }
 
         _board = FindObjectOfType<MatchManager>().GetGameBoard();
@@ -246,6 +253,7 @@ public class EyeBallMapWindowUIController : BaseUIController
         Singleton<GameManager>.Instance.EventManager.CallOnHideWindowEvent(eventData);
     
 
+        LeanTween.cancel(_canvasGroup.gameObject);
         LeanTween.value(_canvasGroup.gameObject, _canvasGroup.alpha, 0f, SHOW_HIDE_TIME)
             .setOnUpdate(
                 (float val) => { _canvasGroup.alpha = val; }
