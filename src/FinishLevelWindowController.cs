@@ -133,7 +133,8 @@ public class FinishLevelWindowController: BaseUIController
 
     private void StartStatistic()
     {
-        StartCoroutine(StartAnimatingStatistic());
+        if (!_skippedAnimation)
+            StartCoroutine(StartAnimatingStatistic());
     }
     bool oneClick;
 
@@ -317,8 +318,9 @@ public class FinishLevelWindowController: BaseUIController
             {
                 if (_data.BadgeStatistic.BonusGoal)
                 {
+                    bool granted = checkmarkYes.activeSelf;
                     checkmarkYes.SetActive(true);
-                    MakeAddResEffect();
+                    if (!granted) MakeAddResEffect();
                 }
                 else
                 {
@@ -349,6 +351,7 @@ public class FinishLevelWindowController: BaseUIController
             // StopAllCoroutines also ends any pending WaitOrSkip, so no further step of the
             // sequence runs after the final values are set.
             StopAllCoroutines();
+            CancelInvoke("StartStatistic");
             LeanTween.cancel(_resourcesCounters[0].gameObject);
             LeanTween.cancel(_resourcesCounters[1].gameObject);
             LeanTween.cancel(_resourcesCounters[2].gameObject);
