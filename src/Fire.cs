@@ -144,6 +144,8 @@ public class Fire : PowerUpsBase
                 if ((i != j || (i == 0 && j == 0)) && (i == 0 || j == 0))
                 {
                     Cell cell2 = board.GetCell(boardPos + new BoardPos(i, j));
+                    if (cell2 == null)
+                        continue;
                     int uniqueId = cell2.GetUniqueId();
                     if (CouldBurnCell(cell2, droppedChipType) && !aCellUniqueIds.Contains(uniqueId))
                     {
@@ -172,7 +174,7 @@ public class Fire : PowerUpsBase
                     if (i != j && (i == 0 || j == 0))
                     {
                         var nextCell = _board.GetCell(validatedBoardPos + new BoardPos(i, j));
-                        bool couldBurnCell = CouldBurnCell(nextCell, _dropedChipType);
+                        bool couldBurnCell = nextCell != null && CouldBurnCell(nextCell, _dropedChipType);
 
                         // Checks both lists, so a cell reached from two frontier cells in the same
                         // wave burns only once.
