@@ -38,6 +38,8 @@ public class FlashSaleWindowUIController: BaseUIController
         slot.Amount.text = data.Gem.ToString();
         slot.PriceNow.text = "$" + data.Cost;
         // A loop count of -1 ping-pongs the scale without end.
+        LeanTween.cancel(slot.newPrice.gameObject);
+        slot.newPrice.transform.localScale = Vector3.one;
         LeanTween.scale(slot.newPrice.gameObject, scaled, 1.0f).setEase(LeanTweenType.easeOutCubic).setLoopPingPong(-1);
         return true;
     }
@@ -149,7 +151,7 @@ public class FlashSaleWindowUIController: BaseUIController
             .setOnComplete(() =>
             {
                 currentTreasureImage.transform.SetParent(null);
-                Destroy(currentTreasureImage);
+                Destroy(currentTreasureImage.gameObject);
             });
     }
 
@@ -180,6 +182,7 @@ public class FlashSaleWindowUIController: BaseUIController
         GameObject obj = new GameObject();
         obj.name = "_iconTreasure";
         obj.transform.parent = gameObject.transform.parent;
+        obj.transform.localPosition = pos;
         
         Image rewardIcon = obj.AddComponent<Image>();
         // The flying icon copies the slot's description sprite at its native size.
