@@ -787,7 +787,7 @@ public class GameData {
 
     //tells if item is one of instacharge
     public static bool IsItemInstaCharger(ItemType itemId){
-        return (int)itemId >= (int)ItemType.Insta_bomb && (int)itemId < (int)ItemType.Insta_morningstar;
+        return (int)itemId >= (int)ItemType.Insta_bomb && (int)itemId <= (int)ItemType.Insta_morningstar;
     }
 
     public List<TimedSaleItem> GetActiveTimedSales(int additionalHourse = 0) {
