@@ -124,6 +124,7 @@ public class GemsDock : MonoBehaviour
         }
         else
         {
+            timedSale = false;
             if (Singleton<GameManager>.Instance.Player.FlashSaleEndTime - DateTime.Now.Ticks < 0)
             {
                 Singleton<GameManager>.Instance.Player.FlashSaleEndTime = 0;
@@ -363,6 +364,9 @@ public class GemsDock : MonoBehaviour
             {
                 CollectGemAnim(itemImage);
                 Destroy(itemImage.gameObject);
+                LeanTween.cancel(sunburst);
+                LeanTween.cancel(itemName);
+                Destroy(floatingIcon);
             });
             MusicManager.playSound("use_boots_power-up");
         }
@@ -414,7 +418,15 @@ public class GemsDock : MonoBehaviour
             if ((new System.TimeSpan(Singleton<GameManager>.Instance.Player.FlashSaleEndTime-DateTime.Now.Ticks)).TotalSeconds != ts.TotalSeconds)
             {
                 ts = new System.TimeSpan(Singleton<GameManager>.Instance.Player.FlashSaleEndTime - DateTime.Now.Ticks);
-                UpdateCount(ts);
+                if (ts.TotalSeconds > 0)
+                {
+                    UpdateCount(ts);
+                }
+                else
+                {
+                    flashSale = false;
+                    FlashSale.SetActive(false);
+                }
             }
         }
     }
