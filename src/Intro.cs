@@ -265,5 +265,7 @@ public class Intro : MonoBehaviour
         {
             _loadedClip = www.GetAudioClip();
         }
+
+        www.Dispose();
     }
 }
