@@ -318,6 +318,7 @@ public class InventoryBotController : MonoBehaviour
         slot.Trigger.Popup.GetComponent<AutosizedPopup>().Text.text = popupText;
         
         var goalSlot = slot;
+        var goalItemName = itemName;
         Vector3 startTo = new Vector3((float)e.Data["x"], (float)e.Data["y"], 0);
         
         Vector3 finishTo = new Vector3(0, 0, 0);
@@ -405,13 +406,13 @@ public class InventoryBotController : MonoBehaviour
                                   //---------------------------------KEYS----------------------------------\\
                                   if (!Singleton<GameManager>.Instance.Player.IsTutorialShowed(TutorialConsts.TUTORIAL_28) &&
                                   Singleton<GameManager>.Instance.Player.CurrentLevelNumber == 4) {
-                                    PlayTutor_28(slot.gameObject);
+                                    PlayTutor_28(goalSlot.gameObject);
                                     canClose = false;
                                   }
                                   if (!Singleton<GameManager>.Instance.Player.IsTutorialShowed(TutorialConsts.TUTORIAL_12) &&
-                                      Singleton<GameManager>.Instance.Player.CurrentLevelNumber > 1 && (string)(itemName) != "Key" &&
-                                      itemName.StartsWith("OB") == false) {
-                                          PlayTutor_12(slot.gameObject, (string)(itemName));
+                                      Singleton<GameManager>.Instance.Player.CurrentLevelNumber > 1 && (string)(goalItemName) != "Key" &&
+                                      goalItemName.StartsWith("OB") == false) {
+                                          PlayTutor_12(goalSlot.gameObject, (string)(goalItemName));
                                           canClose = false;
                                       }
                                   //---------------------------------KEYS----------------------------------\\
@@ -570,7 +571,7 @@ public class InventoryBotController : MonoBehaviour
         
         var inventoryKeysList = _InventoryItemsContainerList[itemName];
 
-        if (_InventoryItemsContainerList.Count > 7)
+        if (_slotList.Count > 7)
         {
             MoveInInventoryToItem(slotIndex);
         }
@@ -641,7 +642,7 @@ public class InventoryBotController : MonoBehaviour
 
     public void MoveInInventoryToItem(int index)
     {
-        SetFirstElementId(Mathf.Min(_InventoryItemsContainerList.Count - 8, index));
+        SetFirstElementId(Mathf.Min(_slotList.Count - 8, index));
         SnapTo();
         UpdateButtons();
     }
