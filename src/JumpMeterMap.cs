@@ -29,6 +29,11 @@ public class JumpMeterMap : MonoBehaviour
         EventManager.OnCantActivateMapJump -= ActivateFlashingText;
     }
 
+    void OnDisable()
+    {
+        startFlashing = true;
+    }
+
 
     public void Init()
     {
