@@ -318,6 +318,7 @@ public class LeaderBoardList : MonoBehaviour
             LeaderboardData temp = _leaders[i];
             _leaders[i] = _leaders[i + 1];
             _leaders[i + 1] = temp;
+            _playersPlace = i;
         }
 
         for (int i = 0; i < _leaders.Count; i++)
