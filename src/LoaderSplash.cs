@@ -146,9 +146,13 @@ public class LoaderSplash : MonoBehaviour
         this.m_CanvasGroup.alpha = 1f;
         this._loadingText.color = Color.white;
         this._progressBarCanvasGroup.alpha = 1f;
-        // The bar restarts from empty; a coroutine from an earlier Show is not stopped.
+        // The bar restarts from empty; a coroutine from an earlier Show is stopped first.
         this.fakeIncrement = 0f;
-        base.StartCoroutine(this.LoadLevelWithFakeProgress(loadAsync));
+        if (this._loadRoutine != null)
+        {
+            base.StopCoroutine(this._loadRoutine);
+        }
+        this._loadRoutine = base.StartCoroutine(this.LoadLevelWithFakeProgress(loadAsync));
         this.EnableControls(true);
         
     }
@@ -169,7 +173,10 @@ public class LoaderSplash : MonoBehaviour
         this.UpdateProgressBarImage(0f);
         // Holding activation keeps the new scene from replacing this one before the fake bar
         // reaches full.
-        operation.allowSceneActivation = false;
+        if (operation != null)
+        {
+            operation.allowSceneActivation = false;
+        }
         while (this.fakeIncrement < 1f)
         {
             // Width is taken before the step is added, so the last frame drawn is slightly short
@@ -182,9 +189,12 @@ public class LoaderSplash : MonoBehaviour
             this._progressBarImage.rectTransform.anchoredPosition = new Vector2(x, this._progressBarImage.rectTransform.anchoredPosition.y);
             yield return new WaitForSeconds(this.fakeTiming);
         }
-        operation.allowSceneActivation = true;
+        if (operation != null)
+        {
+            operation.allowSceneActivation = true;
+        }
         // Both the load and the external transition flag must finish before hiding.
-        while (this._inTransition || !operation.isDone)
+        while (this._inTransition || (operation != null && !operation.isDone))
         {
             yield return null;
         }
@@ -239,6 +249,8 @@ public class LoaderSplash : MonoBehaviour
     private Vector3 Axis = new Vector3(0f, 0f, 1f);
 
     private AsyncOperation loadAsync;
+
+    private Coroutine _loadRoutine;
 
     private float _prevShowTime;
 
