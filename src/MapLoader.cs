@@ -66,6 +66,7 @@ public class MapLoader : MonoBehaviour {
         WWW www = new WWW(filePath);
         yield return www; //read the file.
         tempData = www.text;
+        www.Dispose();
         UnloadCurrentMap();
 
         new Map("Test level", tempData, MapsPath, gameObject, defaultMaterial, shiningMaterial, sortingOrder, true, OnMapLoaded);
@@ -74,11 +75,14 @@ public class MapLoader : MonoBehaviour {
     public void LoadMap(string levelName, Action<Map> onMapFinishedLoading) {
         OnMapFinishedLoading = onMapFinishedLoading;
         LevelName = levelName;
-        UnloadCurrentMap();
 
         // The level text is loaded from Resources at MapsPath plus "/" plus the level name; a
         // missing asset gives null here.
         TextAsset tileMapData = Resources.Load<TextAsset>(MapsPath + "/" + levelName);
+        if (tileMapData == null) {
+            return;
+        }
+        UnloadCurrentMap();
 
         new Map(tileMapData.name, tileMapData.text, MapsPath, gameObject, defaultMaterial, shiningMaterial, sortingOrder, true, OnMapLoaded);
     }
