@@ -275,6 +275,11 @@ public class MatchBoard : ZActionWorker
                     }
                 }
 
+                if (cell == null)
+                {
+                    continue;
+                }
+
                 if(levelType != LevelType.Challenge)
                 {
                     MatchCore.InitChipAsFalling(this, cell);
@@ -460,7 +465,7 @@ public class MatchBoard : ZActionWorker
                     for (int y = 0; y < BoardSize.y; ++y)
                     {
                         Cell cell = GetCell(x, y);
-                        if(cell.TileType == TileType.TT_LevelTile)
+                        if(cell != null && cell.TileType == TileType.TT_LevelTile)
                         {
                             cell.TileGameObject.AddComponent<LastLevelTilesParticleSpawner>().Init(this);
                         }
@@ -705,7 +710,7 @@ public class MatchBoard : ZActionWorker
                                             cell.BoardPos.x == 26 && cell.BoardPos.y == 34
                                             && Zoommer.Zooming)
                                         {
-                                            return;
+                                            continue;
                                         }
 
                                         if(cell.CellType == CellType.CT_Obstacle)
@@ -1096,6 +1101,7 @@ public class MatchBoard : ZActionWorker
         int reshuffleCounter = 0;
         do
         {
+            canMatch = false;
             ReshuffleChips();
             List<Cell> allCanMatch = new List<Cell>();
             Vector4 rect = new Vector4();
@@ -1586,10 +1592,10 @@ public class MatchBoard : ZActionWorker
         if (cellPos.y < 0)
             cellPos.y = 0;
 
-        if (cellPos.x > BoardSize.x)
+        if (cellPos.x >= BoardSize.x)
             cellPos.x = (int)BoardSize.x - Consts.ONE;
 
-        if (cellPos.y > BoardSize.y)
+        if (cellPos.y >= BoardSize.y)
             cellPos.y = (int)BoardSize.y - Consts.ONE;
 
         return cellPos;
