@@ -131,9 +131,11 @@ public class MatchHelperTools : MonoBehaviour
         return false;
     }
 
+    private static readonly System.Random chanceRandom = new System.Random();
+
     public static bool GetChance(int percent)
     {
-        System.Random rnd = new System.Random();
+        System.Random rnd = chanceRandom;
         double randomValue = percent/100.0;
         double value = rnd.NextDouble();
 
