@@ -58,6 +58,8 @@ public class MelvedexAdsManager : Singleton<MelvedexAdsManager> {
       SetMusicVolume(true);
       PauseAmbientSounds(true);
       Enhance.ShowInterstitialAd("default");
+      SetMusicVolume();
+      PauseAmbientSounds(false);
       // The callback runs right after the show request is made, and it also runs with no ad when
       // none is ready.
       callback();
