@@ -20,6 +20,7 @@ public class ModeWindowUIController : BaseUIController
     public override bool OpenForm(EventData e)
     {
         CheckboxmodeSelector.isOn = Singleton<GameManager>.Instance.Player.AlwaysMode;
+        CheckboxmodeSelector.onValueChanged.RemoveListener(OnModeSetValueChanged);
         CheckboxmodeSelector.onValueChanged.AddListener(OnModeSetValueChanged);
         return true;
     }
@@ -53,7 +54,7 @@ public class ModeWindowUIController : BaseUIController
 
     private void OnModeSetValueChanged(bool value)
     {
-        Singleton<GameManager>.Instance.Settings.User.AlwaysMode = !Singleton<GameManager>.Instance.Settings.User.AlwaysMode;
+        Singleton<GameManager>.Instance.Settings.User.AlwaysMode = value;
     }
 
     void Update()
