@@ -14,6 +14,7 @@ public class MorningStar : PowerUpsBase
 	private ZActionWorker _worker;
 	private int _hitsCount;
 	private bool _breaked;
+	private List<Cell> _pendingCells = new List<Cell>();
 
 	private float _time;
 	private float _endTime;
@@ -46,6 +47,15 @@ public class MorningStar : PowerUpsBase
 	public override void End()
 	{
 		base.End();
+
+		foreach (Cell pending in _pendingCells)
+		{
+			if (pending)
+			{
+				pending.Locked = false;
+			}
+		}
+		_pendingCells.Clear();
 
 		Object.FindObjectOfType<MatchCameraZoomer>().gameObject.GetComponent<MatchManager>().GetGameBoard().activePowerUps.Remove(GameData.PowerUpType.Morningstar);
 		
@@ -128,6 +138,7 @@ public class MorningStar : PowerUpsBase
 			Singleton<GameManager>.Instance.EventManager.CallOnPlaySmashAnim(ev);
 			
 			System.Action endAction = delegate() { SmashCell(cell); };
+			_pendingCells.Add(cell);
 			_worker.AddParalelAction(new ExecuteAction(endAction, 0.1f));
             
 			IsUsed = true;
@@ -167,6 +178,7 @@ public class MorningStar : PowerUpsBase
 		}
 
 		cell.Locked = false;
+		_pendingCells.Remove(cell);
 		List<Cell> cells = new List<Cell>();
 		cell.DestroyedWithBombOrPowerup = true;
 		cells.Add(cell);
