@@ -123,6 +123,7 @@ public class NewCellAction : ZAction
 	
 	public override void Break()
 	{
+		_breaked = true;
 		SetComplete();
 	}
 }
