@@ -14,7 +14,7 @@ public class NewUpgradeConfirmUIController : BaseUIController
     [SerializeField]
     private void Update()
     {
-        if (Input.GetMouseButtonDown(0) || Input.touchCount > 0)
+        if (Input.GetMouseButtonDown(0) || (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began))
         {
             if (RectTransformUtility.RectangleContainsScreenPoint(myRect, Input.mousePosition, GameManager.Instance.GameFlow.GetUICamera()))
             {
