@@ -28,8 +28,8 @@ public class ObstaclePopUpUIController : BasePopUpController
 
     /// <summary>
     /// Set true in OnShowObstaclePopupEvent when enough of that resource is available; read by Show
-    /// for the button state and by ButtonOkOnClick to choose which counts to send. Only
-    /// OnHideObstaclePopupEvent and ReInit set them back to false.
+    /// for the button state and by ButtonOkOnClick to choose which counts to send. They are set
+    /// false when that resource falls short, and by OnHideObstaclePopupEvent and ReInit.
     /// </summary>
     private bool _woodBridge;
     private bool _stoneBridge;
@@ -295,6 +295,12 @@ public class ObstaclePopUpUIController : BasePopUpController
 
             img.color = imgColor;
             label.color = labelColor;
+
+            _requiresText.SetActive(true);
+            if (_puzzleIcon != null)
+            {
+                _puzzleIcon.SetActive(false);
+            }
         }
         else
         {
@@ -647,12 +653,16 @@ public class ObstaclePopUpUIController : BasePopUpController
             _woodCount = (int)e.Data["woodCount"];
             // Available amount is the board's collected resources plus the player's stock.
             // Example: 3 collected and 2 held against a woodCount of 5 sets the flag; a total of 4
-            // leaves it as it was.
+            // clears it.
             if ((Singleton<GameManager>.Instance.Player.SavedActiveLevelData.BoardData
                      .CollectedResources[ResourceType.Wood] +
                  Singleton<GameManager>.Instance.Player.Resources[ResourceType.Wood]) >= _woodCount)
             {
                 _woodBridge = true;
+            }
+            else
+            {
+                _woodBridge = false;
             }
         }
 
@@ -665,6 +675,10 @@ public class ObstaclePopUpUIController : BasePopUpController
             {
                 _stoneBridge = true;
             }
+            else
+            {
+                _stoneBridge = false;
+            }
         }
 
         if (e.Data.ContainsKey("goldCount"))
@@ -675,6 +689,10 @@ public class ObstaclePopUpUIController : BasePopUpController
                  Singleton<GameManager>.Instance.Player.Resources[ResourceType.Gold]) >= _goldCount)
             {
                 _goldBridge = true;
+            }
+            else
+            {
+                _goldBridge = false;
             }
         }
 
