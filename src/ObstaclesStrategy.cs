@@ -1181,7 +1181,10 @@ public class ObstaclesStrategy : IBoardStrategy
 			default:
 				_actionWorker.AddParalelAction(new ExecuteAction(() =>
 				{
-					LeanTween.alpha(itemInstance, 0f, 0.3f);
+					if (itemInstance != null)
+					{
+						LeanTween.alpha(itemInstance, 0f, 0.3f);
+					}
 				}, 0.2f));
 				break;
 		}
