@@ -272,8 +272,7 @@ public class OptionsWindowUIController : BaseUIController
     {
         base.ReInit();
 
-        if (GameManager.Instance.Settings.User.ShowAds)
-            ButtonCredits.GetComponent<UIButton>().Label = Localer.GetText("Credits");
+        ButtonCredits.GetComponent<UIButton>().Label = Localer.GetText("Credits");
         ButtonQuit.GetComponent<UIButton>().Label = Localer.GetText("Quit");
         ButtonHelp.GetComponent<UIButton>().Label = Localer.GetText("Help");
         ScrollbarMusicText.text = Localer.GetText("MusicVolume");
@@ -321,6 +320,7 @@ public class OptionsWindowUIController : BaseUIController
             {
                 ShowConfirmRedeemMessage("UploadSuccess");
             }
+            download.Dispose();
         }
         else if (code.StartsWith("zzzsr105="))//download
         {
@@ -338,18 +338,24 @@ public class OptionsWindowUIController : BaseUIController
                         // savedata
                         if (!string.IsNullOrEmpty(download.text))
                         {
-                            PlayerPrefs.SetString(Consts.APP_NAME, download.text);
-                            string json = PlayerPrefs.GetString(Consts.APP_NAME);
+                            string json = download.text;
                             StandaloneSavedData savedData = null;
-                            string decompressedJson = GZipHelper.Decompress(json);
+                            string decompressedJson = null;
                             try
                             {
+                                decompressedJson = GZipHelper.Decompress(json);
                                 savedData = JsonUtility.FromJson<StandaloneSavedData>(decompressedJson);
                             }
                             catch (System.Exception e)
                             {
                                 Debug.Log("SETTING: "+"Error parsing local saved settings object.\n" + e.Message);
                             }
+                            if (savedData == null)
+                            {
+                                download.Dispose();
+                                yield break;
+                            }
+                            PlayerPrefs.SetString(Consts.APP_NAME, json);
                             GameManager.Instance.Settings.LoadSettingsFromSavedData(savedData, ref decompressedJson);
                             // save player's data
                             GameManager.Instance.Settings.Save((success) =>
@@ -369,6 +375,7 @@ public class OptionsWindowUIController : BaseUIController
                             ShowConfirmRedeemMessage("UploadSuccess");
                         }
                     }
+                    download.Dispose();
                 }
             }
         }
