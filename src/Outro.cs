@@ -208,5 +208,6 @@ public class Outro : MonoBehaviour
         {
             _loadedClip = www.GetAudioClip();
         }
+        www.Dispose();
     }
 }
