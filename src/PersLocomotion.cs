@@ -121,7 +121,8 @@ public class PersLocomotion : MonoBehaviour {
     private void CheckDestPoint()
     {
         // Arrival means within 0.1 units of the target along the agent's path.
-        if (_navAgent.remainingDistance < 0.1f &&
+        if (!_navAgent.pathPending &&
+            _navAgent.remainingDistance < 0.1f &&
             !_playAnimation)
         {
             OnArrivedToDestination();

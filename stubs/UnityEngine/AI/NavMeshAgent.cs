@@ -24,6 +24,9 @@ namespace UnityEngine.AI
         /// <summary>Straight-line distance left to the destination; 0 without a path.</summary>
         public float remainingDistance { get { Sync(); return _hasPath ? Vector3.Distance(Position, _destination) : 0f; } }
 
+        /// <summary>Always false: the straight path is there as soon as the destination is set.</summary>
+        public bool pathPending => false;
+
         public bool SetDestination(Vector3 target)
         {
             Sync();
