@@ -77,10 +77,12 @@ public class PowerUpStrategy : IBoardStrategy
       || (_board.activePowerUps.Contains(GameData.PowerUpType.Morningstar) && powerType == GameData.PowerUpType.Morningstar)          
         ) //prevent cheating
         return;
-      Use(data.Type);
       PowerUpsBase p = PowerUpsBase.Create(data.Type, BoardPos.Zero, _board);
       if (p != null && p.CanRunBonus())
+      {
+        Use(data.Type);
         _board.PowerUpWorker.AddParalelAction(p);
+      }
     }
   }
 
