@@ -13,8 +13,6 @@ public class PowerUpsBase : ZAction
 	public PowerUpsBase()
 	{
 		_timer = 0;
-
-		_powerUps = new List<PowerUpsBase>();
 	}
 
 	public GameData.PowerUpType GetPowerUpType()
@@ -178,5 +176,5 @@ public class PowerUpsBase : ZAction
 	protected GameData.PowerUpType _type;
 	protected BoardPos _pos;
 	protected MatchBoard _board;
-	protected static List<PowerUpsBase> _powerUps;
+	protected static List<PowerUpsBase> _powerUps = new List<PowerUpsBase>();
 }
