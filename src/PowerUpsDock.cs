@@ -191,13 +191,13 @@ public class PowerUpsDock : MonoBehaviour
 
     public void ActivateTriggers()
     {
-        _popupTriggerBtn[_PowerUpJump].SetActive(false);
-        _popupTriggerBtn[_PowerUpBomb].SetActive(false);
-        _popupTriggerBtn[_PowerUpLightning].SetActive(false);
-        _popupTriggerBtn[_PowerUpTornado].SetActive(false);
-        _popupTriggerBtn[_PowerUpMorningstar].SetActive(false);
-        _popupTriggerBtn[_PowerUpWind].SetActive(false);
-        _popupTriggerBtn[_PowerUpZoom].SetActive(false);
+        _popupTriggerBtn[_PowerUpJump].SetActive(true);
+        _popupTriggerBtn[_PowerUpBomb].SetActive(true);
+        _popupTriggerBtn[_PowerUpLightning].SetActive(true);
+        _popupTriggerBtn[_PowerUpTornado].SetActive(true);
+        _popupTriggerBtn[_PowerUpMorningstar].SetActive(true);
+        _popupTriggerBtn[_PowerUpWind].SetActive(true);
+        _popupTriggerBtn[_PowerUpZoom].SetActive(true);
     }
 
     public void DeactivateTriggers()
@@ -787,7 +787,7 @@ public class PowerUpsDock : MonoBehaviour
 
     public Vector2 GetPowerupPosition(GameData.PowerUpType powerUp)
     {
-        return _buttonsByType[GameData.PowerUpType.Bomb].GetComponent<RectTransform>().anchoredPosition;
+        return _buttonsByType[powerUp].GetComponent<RectTransform>().anchoredPosition;
     }
     public Button getPowerupButton(GameData.PowerUpType powerUp)
     {
@@ -795,7 +795,7 @@ public class PowerUpsDock : MonoBehaviour
     }
     public void SetButtonInteractable(GameData.PowerUpType powerUp)
     {
-        _buttonsByType[GameData.PowerUpType.Bomb].image.raycastTarget = true;
-        _buttonsByType[GameData.PowerUpType.Bomb].interactable = true;
+        _buttonsByType[powerUp].image.raycastTarget = true;
+        _buttonsByType[powerUp].interactable = true;
     }
 }
