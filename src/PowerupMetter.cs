@@ -226,7 +226,11 @@ public class PowerupMetter : MonoBehaviour
 
         if (points < 0) points = 0;
         float t = points / max;
-        if (t >= 1.0f)
+        if (t >= 1.0f && oldPoints >= max)
+        {
+            t = 1.0f;
+        }
+        else if (t >= 1.0f)
         {
             if (points > oldPoints)
             {
