@@ -37,6 +37,7 @@ public class PowerupsMetter : MonoBehaviour
     }
     private void OnAddPowerUpFromMeterEvent(EventData e)
     {
+        if ((GameData.PowerUpType)e.Data["type"] != _powerupType) return;
 		MusicManager.playSound("rewarding chime 28");
 		
         GameData.PowerUpType type = (GameData.PowerUpType)e.Data["type"];
