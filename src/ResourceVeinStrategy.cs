@@ -199,7 +199,8 @@ public class ResourceVeinStrategy : IBoardStrategy
     private void DestroyVein(ResourceVein vein)
     {
         _board.MatchBoardData.BadgeStatistic.ResourceVeinsDepleted++;
-        _board.MatchBoardData.AreaData[vein.AreaIndex].BadgeStatistic.ResourceVeinsDepleted++;
+        if (_board.MatchBoardData.AreaData.ContainsKey(vein.AreaIndex))
+            _board.MatchBoardData.AreaData[vein.AreaIndex].BadgeStatistic.ResourceVeinsDepleted++;
         SwapVeinFixedTexture(vein);
         Cell centerCell = _board.GetCell(vein.CenterPos());
         
@@ -237,7 +238,8 @@ public class ResourceVeinStrategy : IBoardStrategy
             if (cell.FixedCellGameObject != null)
             {
                 cell.FixedCellGameObject.SetActive(true);
-                cell.FixedCellGameObject.transform.localScale = cell.CellGameObject.transform.localScale;
+                if (cell.CellGameObject != null)
+                    cell.FixedCellGameObject.transform.localScale = cell.CellGameObject.transform.localScale;
             }
         }
     }
