@@ -126,7 +126,7 @@ public class ResourcesDock : MonoBehaviour
 		}
 		else
 		{
-			Sprite sprite = MatchAnimFabrik.GetChipSprite(type);
+			image.sprite = MatchAnimFabrik.GetChipSprite(type);
 		}
 
 	}
