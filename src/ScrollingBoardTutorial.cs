@@ -111,7 +111,7 @@ public class ScrollingBoardTutorial : MonoBehaviour
 
     void UpdatePosition()
     {
-        transform.position.Set(transform.position.x, transform.position.y, 0.0f);
+        transform.position = new Vector3(transform.position.x, transform.position.y, 0.0f);
 
         uiRunePos = _uiCreator.ConvertBoardPositionToScreenSpace(rune.transform.position);
 
