@@ -48,6 +48,8 @@ public class SelectFriendsUIController : BaseUIController
         else
         {
             _windowMode = SelectFriendsUIController.WindowMode.None;
+            _selectFriendsWindow.m_WindowMode = _windowMode;
+            _selectFriendsWindow.m_ShowAllFriends = false;
             Debug.Log("WindowMode=None");
         }
 
