@@ -187,7 +187,7 @@ public class SequenceDock : MonoBehaviour {
 
     private void Update() {
         // Pressing S feeds the expected type as both chip types, so it always counts as a match.
-        if (Input.GetKeyDown(KeyCode.S)) {
+        if (Input.GetKeyDown(KeyCode.S) && Activated < Sequence.Count) {
             OnMatch(Sequence[Activated], Sequence[Activated]);
         }
     }
