@@ -76,9 +76,9 @@ public class ShopUIController : BaseUIController
         if (e.Data.TryGetValue("powerup", out packagetype))
             _powerupType = (GameData.PowerUpType)packagetype;
 
-        if (e.Data.ContainsKey("eyeball"))
-            _eyeball = true;
+        _eyeball = e.Data.ContainsKey("eyeball");
 
+        _minigame = false;
         if (e.Data.ContainsKey("minigame"))
         {
             _minigame = true;
