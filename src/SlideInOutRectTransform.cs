@@ -72,7 +72,12 @@ public class SlideInOutRectTransform : MonoBehaviour
     {
         if (ob != null && ob.Data.ContainsKey("force"))
         {
-            _beforeSlideOutPosition = myRect.anchoredPosition;
+            if (!_slidedOut)
+            {
+                _beforeSlideOutPosition = myRect.anchoredPosition;
+                if (myCanvasGroup != null)
+                    _beforeSlideInOutAlpha = myCanvasGroup.alpha;
+            }
             myRect.anchoredPosition = _slideOutPosition;
             _slidedOut = true;
         }
@@ -94,6 +99,7 @@ public class SlideInOutRectTransform : MonoBehaviour
     private void SlideIn()
     {
         _slidedOut = false;
+        LeanTween.cancel(gameObject);
         if (_slideType == SlideType.Slide || _slideType == SlideType.SlideAndFade)
         {
             if (myRect != null)
@@ -121,6 +127,7 @@ public class SlideInOutRectTransform : MonoBehaviour
     {
         if (!_slidedOut)
         {
+            _slidedOut = true;
             if (_slideType == SlideType.Slide || _slideType == SlideType.SlideAndFade)
             {
                 if (myRect != null)
