@@ -38,5 +38,6 @@ public class SoundController : MonoBehaviour
         {
             _loadedClip = www.GetAudioClip();
         }
+        www.Dispose();
     }
 }
