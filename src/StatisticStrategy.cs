@@ -213,15 +213,9 @@ public class StatisticStrategy : IBoardStrategy
     MatchBoardData boardData = Singleton<GameManager>.Instance.Player.MatchBoardData;
 
     int tilesTotal = boardData.BadgeStatistic.TotalCrates;
-    tilesTotal += boardData.BadgeStatistic.TotalDirt;
-    tilesTotal += boardData.BadgeStatistic.TotalGrass;
-    tilesTotal += boardData.BadgeStatistic.TotalSand;
     tilesTotal += boardData.BadgeStatistic.GroundTilesTotal;
 
     int tilesCollected = boardData.BadgeStatistic.ClearedCrates;
-    tilesCollected += boardData.BadgeStatistic.ClearedDirt;
-    tilesCollected += boardData.BadgeStatistic.ClearedGrass;
-    tilesCollected += boardData.BadgeStatistic.ClearedSand;
     tilesCollected += boardData.BadgeStatistic.GroundTilesCollected;
 
     Singleton<GameManager>.Instance.ServerStatistic.SetSessionData("user", Singleton<GameManager>.Instance.Player.Name);
