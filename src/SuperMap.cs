@@ -219,7 +219,7 @@ public class SuperMap : MonoBehaviour
 
     private void OnExitSelector(BaseEventData beventData)
     {
-        if (!base.enabled || !_minimapShowing)
+        if (!base.enabled)
             return;
 
         LeanTween.cancel(_parent);
@@ -296,7 +296,8 @@ public class SuperMap : MonoBehaviour
     public void BoardUIResponderHide()
     {                
         _minimapShowing = false;
-        gameObject.transform.localScale = new Vector3(MIN_SCALE, MIN_SCALE, 1);        
+        LeanTween.cancel(_parent);
+        _parent.transform.localScale = new Vector3(MIN_SCALE, MIN_SCALE, 1);
     }
 
     public void BoardUIResponderShow()
