@@ -1,6 +1,6 @@
 /*
- * Accepts only 0 to 9 in a TextMesh Pro input field, advancing the caret by one per digit and
- * returning zero to reject other characters.
+ * Accepts only 0 to 9 in a TextMesh Pro input field, inserting each digit at the caret and advancing
+ * the caret by one, and returns zero to reject other characters.
  */
 namespace TMPro
 {
@@ -14,6 +14,7 @@ namespace TMPro
         {
             if (ch >= '0' && ch <= '9')
             {
+                text = text.Insert(pos, ch.ToString());
                 pos += 1;
 
                 return ch;
