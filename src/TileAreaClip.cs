@@ -31,6 +31,12 @@ public class TileAreaClip : MonoBehaviour {
 		_mat.SetFloat("_MinY", myRenderer.sprite.textureRect.position.y/textureHeight + offset);
 		_mat.SetFloat("_MaxY", (myRenderer.sprite.textureRect.position.y + myRenderer.sprite.textureRect.height)/textureHeight - offset);
 	}
+
+	void OnDestroy() {
+		if (_mat != null) {
+			Destroy(_mat);
+		}
+	}
 	
 	private void createTweenerForBorder(string borderName, float toValue) {
 		LeanTween.value(gameObject, _mat.GetFloat(borderName), toValue, 0.2f).setOnUpdate((float val) => {
