@@ -23,6 +23,8 @@ public class TimedSaleWindowUIController : BaseUIController
         slot.PriceNow.text = "$" + item.CostNew.ToString();
         slot.SetIconAndName(shopItem.Id.ToString());
 
+        LeanTween.cancel(slot.newPrice.gameObject);
+        slot.newPrice.transform.localScale = Vector3.one;
         LeanTween.scale(slot.newPrice.gameObject, scaled, 1f).setEase(LeanTweenType.easeOutCubic).setLoopPingPong(-1);
 
         return true;
@@ -30,6 +32,10 @@ public class TimedSaleWindowUIController : BaseUIController
 
     public override void Hide()
     {
+        if (slot != null)
+        {
+            LeanTween.cancel(slot.newPrice.gameObject);
+        }
         base.Hide();
     }
 
