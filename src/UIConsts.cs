@@ -13,7 +13,7 @@ using UnityEngine;
 public class UIConsts
 {
 
-    public static Color MATCH_POPUP_TEXT_COLOR = new Color(233, 178, 44);
+    public static Color MATCH_POPUP_TEXT_COLOR = new Color32(233, 178, 44, 255);
     // 界面分辨率
     public static Vector3 DESIGN_RESOLUTION = new Vector2(1920, 1080);
 
