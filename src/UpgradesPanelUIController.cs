@@ -100,7 +100,7 @@ public class UpgradesPanelUIController : BaseUIController {
 			}
 		}
 
-		if( Time.time > _timerForArrow && _isAnyAvailableToPruchase && village.drWindow == null && !isSlotMachineTutorial && !_opened && village._dialogsViewer.IsShowing() == false && Tutorials.Instance.CurrentTutorials.Count < 1 && !Singleton<GameManager>.Instance.GameFlow.IsSomeWindow() )
+		if( Time.time > _timerForArrow && _isAnyAvailableToPruchase && ( village == null || village.drWindow == null ) && !isSlotMachineTutorial && !_opened && ( village == null || village._dialogsViewer.IsShowing() == false ) && Tutorials.Instance.CurrentTutorials.Count < 1 && !Singleton<GameManager>.Instance.GameFlow.IsSomeWindow() )
 		{
 			_timerForArrow = float.MaxValue;
 			_arrow.ShowArrow();
