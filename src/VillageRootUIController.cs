@@ -94,7 +94,7 @@ public class VillageRootUIController : MonoBehaviour
         if (delayTimer > 0f)
         {
             delayTimer -= Time.deltaTime;
-            if (delayTimer < 0f)
+            if (delayTimer <= 0f)
             {
                 delayTimer = 0f;
                 // The expired message is dropped only now, so the next one starts exactly when the
