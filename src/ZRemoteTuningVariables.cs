@@ -239,6 +239,11 @@ public class ZRemoteTuningVariables : MonoBehaviour
         RemoteSettings.Updated += HandleRemoteUpdate;
     }
 
+    private void OnDestroy()
+    {
+        RemoteSettings.Updated -= HandleRemoteUpdate;
+    }
+
     /// <summary>
     /// One full pass over every tuned value. Each lookup returns the remote string when present and
     /// the hard-coded default otherwise, so every pass rewrites all listed entries.
