@@ -197,7 +197,8 @@ namespace minigames
             }
             else if (Input.GetMouseButtonUp(0))
             {
-                CheckSequence();
+                if (net.activeSelf)
+                    CheckSequence();
                 net.SetActive(false);
             }
         }
