@@ -96,7 +96,7 @@ namespace minigames
                     ChipRotation(Vector3.zero);
                 });
             });
-            if (!_boardImage.IsActive())
+            if (!boardImage.IsActive())
             {
                 boardImage.enabled = true;
                 _boardImage.color = new Vector4(_boardImage.color.r, _boardImage.color.g, _boardImage.color.b, 0);
