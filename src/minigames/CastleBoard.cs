@@ -197,7 +197,7 @@ namespace minigames
         
         protected void UpdateInput()
         {
-            if (Input.GetKeyDown(KeyCode.E))
+            if (Application.isEditor && Input.GetKeyDown(KeyCode.E))
             {
                 IS_EDITOR_MODE = !IS_EDITOR_MODE;
                 Debug.Log("IS_EDITOR_MODE = " + IS_EDITOR_MODE);

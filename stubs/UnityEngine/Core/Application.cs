@@ -22,6 +22,8 @@ namespace UnityEngine
         }
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        /// <summary>False: this runs as a player, not in the editor.</summary>
+        public static bool isEditor => false;
         public static string version => "1.0";
         public static string identifier => "com.game.headless";
         public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
