@@ -161,6 +161,7 @@ namespace minigames {
     public void ChangeRuleTypeA(List<Sprite> symbolsSprites) {
       if (RuleShape == ERuleShape.CRSH_Horizontal_2 || RuleShape == ERuleShape.CRSH_Horizontal_3 || RuleShape == ERuleShape.CRSH_Hor_Vert) {
         if (RuleType_A == ERuleType.CR_None) RuleType_A = ERuleType.CR_Left2;
+        else if (RuleType_A == ERuleType.CR_Left1) RuleType_A = ERuleType.CR_Left2;
         else if (RuleType_A == ERuleType.CR_Left2) RuleType_A = ERuleType.CR_LeftHZ;
         else if (RuleType_A == ERuleType.CR_LeftHZ) RuleType_A = ERuleType.CR_NotSameRow;
         else if (RuleType_A == ERuleType.CR_NotSameRow) RuleType_A = ERuleType.CR_Left1;
@@ -179,6 +180,7 @@ namespace minigames {
     public void ChangeRuleTypeB(List<Sprite> symbolsSprites) {
       if (RuleShape == ERuleShape.CRSH_Horizontal_3 || RuleShape == ERuleShape.CRSH_Vert_Hor) {
         if (RuleType_B == ERuleType.CR_None) RuleType_B = ERuleType.CR_Left2;
+        else if (RuleType_B == ERuleType.CR_Left1) RuleType_B = ERuleType.CR_Left2;
         else if (RuleType_B == ERuleType.CR_Left2) RuleType_B = ERuleType.CR_LeftHZ;
         else if (RuleType_B == ERuleType.CR_LeftHZ) RuleType_B = ERuleType.CR_NotSameRow;
         else if (RuleType_B == ERuleType.CR_NotSameRow) RuleType_B = ERuleType.CR_Left1;
