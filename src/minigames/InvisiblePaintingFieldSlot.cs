@@ -101,6 +101,7 @@ namespace minigames
         private void SetChecked(bool isChecked)
         {
             Checked = isChecked;
+            LeanTween.cancel(Checkmark);
             if (isChecked)
             {
                 Checkmark.transform.localScale = new Vector3(0, 0f, 0);
