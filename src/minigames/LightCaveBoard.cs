@@ -305,8 +305,8 @@ namespace minigames
 		{
 			BoardPos result;
 			
-			result.x = (int)((pos.x - SLOT_START_X + SLOT_DX_DY * 0.5f) / SLOT_DX_DY);
-			result.y = (int)((pos.y - SLOT_START_Y + SLOT_DX_DY * 0.5f) / SLOT_DX_DY);
+			result.x = Mathf.FloorToInt((pos.x - SLOT_START_X + SLOT_DX_DY * 0.5f) / SLOT_DX_DY);
+			result.y = Mathf.FloorToInt((pos.y - SLOT_START_Y + SLOT_DX_DY * 0.5f) / SLOT_DX_DY);
             
 			return result;
 		}
