@@ -310,7 +310,7 @@ namespace minigames {
         {
             possibleAims = GetPossibleAims();
             index1 = UnityEngine.Random.Range(0, possibleAims.Count);
-            index2 = UnityEngine.Random.Range(0, 4);
+            index2 = UnityEngine.Random.Range(0, possibleAims.Count);
             int color0 = possibleAims[index1].pipeInSlot.color;
             int color1 = possibleAims[index2].pipeInSlot.color;
             EventData data = new EventData("OnRightMatchMinigameLockpickingEvent");
