@@ -58,5 +58,6 @@ public class ServerStatistic
             Debug.LogWarning("ServerStatistic: the session was not sent: " + post.error);
             events.CallOnStatisticSendFail(new EventData("OnStatisticSendFail"));
         }
+        post.Dispose();
     }
 }
