@@ -296,6 +296,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMetBonusGoalPaysOnceWhenTheFinishWindowIsClickedWhileItShowsOrCounts()
+        {
+            foreach (bool atTheBonus in new[] { false, true })
+            {
+                StartWithPowerUps();
+                Player.MatchBoardData.BadgeStatistic.BonusGoal = true;
+                SetBoardValue(BoardValueType.BVT_AllLevelTilesCleared);
+                Run("wait 5", "click FinishButton");
+                var popUps = new HashSet<GameObject>(); // the +count pop-up of each payment
+                void Watch(int frames, Func<bool> until = null)
+                {
+                    for (int i = 0; i < frames && until?.Invoke() != true; i++)
+                    {
+                        Run("frames 1");
+                        popUps.UnionWith(Object.FindObjectsOfType<CanvasGroup>().Where(g => g.name.StartsWith("ResourceVeinPopup")).Select(g => g.gameObject));
+                    }
+                }
+                Run("wait 0.2");
+                if (atTheBonus) Watch(300, () => popUps.Count > 0);
+                Run("click FinishLevel"); // while the window slides in, or just after the bonus is paid
+                Watch(200);
+                Assert.Single(popUps);
+            }
+        }
+
+        [Fact]
         public void OutOfMovesOffersMovesForGemsAndTheGameGoesOnWithTheSameBoard()
         {
             StartLevel(3, p => p.Gem = 100);

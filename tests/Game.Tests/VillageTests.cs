@@ -263,12 +263,19 @@ namespace Game.Tests
             p.CurrentLevelNumber = 4; // a level without an ad before it
             Run("click ButtonPlayNextLevel/ButtonPlayNextLevel", "wait 1", "click PlayWindowPlayButton", "wait 8");
             if (Shows("NoThanks", "NoThanks")) Run("click NoThanks", "wait 1");
+            p.Gem = 0; // too few gems: the shop, then back to the map; the shop from the gems dock leads back nowhere
+            Run("click EyeBall", "wait 1", "click ButtonBuyMap", "wait 1", "click shop/ButtonClose", "wait 1");
+            Assert.True(Shows("BuyGroup", "ButtonBuyMap"));
+            Run("click EyeBallMap/ButtonClose", "wait 1", "click AddButton", "wait 1", "click shop/ButtonClose", "wait 1");
+            Assert.Contains("no active object", Run("show BuyGroup"));
             int gems = p.Gem = 25;
             Run("click EyeBall", "wait 1");
             Assert.True(Shows("BuyGroup", "WatchAdd"));
             Run("click ButtonBuyMap", "wait 1");
             Assert.Equal(gems - Consts.MAP_REVEAL_PRICE, p.Gem);
             Assert.True(p.EyeBallMapOpened);
+            Run("click EyeBallMap/ButtonClose", "wait 1", "click EyeBall", "frames 3", "click EyeBallMap/ButtonClose", "wait 2");
+            Assert.Equal(1f, Time.timeScale); // closed within its fade-in, the map leaves the game running
             NoErrors();
         }
 
