@@ -1,4 +1,4 @@
-// The match-3 board (issues 4 and 5): a level played from GameBoardScene with typed commands. Boards are
+// The match-3 board: a level played from GameBoardScene with typed commands. Boards are
 // laid on a no-move pattern (chip (x + y) % 5 + 1), so only the chips a test lays make lines.
 using System.Collections.Generic;
 using System.Linq;
@@ -94,7 +94,7 @@ namespace Game.Tests
 
         protected bool Raised(string id) => Events.Any(e => (string)e.Data["EventId"] == id);
 
-        // ---------------------------------------------------------------- issue 4: play a level
+        // ---------------------------------------------------------------- play a level
 
         [Fact]
         public void LevelOneLoadsItsCellsAndChipsFromTheTmxWithItsMovesTimerAndStartingPoint()
@@ -241,7 +241,7 @@ namespace Game.Tests
             Assert.True(Raised("OnShowGoalAchievedPopup"));
         }
 
-        // ---------------------------------------------------------------- issue 5: board features
+        // ---------------------------------------------------------------- board features
 
         [Fact]
         public void ObstacleItemFoundBesideItShowsInItsPopupAndUnlockingOpensTheAreaBehind()
@@ -509,7 +509,7 @@ namespace Game.Tests
             Assert.Equal(1, Game.Settings.User.BadgesStage);
         }
 
-        // ---------------------------------------------------------------- issue 12: a won level leads on
+        // ---------------------------------------------------------------- a won level leads on
 
         /// <summary>The village's play button, then the play window's, past the video and remove-ads offers.</summary>
         string PlayNextLevel()

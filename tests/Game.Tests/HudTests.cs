@@ -1,4 +1,4 @@
-// The level's HUD, power-ups and windows (issue 6), run from the start: the default player is set up
+// The level's HUD, power-ups and windows, run from the start: the default player is set up
 // as the village would leave it, then the level loads through the loader as the play window loads it.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Treasure chests, inventory and bag, leaderboard, friends, lives and challenge mode (issue 8), from
+// Treasure chests, inventory and bag, leaderboard, friends, lives and challenge mode, from
 // the start where the game opens them; forms nothing in the game opens are asked for as the game
 // would ask (OnOpenFormNeededEvent).
 using System;

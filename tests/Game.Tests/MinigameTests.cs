@@ -1,4 +1,4 @@
-// The minigames (issue 9): each is opened from the start as a player opens it, from the pop-up of
+// The minigames: each is opened from the start as a player opens it, from the pop-up of
 // a level's obstacle or puzzle chest (levels 8-10), played with typed clicks and drags, and won; then
 // the window's skip, reset, instructions and close buttons, and the rules the games rest on.
 using System.Globalization;

@@ -1,4 +1,4 @@
-// The shop, the sales and the slot machine (issue 8), driven from the village as a player does. The
+// The shop, the sales and the slot machine, driven from the village as a player does. The
 // store stand-in answers unpaid unless a test sets Enhance.Purchases.TestPurchasesSucceed.
 using System;
 using System.Reflection;

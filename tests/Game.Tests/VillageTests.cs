@@ -1,4 +1,4 @@
-// The village (issue 7): its jobs run from the start (a player made in the new-user window), and the
+// The village: its jobs run from the start (a player made in the new-user window), and the
 // rules they rest on: prices, tribute and quest counts, the daily streak's dates, the walkers' routes.
 using System;
 using System.Linq;
