@@ -1,6 +1,9 @@
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
+
+using Random = System.Random;
 
 public class MatchBoardGUI : MonoBehaviour
 {
