@@ -1,27 +1,21 @@
+/*
+ * Holds a serializable upgrade entry: name, type, icon, an array of prices, a panel offset, and a
+ * bonus type with its amount.
+ */
 using System;
-using System.Collections.Generic;
+
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
 
 [Serializable]
-public class UpgradeElementData
+public struct UpgradeItem
 {
-	public string Name;
-
-	public string Atlas;
-
-	public float X;
-
-	public float Y;
-
-	public float Layer;
-}
-[Serializable]
-public class UpgradeItemData
-{
-	public bool IsUpgrade = true;
-
-	public string Id = "";
-
-	public List<UpgradeElementData> DSprites = new List<UpgradeElementData>();
-
-	public List<UpgradeElementData> USprites = new List<UpgradeElementData>();
-}
+    public string Name;
+    public GameData.UpgradeName Type;
+    public Sprite Icon;
+    public int[] Price;
+    public Vector2 PanelOffset;
+    public GameData.UpgradeBonus BonusType;
+    public int BonusAmount;
+};
