@@ -21,7 +21,7 @@ public class AspectratioScript : MonoBehaviour
     {
         // For example, 16:9 gives 1.78, so neither branch runs and the scene position stays; 16:10
         // gives 1.6, so AndroidPos is used; 4:3 gives 1.33, so both branches run.
-        float currentAspect = (float)Screen.width / (float)Screen.height;
+        float currentAspect = Screen.width / (float)Screen.height;
         if (currentAspect < 1.61f)
         {
             if (_worldCoordinates)

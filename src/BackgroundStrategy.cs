@@ -30,7 +30,7 @@
  
      public Bounds OrthographicBounds(Camera camera)
      {
-         float screenAspect = (float)Screen.width / (float)Screen.height;
+         float screenAspect = Screen.width / (float)Screen.height;
          float cameraHeight = camera.orthographicSize * 2;
          Bounds bounds = new Bounds(
              camera.transform.position,
@@ -63,9 +63,9 @@
              _backSize.y = 1024;
          }
  
-         float zoom = board.GetCamera().orthographicSize * 200.0f / (float)Screen.height;
+         float zoom = board.GetCamera().orthographicSize * 200.0f / Screen.height;
          scale *= zoom;
-         scale *= ((float)Screen.height / _backSize.y) * 1.35f;
+         scale *= (Screen.height / _backSize.y) * 1.35f;
          Vector2 screen = new Vector2(Screen.width, Screen.height) * zoom;
  
          _boardBackgroundObject.transform.localScale = new Vector3(scale, scale);

@@ -177,7 +177,7 @@ public class BoardCameraMover : MonoBehaviour
 	private void UpdateBoardCenter(MatchBoard board)
 	{
 		Vector2 boardPos = (Vector2)board.GetBoardPos();
-		float cellSize = (float) MatchConsts.CELL_SIZE.x;
+		float cellSize = MatchConsts.CELL_SIZE.x;
 		// The board position is turned into whole cells, with y negated and truncation toward
 		// zero. The active area and visible cells are then recalculated for the new position.
 		m_boardCellCenter = new Vector2((int)(boardPos.x / cellSize), (int)(-boardPos.y / cellSize));

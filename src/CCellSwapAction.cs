@@ -140,13 +140,13 @@ class CCellSwapAction : ZAction
 		// The offset of cell2's chip is (cell1 − cell2)·a in screen units, divided by 100 and with
 		// y negated to become a local offset. At a = 1 it sits on cell1, and cell1's chip mirrors
 		// it.
-		Vector3 pos =  (Vector2)(new Vector2(x,y) - _cell2.GetScreenPosition()) / 100f;
+		Vector3 pos =  (new Vector2(x,y) - _cell2.GetScreenPosition()) / 100f;
 		pos.y*=(-1);
 		_cell2.ChipGameObject.transform.localPosition = pos;
 		
 		x = 	   _cell2.GetScreenPosition().x*a + _cell1.GetScreenPosition().x*(1-a);
 		y = 	   _cell2.GetScreenPosition().y*a + _cell1.GetScreenPosition().y*(1-a);		
-		pos =  (Vector2)(new Vector2(x,y) - _cell1.GetScreenPosition()) / 100f;
+		pos =  (new Vector2(x,y) - _cell1.GetScreenPosition()) / 100f;
 		pos.y*=(-1);
 		_cell1.ChipGameObject.transform.localPosition = pos;
 	}

@@ -711,7 +711,7 @@ public class Cell : MonoBehaviour
 
 	public Vector2 GetScreenPosition()
 	{
-		return new Vector2((float)BoardPos.x * MatchConsts.CELL_SIZE.x, (float)BoardPos.y * MatchConsts.CELL_SIZE.y);
+		return new Vector2(BoardPos.x * MatchConsts.CELL_SIZE.x, BoardPos.y * MatchConsts.CELL_SIZE.y);
 	}
 
 	public void SwapChip(Cell otherCell)

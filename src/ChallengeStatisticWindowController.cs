@@ -248,7 +248,7 @@ public class ChallengeStatisticWindowController : BaseUIController {
 
 	void BadgeCompleteAnimation(int amount)
 	{
-		GameObject newPart = (GameObject)Instantiate(
+		GameObject newPart = Instantiate(
 			   (GameObject)Resources.Load("Prefabs/UI/statistic_window/BadgeCompleteAnimation", typeof(GameObject)),
 		       transform.position, transform.rotation
 		);

@@ -20,7 +20,7 @@ public class CreditsUIController : BaseUIController
 		CanvasScaler component = base.transform.root.Find("/UICanvas").GetComponent<CanvasScaler>();
 		// A screen narrower than the design aspect ratio gets matchWidthOrHeight 1 (scale by
 		// height); any other screen gets 0 (scale by width).
-		if ((float)Screen.width / (float)Screen.height < (float)UIConsts.DESIGN_RESOLUTION.x / UIConsts.DESIGN_RESOLUTION.y)
+		if (Screen.width / (float)Screen.height < UIConsts.DESIGN_RESOLUTION.x / UIConsts.DESIGN_RESOLUTION.y)
 		{
 			component.matchWidthOrHeight = 1f;
 		}

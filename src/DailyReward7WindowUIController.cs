@@ -284,7 +284,7 @@ public class DailyReward7WindowUIController : BaseUIController
 
             // Clamped so overshoot shows a full bar. For example, 3 of 5 gives 0.6, and 7 of 5
             // gives 1.4, which is clamped to 1.
-            float normalizedValue = Mathf.Clamp01((float)dailyQuest.CurrentAmount / (float)dailyQuest.RequiredAmount);
+            float normalizedValue = Mathf.Clamp01(dailyQuest.CurrentAmount / (float)dailyQuest.RequiredAmount);
             _taskSlider.normalizedValue = normalizedValue;
         }
         else

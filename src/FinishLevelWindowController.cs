@@ -468,7 +468,7 @@ public class FinishLevelWindowController: BaseUIController
     /// </summary>
     private void CreateCounterForAnother(TextMeshProUGUI obj, int number, bool percent = false)
     {
-        LeanTween.value(obj.gameObject, 0, (float)number, 1f).setOnUpdate((val) =>
+        LeanTween.value(obj.gameObject, 0, number, 1f).setOnUpdate((val) =>
         {
             string cached = obj.text;
             string text = ((int)val).ToString();

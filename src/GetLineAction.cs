@@ -67,7 +67,7 @@ public class GetLineAction : ZAction
 				_worker.AddParalelAction(new ExecuteAction(delegate
 				{
 					BlowChip(cell);
-				}, (float)index / 20f));
+				}, index / 20f));
 			}
 			return true;
 		}
@@ -110,7 +110,7 @@ public class GetLineAction : ZAction
 			gameObject.transform.SetParent(cell.transform);
 			AudioSource audioSource = gameObject.AddComponent<AudioSource>();
 			audioSource.loop = false;
-			audioSource.panStereo = (float)num * 0.1f;
+			audioSource.panStereo = num * 0.1f;
 			audioSource.clip = MusicManager.getSoundClip("piece_pop");
 			audioSource.Play();
 			audioSource.volume = Singleton<GameManager>.Instance.Player.SoundVolume;

@@ -229,7 +229,7 @@ public class GetTileAction : ZAction
 				{ 
 					// The particle is parented to the cell, moved onto its position and removed
 					// after 1.5 s.
-					GameObject inst = (GameObject)GameObject.Instantiate (prefab, _cell.transform, true);      
+					GameObject inst = GameObject.Instantiate (prefab, _cell.transform, true);      
 					inst.transform.position = _cell.transform.position;
 					GameObject.Destroy (inst, 1.5f);
 				}

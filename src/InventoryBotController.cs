@@ -410,9 +410,9 @@ public class InventoryBotController : MonoBehaviour
                                     canClose = false;
                                   }
                                   if (!Singleton<GameManager>.Instance.Player.IsTutorialShowed(TutorialConsts.TUTORIAL_12) &&
-                                      Singleton<GameManager>.Instance.Player.CurrentLevelNumber > 1 && (string)(goalItemName) != "Key" &&
+                                      Singleton<GameManager>.Instance.Player.CurrentLevelNumber > 1 && goalItemName != "Key" &&
                                       goalItemName.StartsWith("OB") == false) {
-                                          PlayTutor_12(goalSlot.gameObject, (string)(goalItemName));
+                                          PlayTutor_12(goalSlot.gameObject, goalItemName);
                                           canClose = false;
                                       }
                                   //---------------------------------KEYS----------------------------------\\

@@ -163,7 +163,7 @@ public class JumpMeter : MonoBehaviour
     private void CreateSunBurst()
     {
         GameObject go = Resources.Load("Prefabs/Effects/Sunburst/SunburstGUI", typeof(GameObject)) as GameObject;
-        sunburst = (GameObject)Instantiate(go, Vector3.zero, Quaternion.identity);
+        sunburst = Instantiate(go, Vector3.zero, Quaternion.identity);
 
         GameObject icon = HelperFunctions.GetChildGameObject(gameObject, "JumpMeterIcon");
         sunburst.transform.SetParent(icon.transform, false);

@@ -200,7 +200,7 @@ public class Match3MainMenuWindowUIController : BaseUIController
 		itemGroup.alpha = 0;
 		itemGroup.blocksRaycasts = false;
 
-		GameObject sunburst = Instantiate(_sunburstPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject sunburst = Instantiate(_sunburstPrefab, Vector3.zero, Quaternion.identity);
 		sunburst.transform.SetParent(itemContainer.transform, false);
 		sunburst.transform.localScale = Vector3.zero;
 
@@ -213,7 +213,7 @@ public class Match3MainMenuWindowUIController : BaseUIController
 		});
 		LeanTween.scale(sunburst, Vector3.zero, 0.5F).setDelay(1.5F);
 
-		GameObject itemName_GO = Instantiate(_itemNamePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject itemName_GO = Instantiate(_itemNamePrefab, Vector3.zero, Quaternion.identity);
 		itemName_GO.transform.SetParent(itemContainer.transform, false);
 
 		string itemNameText = "";

@@ -23,7 +23,7 @@ public class MatchAnimFabrik {
             Debug.LogError("Prefab - " + name + " is not in PrefabsCache list or Resources folder!!!!!");
         }
         GameObject resObj = Object.Instantiate(prefab, keepPrefabPosition ? prefab.transform.position : parentPostion,
-                                                                              prefab.transform.rotation) as GameObject;
+                                                                              prefab.transform.rotation);
         if (parent != null) {
             // transformParent is passed as worldPositionStays, so true keeps the world position
             // just set, and false reuses the current position values as local ones.

@@ -217,7 +217,7 @@ public class MatchBoard : ZActionWorker
         MapData = mapData;
         BoardSize = new Vector2(MapData.Width, MapData.Height);
 
-        MatchBoardData.InitData((int)MapData.GetPropertyAsInt("scores"));
+        MatchBoardData.InitData(MapData.GetPropertyAsInt("scores"));
 
         BonusGoal = mapData.GetPropertyAsString("BonusGoal");
 
@@ -237,7 +237,7 @@ public class MatchBoard : ZActionWorker
         Singleton<GameManager>.Instance.ServerStatistic.SetSessionData("levelnumber", Singleton<GameManager>.Instance.Player.CurrentLevelNumber.ToString());
         Singleton<GameManager>.Instance.ServerStatistic.SetSessionData("iswin", "0");
 
-        int mlimit = (int)MapData.GetPropertyAsInt("moveslimit");
+        int mlimit = MapData.GetPropertyAsInt("moveslimit");
 
         int moveBonus = 0;
 
@@ -805,7 +805,7 @@ public class MatchBoard : ZActionWorker
 
         if (entiremap)
         {
-            MatchBoardData.BadgeStatistic.MapExplored = Mathf.Min(100, Mathf.RoundToInt(((float)MatchBoardData.visibleCellsOnMap / (float)allLevelCells) * 100f));
+            MatchBoardData.BadgeStatistic.MapExplored = Mathf.Min(100, Mathf.RoundToInt((MatchBoardData.visibleCellsOnMap / (float)allLevelCells) * 100f));
             if (MatchBoardData.BadgeStatistic.MapExplored == 100)
             {
                 EventData ev = new EventData("OnBonusGoalAchieved");
@@ -895,7 +895,7 @@ public class MatchBoard : ZActionWorker
 
     public void MapOpened()
     {
-        MatchBoardData.BadgeStatistic.MapExplored = Mathf.Min(100, Mathf.RoundToInt(((float)MatchBoardData.visibleCellsOnMap / (float)allLevelCells) * 100f));
+        MatchBoardData.BadgeStatistic.MapExplored = Mathf.Min(100, Mathf.RoundToInt((MatchBoardData.visibleCellsOnMap / (float)allLevelCells) * 100f));
         if (MatchBoardData.BadgeStatistic.MapExplored == 100)
         {
             EventData ev = new EventData("OnBonusGoalAchieved");

@@ -116,7 +116,7 @@ public class MatchCameraZoomer : MonoBehaviour
 
 	public void SetCameraFrame()
 	{
-		float num = (float)Screen.width / (float)Screen.height;
+		float num = Screen.width / (float)Screen.height;
 		float num2 = Camera.main.orthographicSize * 2f;
 		CameraFrame.sizeDelta = new Vector3(num2 * num * 10f, num2 * 10f, 0f);
 	}

@@ -251,9 +251,9 @@ public class MatchCheats
 			if (Input.GetKeyDown(KeyCode.R))
 			{
 				Vector4 activeRect = board.ActiveRect;
-				for (int j = (int)activeRect.y + 1; (float)j < activeRect.w; j++)
+				for (int j = (int)activeRect.y + 1; j < activeRect.w; j++)
 				{
-					for (int k = (int)activeRect.x + 1; (float)k < activeRect.z; k++)
+					for (int k = (int)activeRect.x + 1; k < activeRect.z; k++)
 					{
 						Cell cell = board.GetCell(k, j);
 						if (cell != null && cell.TileType == TileType.TT_LevelTile && cell.AreaIndex == board.MatchBoardData.ActiveArea)
@@ -270,9 +270,9 @@ public class MatchCheats
 			if (Input.GetKeyDown(KeyCode.A))
 			{
 				Vector4 activeRect2 = board.ActiveRect;
-				for (int l = (int)activeRect2.y + 1; (float)l < activeRect2.w; l++)
+				for (int l = (int)activeRect2.y + 1; l < activeRect2.w; l++)
 				{
-					for (int m = (int)activeRect2.x + 1; (float)m < activeRect2.z; m++)
+					for (int m = (int)activeRect2.x + 1; m < activeRect2.z; m++)
 					{
 						Cell cell2 = board.GetCell(m, l);
 						if (cell2 != null && (int)cell2.TileType > 1 && (int)cell2.TileType < 8 && cell2.AreaIndex == board.MatchBoardData.ActiveArea)
@@ -291,9 +291,9 @@ public class MatchCheats
 				Vector4 activeRect3 = board.ActiveRect;
 				float num = 0f;
 				float num2 = 0f;
-				for (int n = (int)activeRect3.y + 1; (float)n < activeRect3.w; n++)
+				for (int n = (int)activeRect3.y + 1; n < activeRect3.w; n++)
 				{
-					for (int num3 = (int)activeRect3.x + 1; (float)num3 < activeRect3.z; num3++)
+					for (int num3 = (int)activeRect3.x + 1; num3 < activeRect3.z; num3++)
 					{
 						Cell cell3 = board.GetCell(num3, n);
 						if (cell3 == null || cell3.AreaIndex != board.MatchBoardData.ActiveArea)

@@ -735,7 +735,7 @@ public class PowerUpsDock : MonoBehaviour
         Vector3 start = new Vector3((float)e.Data["x"], (float)e.Data["y"], 0);
         Vector3 end = transform.parent.transform.InverseTransformPoint(transform.position);
 
-        GameObject g = Instantiate(_resourceEffect, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject g = Instantiate(_resourceEffect, Vector3.zero, Quaternion.identity);
         g.transform.SetParent(transform.parent.transform, false);
         g.transform.localPosition = start;
         List<Vector3> spline = Singleton<GameManager>.Instance.GameData.XMLSplineData[string.Format("chip_get_{0}", UnityEngine.Random.Range(1, 4))];

@@ -213,7 +213,7 @@ public class PowerupMetter : MonoBehaviour
         if (changeTime > MAX_TIME)
             changeTime = MAX_TIME;
 
-        LeanTween.value(thisRef, (float)_currentCount, (float)_count, changeTime)
+        LeanTween.value(thisRef, _currentCount, _count, changeTime)
             .setOnUpdate(delegate (float val)
             {
                 SetPointsForce((int)val);

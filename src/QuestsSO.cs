@@ -193,7 +193,7 @@ public class QuestsSO : ScriptableObject
                 // amount 6 into a ratio of 0.5, then 40, and a reward of 60 for that item.
                 int itemsRange = ps.Req_OnesItemMax - ps.Req_OneItemMin;
                 int rewRange = ps.Rew_TotalMax - ps.Rew_TotalMin;
-                float itemRatio = (float)(requiredItem.Amount - ps.Req_OneItemMin) / (float)itemsRange;
+                float itemRatio = (requiredItem.Amount - ps.Req_OneItemMin) / (float)itemsRange;
                 int roundRewCoef = (int)(rewRange * itemRatio);
                 int currRew = ps.Rew_TotalMin + roundRewCoef;
 

@@ -268,7 +268,7 @@ public class ResourceVeinStrategy : IBoardStrategy
         Vector3 displayPosition = _board.ConvertPositionFromLocalToScreenSpace(cell.transform.position);
         EventData eData = new EventData("OnResourceVeinGiveResource");
         eData.Data["type"] = (int)vein.Type;
-        eData.Data["amount"] = (int)amount;
+        eData.Data["amount"] = amount;
         eData.Data["x"] = displayPosition.x;
         eData.Data["y"] = displayPosition.y;
         GameManager.Instance.EventManager.CallOnResourceVeinGiveResource(eData);
@@ -276,7 +276,7 @@ public class ResourceVeinStrategy : IBoardStrategy
         vein.ShakeStrength = countToAdd * 1f / 3f;
         vein.ShakeTime = 0.3f;
 
-        _board.SetBoardValue(BoardValueType.BVT_ReceiveResource, (int)vein.Type, (int)amount, BoardPos.Zero);
+        _board.SetBoardValue(BoardValueType.BVT_ReceiveResource, (int)vein.Type, amount, BoardPos.Zero);
     }
 
     private bool IsCellConnectedToVein(ResourceVein vein, Cell cell)

@@ -128,7 +128,7 @@ public class ResourcesStrategy : IBoardStrategy
                         EventData eData = new EventData("OnNeedPlusCommedationAnimEvent");
                         eData.Data["x"] = (int)point.x;
                         eData.Data["y"] = (int)point.y;
-                        eData.Data["useOffset"] = (bool)false;
+                        eData.Data["useOffset"] = false;
                         GameManager.Instance.EventManager.CallOnNeedPlusCommedationAnimEvent(eData);
                     }
                 }

@@ -55,7 +55,7 @@ public class ScoreDock : MonoBehaviour
             popuptext = (string)e.Data["popuptext"];
         }
 
-        Vector3 spawnPosition = (Vector2)new Vector2((int)e.Data["x"], (int)e.Data["y"]);
+        Vector3 spawnPosition = new Vector2((int)e.Data["x"], (int)e.Data["y"]);
         bool useOffset = false;
         if (e.Data.ContainsKey("useOffset")) {
             useOffset = (bool)e.Data["useOffset"];
@@ -123,7 +123,7 @@ public class ScoreDock : MonoBehaviour
 
     void OnNeedPlusCommedationAnim(EventData e)
     {
-        Vector3 spawnPosition = (Vector2)new Vector2((int)e.Data["x"], (int)e.Data["y"]);
+        Vector3 spawnPosition = new Vector2((int)e.Data["x"], (int)e.Data["y"]);
         bool useOffset = false;
         if (e.Data.ContainsKey("useOffset"))
         {
@@ -153,7 +153,7 @@ public class ScoreDock : MonoBehaviour
     {
         OnDestroy();
         gameObject.SetActive(false);
-        GameObject caveLevelTextObject = Instantiate(CaveLevelTextPrefab, CaveLevelTextPrefab.transform.position, Quaternion.identity) as GameObject;
+        GameObject caveLevelTextObject = Instantiate(CaveLevelTextPrefab, CaveLevelTextPrefab.transform.position, Quaternion.identity);
         caveLevelTextObject.transform.SetParent(transform.parent, false);
         caveLevelTextObject.transform.SetAsLastSibling();
     }
@@ -360,7 +360,7 @@ public class ScoreDock : MonoBehaviour
 
     void CreateEffect(int starNumber)
     {
-        GameObject gameObj = Instantiate(EffectPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
+        GameObject gameObj = Instantiate(EffectPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity);
         gameObj.transform.SetParent(Glows[starNumber].transform);
         gameObj.transform.localScale = new Vector3(MAX_TIME, MAX_TIME, 1f);
         gameObj.transform.localPosition = new Vector3(0f, 0f, 0f);

@@ -160,7 +160,7 @@ public class SpecialPlayWindowUIController : BaseUIController
 			_popupTrigger.enabled = false;
 
 
-			Transform TempContainer = ((PopupTrigger)_popupTrigger).GetPopupScript().transform;
+			Transform TempContainer = _popupTrigger.GetPopupScript().transform;
 			TempContainer.Find("CountText").GetComponent<TextMeshProUGUI>().text = GameManager.Instance.Settings.User.Badges.ToString();
 
 			string NeedStr = Localer.GetText("BadgesNeeded");

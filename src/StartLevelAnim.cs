@@ -33,7 +33,7 @@ public class StartLevelAnim : MonoBehaviour
     private void Start() {
         _skipped = false;
         // An offset of 1.2 design widths puts the texts past the screen edge on either side.
-        _moveDelta = (float)UIConsts.DESIGN_RESOLUTION.x * 1.2f;
+        _moveDelta = UIConsts.DESIGN_RESOLUTION.x * 1.2f;
         CanvasGroup.alpha = 0;
         TextsContainer.GetComponent<RectTransform>().anchoredPosition = new Vector3(_moveDelta, 0, 0);
 

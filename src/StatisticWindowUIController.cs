@@ -171,7 +171,7 @@ public class StatisticWindowUIController : BaseUIController
                     float temp1 = 0f;
                     if (starPointsNeededForNextStar > 0f)
                     {
-                        temp1 = (float)points / starPointsNeededForNextStar;
+                        temp1 = points / starPointsNeededForNextStar;
                     }
 
                     if (temp1 > 1f)
@@ -384,7 +384,7 @@ public class StatisticWindowUIController : BaseUIController
     private void Start()
     {
         BadgeCompletePrefab = Resources.Load("Prefabs/UI/statistic_window/BadgeCompleteAnimation", typeof(GameObject)) as GameObject;
-        PopupPrefab = Resources.Load("Prefabs/UI/play_window/PlayWindowBadgePopup") as Object;
+        PopupPrefab = Resources.Load("Prefabs/UI/play_window/PlayWindowBadgePopup");
         
         ReInit();
         gameObject.SetActive(false);

@@ -68,11 +68,11 @@ public class SuperMapWindowUIController : BaseUIController
     {
         if (pause)
         {
-            Time.timeScale = (float)(Mathf.Epsilon);
+            Time.timeScale = Mathf.Epsilon;
         }
         else
         {
-            Time.timeScale = (float)(1);
+            Time.timeScale = 1;
         }
     }
 

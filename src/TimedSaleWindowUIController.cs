@@ -123,7 +123,7 @@ public class TimedSaleWindowUIController : BaseUIController
         DateTime d = TimeZoneInfo.ConvertTimeToUtc(DateTime.Now);
         long ticksNow = d.Ticks;
 
-        if (((TimeSpan)new TimeSpan(item.EndTimestamp - ticksNow)).TotalSeconds != ts.TotalSeconds)
+        if (new TimeSpan(item.EndTimestamp - ticksNow).TotalSeconds != ts.TotalSeconds)
         {
             ts = new TimeSpan(item.EndTimestamp - ticksNow);
             if (ts.TotalSeconds > 0)

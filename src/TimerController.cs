@@ -53,7 +53,7 @@ public class TimerController : MonoBehaviour
         {
             if (Singleton<GameManager>.Instance.Player.SavedTimeForLevel != 0)
             {
-                _currentCount = Mathf.Round(1000f * ((float)Singleton<GameManager>.Instance.Player.SavedTimeForLevel / (float)Singleton<GameManager>.Instance.Player.TimeForLevel)) / 1000f;
+                _currentCount = Mathf.Round(1000f * (Singleton<GameManager>.Instance.Player.SavedTimeForLevel / (float)Singleton<GameManager>.Instance.Player.TimeForLevel)) / 1000f;
                 _time = Singleton<GameManager>.Instance.Player.SavedTimeForLevel;
             }
             else
@@ -68,7 +68,7 @@ public class TimerController : MonoBehaviour
                 }
                 _currentCount = 1f;
             }
-            fillerAmount20sec = Mathf.Round(1000f * (20f / (float)Singleton<GameManager>.Instance.Player.TimeForLevel)) / 1000f;
+            fillerAmount20sec = Mathf.Round(1000f * (20f / Singleton<GameManager>.Instance.Player.TimeForLevel)) / 1000f;
         }
         else
         {
@@ -144,7 +144,7 @@ public class TimerController : MonoBehaviour
                 if (!Singleton<GameManager>.Instance.Player.TimeStop)
                 {
                     timer -= Time.deltaTime;
-                    point = Mathf.Round(1000f * (timer / (float)Singleton<GameManager>.Instance.Player.TimeForLevel)) / 1000f;
+                    point = Mathf.Round(1000f * (timer / Singleton<GameManager>.Instance.Player.TimeForLevel)) / 1000f;
                     point = Mathf.MoveTowards(_currentCount, point, 0.02f);
                     SetPointsForce(point);
 
@@ -169,7 +169,7 @@ public class TimerController : MonoBehaviour
                 {
                     if (fillerAmount20sec > 10)
                     {
-                        fillerAmount20sec = Mathf.Round(1000 * (20f / (float)Singleton<GameManager>.Instance.Player.TimeForLevel)) / 1000f;
+                        fillerAmount20sec = Mathf.Round(1000 * (20f / Singleton<GameManager>.Instance.Player.TimeForLevel)) / 1000f;
                     }
 
                     PlayNextTickSound();
@@ -229,7 +229,7 @@ public class TimerController : MonoBehaviour
 
 			if (Singleton<GameManager>.Instance.Player.MatchBoardData != null)
 			{
-				var newMovesData = (int)Singleton<GameManager>.Instance.Player.MatchBoardData.MoveCount;
+				var newMovesData = Singleton<GameManager>.Instance.Player.MatchBoardData.MoveCount;
 
 				LeanTween.cancel(_movesCounter.gameObject);
 
@@ -354,7 +354,7 @@ public class TimerController : MonoBehaviour
 
     void SaveTime(EventData e)
     {
-        Singleton<GameManager>.Instance.Player.SavedTimeForLevel = Mathf.RoundToInt((float)Singleton<GameManager>.Instance.Player.TimeForLevel*_filler.fillAmount);
+        Singleton<GameManager>.Instance.Player.SavedTimeForLevel = Mathf.RoundToInt(Singleton<GameManager>.Instance.Player.TimeForLevel*_filler.fillAmount);
     }
 
     private void ShowOutOfTimeWindow()
@@ -380,7 +380,7 @@ public class TimerController : MonoBehaviour
     void OnSlideOutPanelsEvent(EventData e)
     {
         pause = true;
-        _time = Mathf.Round(1000f * ((float)Singleton<GameManager>.Instance.Player.TimeForLevel)*_filler.fillAmount) / 1000f;
+        _time = Mathf.Round(1000f * Singleton<GameManager>.Instance.Player.TimeForLevel*_filler.fillAmount) / 1000f;
         SlideToPosition(new Vector2(200, -50));
     }
 

@@ -90,7 +90,7 @@ public class Tornado : PowerUpsBase
         {
             GameObject ring = MatchAnimFabrik.InstantiateObjectWithName("TornadoRing", container);
             ring.transform.position = _center + new Vector3(0, -1.2f + z * n);
-            float scale = (float)n / (float)_ringCount;
+            float scale = n / (float)_ringCount;
             scale = (scale * scale) + 2;
 
             ring.transform.localScale = new Vector3(scale, scale, 1);
@@ -275,7 +275,7 @@ public class Tornado : PowerUpsBase
 
                 var vector = go.transform.position;
 
-                float scale = (float)aN / (float)_ringCount;
+                float scale = aN / (float)_ringCount;
 
                 angle += -ccwPI * (0.5f + (1f - scale));
 

@@ -12,7 +12,7 @@ public static class Tutor
 
     public static ArrowScript CreateArrow(bool isUI, Transform parent)
     {
-        GameObject arrow = (GameObject)Object.Instantiate(Resources.Load<GameObject>(isUI ? UI_ARROW_VIEW : WORLD_ARROW_VIEW), parent, false);
+        GameObject arrow = Object.Instantiate(Resources.Load<GameObject>(isUI ? UI_ARROW_VIEW : WORLD_ARROW_VIEW), parent, false);
         arrow.name = "Arrow";
         ArrowScript arrowScript = arrow.GetComponent<ArrowScript>();
         arrowScript.HideArrowForce();

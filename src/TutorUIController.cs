@@ -45,7 +45,7 @@ public class TutorUIController : BaseUIController
         Show();
 
         Transform parent = shown.Parent != null ? shown.Parent : transform;
-        GameObject hint = (GameObject)Instantiate(Resources.Load<GameObject>(HINT_VIEW), parent, false);
+        GameObject hint = Instantiate(Resources.Load<GameObject>(HINT_VIEW), parent, false);
         hint.name = "TutorHint_" + shown.Id;
         shown.Hint = hint;
         _shownTimes[shown] = Time.unscaledTime;

@@ -800,7 +800,7 @@ public class UserData
 	private DailyReward CorrectAmounts(DailyReward reward, int dayNum)
 	{
 		int totalDays = DailyReward7WindowUIController.SLOTS_COUNT;
-		float t = (float)(dayNum - 1) / ((float)((float)totalDays - 1));
+		float t = (dayNum - 1) / ((float)((float)totalDays - 1));
 		if (reward.RewardType3 == GameData.DailyRewardType.DRT_Gem && reward.RewardType2 == GameData.DailyRewardType.None && reward.RewardType1 == GameData.DailyRewardType.None)
 		{
 			reward.Amount3 = (int)Mathf.Lerp(3, 15, t);

@@ -281,7 +281,7 @@ public class VillageScript : MonoBehaviour
                 {
                     Singleton<GameManager>.Instance.Settings.SetUpgradeProgress(upgradeName, 0);
                     EventData eventData = new EventData("OnNewUpgradeEvent");
-                    eventData.Data.Add("upgrade", (object)upgradeName);
+                    eventData.Data.Add("upgrade", upgradeName);
                     Singleton<GameManager>.Instance.EventManager.CallOnNewUpgradeEvent(eventData);
                 }
             }

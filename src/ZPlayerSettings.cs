@@ -769,7 +769,7 @@ public sealed class ZPlayerSettings
         {
             SetUpgradeProgress(upgradeName, 0);
             EventData eventData = new EventData("OnNewUpgradeEvent");
-            eventData.Data.Add("upgrade", (object)upgradeName);
+            eventData.Data.Add("upgrade", upgradeName);
             Singleton<GameManager>.Instance.EventManager.CallOnNewUpgradeEvent(eventData);
             isLockedUpgrade = true;
         }

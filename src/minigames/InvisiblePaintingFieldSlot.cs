@@ -26,7 +26,7 @@ namespace minigames
         {
             if (!_eventTrigger)
             {
-                _eventTrigger = gameObject.AddComponent<EventTrigger>() as EventTrigger;
+                _eventTrigger = gameObject.AddComponent<EventTrigger>();
             }
 
             if (_eventTrigger.triggers == null)
