@@ -351,7 +351,6 @@ public class FinishLevelWindowController: BaseUIController
             // StopAllCoroutines also ends any pending WaitOrSkip, so no further step of the
             // sequence runs after the final values are set.
             StopAllCoroutines();
-            CancelInvoke("StartStatistic");
             LeanTween.cancel(_resourcesCounters[0].gameObject);
             LeanTween.cancel(_resourcesCounters[1].gameObject);
             LeanTween.cancel(_resourcesCounters[2].gameObject);
