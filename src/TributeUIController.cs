@@ -250,6 +250,10 @@ public class TributeUIController : MonoBehaviour
                 Singleton<GameManager>.Instance.Player.RandomTributeGemsReward =Singleton<GameManager>.Instance.Player.currentTribute.Reward;
                 Singleton<GameManager>.Instance.Player.currentTribute.UpgradeName = "random";
             }
+            else if (Singleton<GameManager>.Instance.Player.TributesCount > Consts.MAX_UPGRADES)
+            {
+                GenerateRandomTribute();
+            }
         }
         else
         {

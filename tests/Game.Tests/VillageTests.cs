@@ -366,27 +366,36 @@ namespace Game.Tests
         {
             NewPlayerInVillage(AtLevel(5, p =>
             {
-                p.TributesCount = Consts.MAX_UPGRADES + 1;
+                // the first random tribute, as the last upgrade's sending made it, its reward kept
+                p.TributesCount = Consts.MAX_UPGRADES;
                 p.currentTribute = new TributeElement { UpgradeName = "random", Reward = 9, RequiredItems = new System.Collections.Generic.List<TributeItem> { new TributeItem { Name = "ChronicleRune", Amount = 6 } } };
+                p.RandomTributeGemsReward = 9;
                 AddRunes(p, 6);
             }));
-            Run("click ButtonClose", "wait 1", "click TributeButton", "wait 1", "click SendButton", "wait 1");
             var player = Game.Player;
-            Assert.Equal(Consts.MAX_UPGRADES + 1, player.TributesCount); // the count stops; the sendings go on
-            Assert.Equal(1, player.TributesSending);
-            Assert.Equal(9, player.RandomTributeGemsReward);
-            var next = player.currentTribute.RequiredItems;
-            Assert.Equal("ChronicleRune", next[0].Name);
-            Assert.InRange(next[0].Amount, 6, 12);
-            Assert.InRange(next.Count, 4, 6);
-            Assert.Equal(next.Count, next.Select(i => i.Name).Distinct().Count());
-            Assert.InRange(player.currentTribute.Reward, 1, 18);
+            for (int sending = 1; sending <= 2; sending++)
+            {
+                var sent = player.currentTribute;
+                Run("click ButtonClose", "wait 1", "click TributeButton", "wait 1", "click SendButton", "wait 1");
+                Assert.Equal(Consts.MAX_UPGRADES + 1, player.TributesCount); // the count stops; the sendings go on
+                Assert.Equal(sending, player.TributesSending);
+                Assert.Equal(sent.Reward, player.RandomTributeGemsReward);
+                var next = player.currentTribute.RequiredItems;
+                Assert.NotSame(sent, player.currentTribute);
+                Assert.Equal("ChronicleRune", next[0].Name);
+                Assert.InRange(next[0].Amount, 6, 12);
+                Assert.InRange(next.Count, 4, 6);
+                Assert.Equal(next.Count, next.Select(i => i.Name).Distinct().Count());
+                Assert.InRange(player.currentTribute.Reward, 1, 18);
 
-            int gems = player.Gem;
-            player.CurrentLevelNumber = 6;
-            Revisit();
-            Assert.Equal(gems + 9, player.Gem);
-            Assert.Equal(0, player.RandomTributeGemsReward);
+                int gems = player.Gem;
+                player.CurrentLevelNumber++;
+                Revisit();
+                Assert.Equal(gems + sent.Reward, player.Gem);
+                Assert.Equal(0, player.RandomTributeGemsReward);
+                AddRunes(player, next[0].Amount);
+                foreach (var item in next.Skip(1)) player.AddItem(GameData.GetInventoryItemFromString(item.Name), item.Amount);
+            }
             NoErrors();
         }
 
