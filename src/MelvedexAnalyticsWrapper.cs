@@ -141,10 +141,9 @@ public class MelvedexAnalyticsWrapper {
     if (MatchCheats.IsCheatEnabled)
       return;
 
-    // The level number is one less than the name's suffix, so "Level_7" gives 6 and reports "Level
-    // 006". Suffixes 3 and 4 give 2 and 3, which also store a tutorial-completed analytics event
-    // on the player.
-    var tutorialId = ParseLevelName(levelName)-1;
+    // The level number is the name's suffix, as in LevelStarted, so "Level_7" reports "Level 007".
+    // Suffixes 2 and 3 also store a tutorial-completed analytics event on the player.
+    var tutorialId = ParseLevelName(levelName);
     if(tutorialId == 2 || tutorialId == 3) 
       Singleton<GameManager>.Instance.Player.AddAnalyticsEvent("tutorial_lvl"+tutorialId+"_completed");
 

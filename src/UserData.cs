@@ -487,6 +487,7 @@ public class UserData
 
 	public void OnWinLevel(string id, int starsCount, bool badge, int points)
 	{
+		MelvedexAnalyticsWrapper.LevelComplete(id, OutOfTime, Resurrections, Attempts, AmountOfAditionalLevelTimes);
 		StartLevelTime = 0;
 		TimeForLevel = 0;
 		SavedTimeForLevel = 0;
@@ -515,7 +516,6 @@ public class UserData
 		}
 
 		DailyQuestManager.OnDailyQuestEvent(DailyQuestType.Win_X_levels, 1);
-		MelvedexAnalyticsWrapper.LevelComplete(id, OutOfTime, Resurrections, Attempts, AmountOfAditionalLevelTimes);
 
 
 

@@ -338,6 +338,13 @@ namespace Game.Tests
             Assert.Same(board, Board);
             MakeMove();
             Assert.Equal((int)Game.GameData.ResurrectCost.y - 1, Board.MatchBoardData.MoveCount);
+
+            // won after it: the win reports the level as its start did, with the resurrection
+            SetBoardValue(BoardValueType.BVT_AllLevelTilesCleared);
+            Run("wait 5", "click FinishButton", "wait 3", "click FinishLevel", "wait 1", "click FinishLevel", "wait 8");
+            Assert.Contains("LogEvent level_start {level: Level 003}", Log.ToString());
+            Assert.Contains("LogEvent level_end {level: Level 003, success: True}", Log.ToString());
+            Assert.Contains("LogEvent level_resurrected {Level_003: 1}", Log.ToString());
         }
 
         [Fact]
