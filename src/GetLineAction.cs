@@ -60,7 +60,7 @@ public class GetLineAction : ZAction
 
 	private bool GetNextCell(Cell cell, int index)
 	{
-		if ((cell != null && !cell.IsBorder() && (cell.IsChip() || cell.WillHaveChip())) || (cell.IsBlocker() || ((cell.TileType > TileType.TT_Normal_2 && cell.TileType < TileType.TT_Crate) || cell.TileType == TileType.TT_LevelTile)))
+		if (cell != null && ((!cell.IsBorder() && (cell.IsChip() || cell.WillHaveChip())) || (cell.IsBlocker() || ((cell.TileType > TileType.TT_Normal_2 && cell.TileType < TileType.TT_Crate) || cell.TileType == TileType.TT_LevelTile))))
 		{
 			if (cell.CellType != CellType.CT_Rune)
 			{
