@@ -369,9 +369,8 @@ public sealed class ZPlayerSettings
                     {
                         Debug.LogError("Structure convertation error: username undefined ot not found!");
                     }
-
-                    newUsers.Add(user.Key, value);
                 }
+                newUsers.Add(user.Key, value);
                 data.Users = newUsers;
             }
 
