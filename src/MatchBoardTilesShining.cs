@@ -9,7 +9,7 @@ public class MatchBoardTilesShining : MonoBehaviour {
 	public float Delay;
 	private float _startOffset = 0.5f;
 	private float _speed = 0.45f;
-	private float _endOffset = 0.5f;
+	private float _endOffset = -0.5f;
 
 	private float _timer;
 
