@@ -246,7 +246,7 @@ public class TributeUIController : MonoBehaviour
             Singleton<GameManager>.Instance.Player.TributesCount++;
             if (Singleton<GameManager>.Instance.Player.TributesCount == Consts.MAX_UPGRADES)
             {
-                GenerateRandomTribute(false);
+                GenerateRandomTribute();
                 Singleton<GameManager>.Instance.Player.RandomTributeGemsReward =Singleton<GameManager>.Instance.Player.currentTribute.Reward;
                 Singleton<GameManager>.Instance.Player.currentTribute.UpgradeName = "random";
             }

@@ -65,6 +65,15 @@ namespace Game.Tests
             for (int i = 0; i < count; i++) p.ChronicleRunes.Add(GameData.ItemType.CronicleRune1);
         }
 
+        /// <summary>The player holds what the tribute asks for.</summary>
+        static void Hold(UserData p, TributeElement tribute)
+        {
+            foreach (var item in tribute.RequiredItems)
+                if (item.Name == "ChronicleRune") AddRunes(p, item.Amount);
+                else if (GameData.GetInventoryGroupFromString(item.Name) != GameData.ItemGroup.None) p.AddItemByGroup(item.Name, item.Amount);
+                else p.AddItem(GameData.GetInventoryItemFromString(item.Name), item.Amount);
+        }
+
         void NoErrors() => Assert.DoesNotContain("Exception", Log.ToString());
 
         // ---- the jobs
@@ -366,19 +375,26 @@ namespace Game.Tests
         {
             NewPlayerInVillage(AtLevel(5, p =>
             {
-                // the first random tribute, as the last upgrade's sending made it, its reward kept
-                p.TributesCount = Consts.MAX_UPGRADES;
-                p.currentTribute = new TributeElement { UpgradeName = "random", Reward = 9, RequiredItems = new System.Collections.Generic.List<TributeItem> { new TributeItem { Name = "ChronicleRune", Amount = 6 } } };
-                p.RandomTributeGemsReward = 9;
-                AddRunes(p, 6);
+                p.TributesCount = Consts.MAX_UPGRADES - 1; // the last upgrade's tribute is due
+                Hold(p, Game.GameData.TributesData.TributeItems[Consts.MAX_UPGRADES - 1]);
             }));
             var player = Game.Player;
+            Run("click ButtonClose", "wait 1", "click TributeButton", "wait 1");
+            UnityEngine.Random.InitState(5); // a draw in which the first random tribute could name an item twice
+            Run("click SendButton", "wait 1");
+            var first = player.currentTribute.RequiredItems;
+            Assert.Equal(Consts.MAX_UPGRADES, player.TributesCount);
+            Assert.Equal(player.currentTribute.Reward, player.RandomTributeGemsReward); // kept for when it is sent
+            Assert.Equal(first.Count, first.Select(i => i.Name).Distinct().Count());
+            Hold(player, player.currentTribute);
+            player.CurrentLevelNumber++;
+            Revisit();
             for (int sending = 1; sending <= 2; sending++)
             {
                 var sent = player.currentTribute;
-                Run("click ButtonClose", "wait 1", "click TributeButton", "wait 1", "click SendButton", "wait 1");
+                Run("click TributeButton", "wait 1", "click SendButton", "wait 1");
                 Assert.Equal(Consts.MAX_UPGRADES + 1, player.TributesCount); // the count stops; the sendings go on
-                Assert.Equal(sending, player.TributesSending);
+                Assert.Equal(sending + 1, player.TributesSending);
                 Assert.Equal(sent.Reward, player.RandomTributeGemsReward);
                 var next = player.currentTribute.RequiredItems;
                 Assert.NotSame(sent, player.currentTribute);
@@ -393,8 +409,7 @@ namespace Game.Tests
                 Revisit();
                 Assert.Equal(gems + sent.Reward, player.Gem);
                 Assert.Equal(0, player.RandomTributeGemsReward);
-                AddRunes(player, next[0].Amount);
-                foreach (var item in next.Skip(1)) player.AddItem(GameData.GetInventoryItemFromString(item.Name), item.Amount);
+                Hold(player, player.currentTribute);
             }
             NoErrors();
         }
