@@ -255,12 +255,13 @@ public sealed class ZPlayerSettings
                 }
                 else
                 {
-                    // Profiles at level 7 or higher have their level counters shifted up by two.
-                    // For example, CurrentLevelNumber 10 becomes 12 and LevelsCompleted 9 becomes
-                    // 11.
+                    // Profiles at level 7 or higher have their level counters, and a saved level if
+                    // any, shifted up by two. For example, CurrentLevelNumber 10 becomes 12 and
+                    // LevelsCompleted 9 becomes 11.
                     value.CurrentLevelNumber += 2;
                     value.LevelsCompleted += 2;
-                    value.SavedLevel += 2;
+                    if (value.SavedLevel != -1)
+                        value.SavedLevel += 2;
                 }
 
                 // Profiles whose random level list has fewer than 42 entries get levels 41 and 42

@@ -134,6 +134,15 @@ namespace Game.Tests
             Assert.Equal("Anna", Game.Player.Name);
             Assert.Contains("no active object", Run("show new_user_window"));
             Assert.Contains("Welcome", Run("show UserButton"));
+
+            // a save of structure version 84 at level 8, no level in progress: the level moves up two
+            var saved = JsonUtility.FromJson<StandaloneSavedData>(GZipHelper.Decompress(PlayerPrefs.GetString(Consts.APP_NAME)));
+            saved.StructureVersion = 84;
+            saved.Users["Anna"].CurrentLevelNumber = 8;
+            PlayerPrefs.SetString(Consts.APP_NAME, GZipHelper.Compress(JsonUtility.ToJson(saved)));
+            Restart();
+            Assert.Equal(10, Game.Player.CurrentLevelNumber);
+            Assert.Equal(-1, Game.Player.SavedLevel);
         }
 
         [Fact]
